@@ -1,0 +1,6 @@
+namespace eltaVio.Buisness
+{
+    internal partial class ClM_Document
+    {
+    }
+}

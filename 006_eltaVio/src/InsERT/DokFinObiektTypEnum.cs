@@ -1,0 +1,18 @@
+namespace InsERT
+{
+    /// <summary>
+    /// Object kinds of a financial document. The values start at 1, so 0 is not a defined member.
+    /// </summary>
+    [System.Runtime.InteropServices.TypeIdentifier("F1E91071-83CC-4766-90BA-E038B005ACE5", "InsERT.DokFinObiektTypEnum")]
+    public enum DokFinObiektTypEnum : int
+    {
+        
+        gtaDokFinObiektKontrahent = 1,
+        
+        gtaDokFinObiektPracownik = 2,
+        
+        gtaDokFinObiektInstytucja = 3,
+        
+        gtaDokFinObiektWspolnik = 4,
+    }
+}
