@@ -18,7 +18,7 @@ namespace MobileBase.Buisness
         /// Records in the database that a packet of vrpNumberOfRecords rows reached the device, for
         /// the object named by up to three names.
         /// </summary>
-        public static void ProcedureOK(SqlConnection vrpConnection, int vrpNumberOfRecords, string vrpDeviceId, string vrpObjectName0, string vrpObjectName1, string vrpObjectName2)
+        public static void ProcedureOK(SqlConnection vrpConnection, int vrpNumberOfRecords, string vrpDeviceId, string vrpObjectName0, string vrpObjectName1 = null, string vrpObjectName2 = null)
         {
             using (SqlCommand lcm_Command = new SqlCommand("sp_mob_ProcedureOK"))
             {
@@ -94,7 +94,7 @@ namespace MobileBase.Buisness
         /// Records that the whole transfer for this device and object set has ended. It takes the
         /// same name slots as ProcedureOK, so both calls must pass the same names.
         /// </summary>
-        public static void ProcedureEND(SqlConnection vrpConnection, string vrpDeviceId, string vrpObjectName0, string vrpObjectName1, string vrpObjectName2)
+        public static void ProcedureEND(SqlConnection vrpConnection, string vrpDeviceId, string vrpObjectName0, string vrpObjectName1 = null, string vrpObjectName2 = null)
         {
             using (SqlCommand lcm_Command = new SqlCommand("sp_mob_ProcedureEND"))
             {
