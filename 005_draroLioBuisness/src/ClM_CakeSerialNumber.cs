@@ -170,12 +170,60 @@ namespace draroLio.Buisness
     }
 
     /// <summary>
-    /// Always returns an empty string; vrpData is not read.
+    /// Saves the serial number positions the device has reached, all in one transaction, and
+    /// answers with the ranges whose save touched a row.
     /// </summary>
     public static string CakeSerialNumberSave(SqlConnection vrpConnection, string vrpDeviceId, ArrayList vrpData)
     {
-      string returnValue = "";
-      return returnValue;
+      ArrayList result = new ArrayList();
+      using (SqlTransaction transaction = vrpConnection.BeginTransaction("dalnoTiaCakeSerialNumberSave"))
+      {
+        try
+        {
+          using (SqlCommand dbCommand = new SqlCommand("sp_mob_CakeSerialNumberSave"))
+          {
+            dbCommand.CommandType = CommandType.StoredProcedure;
+            dbCommand.Connection = vrpConnection;
+            dbCommand.Transaction = transaction;
+
+            SqlParameter paramId = new SqlParameter("@csnp_id", SqlDbType.Int);
+            SqlParameter paramActualNumber = new SqlParameter("@actualNumber", SqlDbType.VarChar);
+            SqlParameter paramActualValue = new SqlParameter("@actualValue", SqlDbType.Int);
+            SqlParameter paramTimestamp = new SqlParameter("@timestamp", SqlDbType.DateTime);
+            SqlParameter paramDeviceID = new SqlParameter("@deviceID", SqlDbType.VarChar);
+            paramDeviceID.Value = vrpDeviceId;
+
+            dbCommand.Parameters.Add(paramId);
+            dbCommand.Parameters.Add(paramActualNumber);
+            dbCommand.Parameters.Add(paramActualValue);
+            dbCommand.Parameters.Add(paramTimestamp);
+            dbCommand.Parameters.Add(paramDeviceID);
+
+            foreach (Hashtable entity in vrpData)
+            {
+              paramId.Value = Convert.ToInt32(entity["csnp_Id"]);
+              paramActualNumber.Value = Convert.ToString(entity["csnp_ActualNumber"]);
+              paramActualValue.Value = Convert.ToInt32(entity["csnp_ActualValue"]);
+              paramTimestamp.Value = Cl_Converter.ConvertLongToDateTime(Convert.ToInt64(entity["csnp_Timestamp"]));
+
+              if (dbCommand.ExecuteNonQuery() > 0)
+              {
+                Hashtable item = new Hashtable();
+                item.Add("csnp_Id", entity["csnp_Id"]);
+                item.Add("csnp_Sync", 1);
+                result.Add(item);
+              }
+            }
+          }
+          transaction.Commit();
+        }
+        catch
+        {
+          transaction.Rollback();
+          throw;
+        }
+      }
+      return JSON.JSON.JsonEncode(result);
     }
   }
 }

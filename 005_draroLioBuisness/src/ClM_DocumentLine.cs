@@ -176,16 +176,17 @@ namespace draroLio.Buisness
 
         public static string DocumentLineChangesCountGet(SqlConnection vrpConnectiopn, string vrpDeviceId, int vrpPacketSize)
         {
-            return "";
+            return ConvertChangesCountToJSON(GetChangesCountNew(vrpConnectiopn, "tdl_id", null, null, vrpDeviceId), vrpPacketSize);
         }
 
-        public static string DocumentLineChangesOK(SqlConnection vrpConnection, int vrpPacketSize, string vrpDeviceId)
+        public static void DocumentLineChangesOK(SqlConnection vrpConnection, int vrpPacketSize, string vrpDeviceId, long vrpChangesTimestamp)
         {
-            return "";
+            ProcedureModifiedOKNew(vrpConnection, vrpPacketSize, vrpDeviceId, "tdl_id", null, null, vrpChangesTimestamp);
         }
 
         public static void DocumentLineChangesEND(SqlConnection vrpConnection, string vrpDeviceId, long vrpChangesTimestamp)
         {
+            ProcedureModifiedENDNew(vrpConnection, vrpDeviceId, vrpChangesTimestamp, "tdl_id", null, null);
         }
 
     }

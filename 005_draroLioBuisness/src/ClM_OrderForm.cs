@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using draroLio;
-using draroLio.Common;
 using Cls = draroLio.Buisness;
 using System.Data.SqlClient;
 using draroLio.Entity;

@@ -94,7 +94,7 @@ namespace draroLio.Buisness
 
 		public static string UsersChangesList(SqlConnection vrpConnection, string vrpDeviceId, int vrpNumberOfRecords, int vrpPacketNumber, long vrpTimestamp)
 		{
-			using (SqlCommand cm = new SqlCommand("sp_mob_CustomerCategoriesChangesList"))
+			using (SqlCommand cm = new SqlCommand("sp_mob_BUserChangesList"))
 			{
 				cm.CommandType = CommandType.StoredProcedure;
 				cm.Connection = vrpConnection;

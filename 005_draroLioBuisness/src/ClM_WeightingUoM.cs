@@ -125,7 +125,7 @@ namespace draroLio.Buisness
 
 		public static String CakeWeightingUoMChangesList(SqlConnection vrpConnection, int vrpNumberOfRecords, long vrpTimestamp, string vrpDeviceId)
 		{
-			using (SqlCommand cm = new SqlCommand("sp_mob_CakeMatrixChangesList"))
+			using (SqlCommand cm = new SqlCommand("sp_mob_CakeWeightinUomChangesList"))
 			{
 				cm.CommandType = CommandType.StoredProcedure;
 				cm.Connection = vrpConnection;

@@ -90,9 +90,7 @@ namespace CustomPrices.Buisness
         /// </summary>
         public static List<ClE_Priority> ListPriorityModified(SqlConnection vrpConnection, Int64 vrpTimestamp, int vrpNumberOfRecords, string vrpDeviceId, int vrpPacketNumber)
         {
-            // The procedure name says Customer but the rows are read as priorities with xor_
-            // columns, so its result set must keep those columns.
-            using (SqlCommand lclcCommand = new SqlCommand("zzs_mob_CustomPricesCustomerModifiedList"))
+            using (SqlCommand lclcCommand = new SqlCommand("zzs_mob_CustomPricesPriorityModifiedList"))
             {
                 lclcCommand.CommandType = CommandType.StoredProcedure;
                 lclcCommand.Connection = vrpConnection;

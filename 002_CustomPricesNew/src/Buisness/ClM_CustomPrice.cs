@@ -64,8 +64,6 @@ namespace CustomPricesNew.Buisness
                             if (r1["pr_godzinado"] != DBNull.Value) {_promotion.GodzinaDo = System.Convert.ToDateTime(r1["pr_godzinado"]);}
                             if (r1["pr_magazyntyp"] != DBNull.Value) {_promotion.MagazynTyp = System.Convert.ToInt32(r1["pr_magazyntyp"]);}
                             if (r1["pr_cenapoziom"] != DBNull.Value) {_promotion.CenaPoziom = System.Convert.ToInt32(r1["pr_cenapoziom"]);}
-                            // Wartosc is read as a decimal here, while the value in the quantity
-                            // tables (pw_wartosc) is read as an int.
                             if (r1["pr_wartosc"] != DBNull.Value) { _promotion.Wartosc = System.Convert.ToDecimal(r1["pr_wartosc"]); }
                             if (r1["pr_wl_symbol"] != DBNull.Value) {_promotion.CurrencySymbol = System.Convert.ToString(r1["pr_wl_symbol"]);}
                             if (r1["pr_wbn_id"] != DBNull.Value) { _promotion.WbnId = System.Convert.ToInt32(r1["pr_wbn_id"]); }
@@ -303,9 +301,7 @@ namespace CustomPricesNew.Buisness
                             if (r1["pw_lp"] != DBNull.Value) {_value.Lp = Convert.ToInt32(r1["pw_lp"]);}
                             if (r1["pw_iloscod"] != DBNull.Value) {_value.IloscOd = Convert.ToDecimal(r1["pw_iloscod"]);}
                             if (r1["pw_iloscdo"] != DBNull.Value) {_value.IloscDo = Convert.ToDecimal(r1["pw_iloscdo"]);}
-                            // pw_wartosc is converted to an int, so the column must hold whole
-                            // numbers or the fraction is rounded away by Convert.ToInt32.
-                            if (r1["pw_wartosc"] != DBNull.Value) {_value.Wartosc = Convert.ToInt32(r1["pw_wartosc"]);}
+                            if (r1["pw_wartosc"] != DBNull.Value) {_value.Wartosc = Convert.ToDecimal(r1["pw_wartosc"]);}
                             // XvId is read as a 16-bit value, so the column must fit the range of
                             // Int16.
                             if (r1["pw_xv_id"] != DBNull.Value) {_value.XvId = Convert.ToInt16(r1["pw_xv_id"]);}

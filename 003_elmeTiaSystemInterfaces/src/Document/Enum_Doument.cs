@@ -20,7 +20,9 @@ namespace elmeTia.SystemInterfaces.Document
         PO = 15,          // Przyjęcie zewnętrzne
         SO = 16,          // Wydanie zewnętrzne
         SR = 21,          // KALKULACJA FIRMOWA
-        ST = 29
+        ST = 29,
+        BoS = 30,          // Paragon
+        BoSN = 31          // Paragon imienny
     }
     /// <summary>
     /// Many names share one value, so converting a value back to a name cannot tell which subtype

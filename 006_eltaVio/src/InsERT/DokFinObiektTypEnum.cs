@@ -3,7 +3,6 @@ namespace InsERT
     /// <summary>
     /// Object kinds of a financial document. The values start at 1, so 0 is not a defined member.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifier("F1E91071-83CC-4766-90BA-E038B005ACE5", "InsERT.DokFinObiektTypEnum")]
     public enum DokFinObiektTypEnum : int
     {
         

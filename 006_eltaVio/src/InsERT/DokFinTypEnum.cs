@@ -4,7 +4,6 @@ namespace InsERT
     /// Financial document type codes. The numbers are not contiguous and must match the library's
     /// constants exactly.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifier("F1E91071-83CC-4766-90BA-E038B005ACE5", "InsERT.DokFinTypEnum")]
     public enum DokFinTypEnum : int
     {
         

@@ -6,11 +6,9 @@ namespace InsERT
     using System.Runtime.CompilerServices;
     
     /// <summary>
-    /// Embedded interop type: TypeIdentifier matches it to the real COM type by this GUID, so the
-    /// GUID and every DispId must stay exactly as the COM library defines them or late-bound calls
-    /// reach the wrong member.
+    /// COM interop type: the GUID and every DispId must stay exactly as the COM library defines
+    /// them or late-bound calls reach the wrong member.
     /// </summary>
-    [TypeIdentifier]
     [ComImport, Guid("330C70E2-411B-4D35-81C6-EBCA9BB49A03")]
     public interface SuPozycja : _GTA
     {
@@ -19,7 +17,7 @@ namespace InsERT
         /// through this interface.
         /// </summary>
         [DispId(0x66)]
-        object TowarId { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x66)] [return: MarshalAs(UnmanagedType.Struct)] get; }
+        dynamic TowarId { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x66)] [return: MarshalAs(UnmanagedType.Struct)] get; }
         [DispId(0x67)]
         object TowarRodzaj { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x67)] [return: MarshalAs(UnmanagedType.Struct)] get; }
         /// <summary>
@@ -39,13 +37,13 @@ namespace InsERT
         [DispId(0x72)]
         object CenaBruttoPrzedRabatem { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x72)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x72)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x73)]
-        object RabatProcent { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x73)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x73)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
+        dynamic RabatProcent { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x73)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x73)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x75)]
         object VatId { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x75)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x75)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x76)]
-        object CenaNettoPoRabacie { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x76)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x76)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
+        dynamic CenaNettoPoRabacie { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x76)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x76)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x77)]
-        object CenaBruttoPoRabacie { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x77)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x77)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
+        dynamic CenaBruttoPoRabacie { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x77)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x77)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x7e)]
         object Opis { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x7e)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x7e)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         /// <summary>

@@ -5,7 +5,7 @@ namespace InsERT
     using System.Runtime.InteropServices;
     using System.Runtime.CompilerServices;
     
-    [Guid("011AE43E-3AE7-4141-8FC9-E514AB51CDB2"), TypeIdentifier, ComImport]
+    [Guid("011AE43E-3AE7-4141-8FC9-E514AB51CDB2"), ComImport]
     public interface SuPozycje : _Kolekcja
     {
         /// <summary>
@@ -22,15 +22,15 @@ namespace InsERT
         int Liczba { [MethodImpl(MethodImplOptions.InternalCall), DispId(61439)] get; }
         [DispId(61438), MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.IDispatch)]
-        object Dodaj([Optional, MarshalAs(UnmanagedType.Struct), In] object Val);
+        dynamic Dodaj([Optional, MarshalAs(UnmanagedType.Struct), In] object Val);
         /// <summary>
         /// Loads an existing line by its identifier, passed as a VARIANT.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(61437)]
         [return: MarshalAs(UnmanagedType.IDispatch)]
-        object Wczytaj([In, MarshalAs(UnmanagedType.Struct)] object Id);
+        dynamic Wczytaj([In, MarshalAs(UnmanagedType.Struct)] object Id);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0xa5)]
         [return: MarshalAs(UnmanagedType.IDispatch)]
-        object DodajUslugeJednorazowa();
+        dynamic DodajUslugeJednorazowa();
     }
 }

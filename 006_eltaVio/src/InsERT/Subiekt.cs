@@ -10,8 +10,8 @@ namespace InsERT
     /// Default member Baza is DispId 0, so using the application object as a value resolves to its
     /// database object.
     /// </summary>
-    [Guid("1AC1D192-883C-4B55-9EF3-19DE0DE3FC68"), TypeIdentifier, ComImport, DefaultMember("Baza")]
-    public interface Subiekt : Aplikacja
+    [Guid("1AC1D192-883C-4B55-9EF3-19DE0DE3FC68"), ComImport, DefaultMember("Baza")]
+    public partial interface Subiekt : Aplikacja
     {
         [DispId(0)]
         Baza Baza { [MethodImpl(MethodImplOptions.InternalCall), DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -24,7 +24,7 @@ namespace InsERT
         /// Warehouse context as a VARIANT, so it can be read and replaced at runtime.
         /// </summary>
         [DispId(15)]
-        object MagazynId { [MethodImpl(MethodImplOptions.InternalCall), DispId(15)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(15)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
+        dynamic MagazynId { [MethodImpl(MethodImplOptions.InternalCall), DispId(15)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(15)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x16)]
         FinManager FinManager { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x16)] [return: MarshalAs(UnmanagedType.Interface)] get; }
         [DispId(0x17)]

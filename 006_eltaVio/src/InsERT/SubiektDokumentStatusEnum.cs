@@ -7,7 +7,6 @@ namespace InsERT
     /// Values are the COM library's own status codes and are not in order by name; never renumber
     /// or reorder them, since stored and transmitted statuses depend on the numbers.
     /// </summary>
-    [TypeIdentifier("F1E91071-83CC-4766-90BA-E038B005ACE5", "InsERT.SubiektDokumentStatusEnum")]
     public enum SubiektDokumentStatusEnum
     {
         gtaSubiektDokumentStatusAnulowany = 2,

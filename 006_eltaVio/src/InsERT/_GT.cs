@@ -9,7 +9,7 @@ namespace InsERT
     /// Login object: set server, database, user and operator credentials and Autentykacja before
     /// calling Uruchom, which uses them to start the application.
     /// </summary>
-    [TypeIdentifier, ComImport, Guid("A60CB276-B0FB-498E-8885-33B01B4525E9")]
+    [ComImport, Guid("A60CB276-B0FB-498E-8885-33B01B4525E9")]
     public interface _GT
     {
         [DispId(4)]

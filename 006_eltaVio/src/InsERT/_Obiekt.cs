@@ -10,7 +10,7 @@ namespace InsERT
     /// Base for domain objects; Identyfikator is the default member, so an object used as a value
     /// yields its id.
     /// </summary>
-    [TypeIdentifier, DefaultMember("Identyfikator"), Guid("BA076A35-78AF-4343-8511-14AEEAB126F9"), ComImport]
+    [DefaultMember("Identyfikator"), Guid("BA076A35-78AF-4343-8511-14AEEAB126F9"), ComImport]
     public interface _Obiekt : _GTA
     {
         /// <summary>

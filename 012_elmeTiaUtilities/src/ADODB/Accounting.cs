@@ -6,10 +6,10 @@ using System.Runtime.CompilerServices;
 namespace ADODB
 {
    /// <summary>
-   /// This is a local type-equivalence declaration of a COM interface, matched by GUID through
-   /// TypeIdentifier. The GUID and DispIds must stay exactly as they are for calls to bind.
+   /// This is a declaration of a COM interface, matched by GUID. The GUID and DispIds must stay
+   /// exactly as they are for calls to bind.
    /// </summary>
-   [ComImport, Guid("00000500-0000-0010-8000-00AA006D2EA4"), DefaultMember("Description"), TypeIdentifier]
+   [ComImport, Guid("00000500-0000-0010-8000-00AA006D2EA4"), DefaultMember("Description")]
    public interface Error
    {
       [DispId(0)]
@@ -26,7 +26,7 @@ namespace InsERT
    /// <summary>
    /// Members are bound by DispId. Only the members declared here can be called through this type.
    /// </summary>
-   [ComImport, Guid("0A5AAC69-C5F3-412C-A924-FAC9F4F3923E"), TypeIdentifier, DefaultMember("Identyfikator")]
+   [ComImport, Guid("0A5AAC69-C5F3-412C-A924-FAC9F4F3923E"), DefaultMember("Identyfikator")]
    public interface IWcDokument : _Obiekt
    {
       [DispId(0)]
@@ -37,7 +37,7 @@ namespace InsERT
          get;
       }
    }
-   [ComImport, Guid("F86219C4-E1C0-47A7-BC55-3C0D03761F3D"), TypeIdentifier, DefaultMember("Baza")]
+   [ComImport, Guid("F86219C4-E1C0-47A7-BC55-3C0D03761F3D"), DefaultMember("Baza")]
    public interface Aplikacja : _GTA
    {
       [DispId(0)]
@@ -48,7 +48,7 @@ namespace InsERT
          get;
       }
    }
-   [ComImport, Guid("9707325D-4FAE-4EF2-8C94-B37628E38695"), TypeIdentifier]
+   [ComImport, Guid("9707325D-4FAE-4EF2-8C94-B37628E38695")]
    public interface InwentaryzacjaManager : _GTA
    {
       /// <summary>
@@ -59,7 +59,7 @@ namespace InsERT
       [return: MarshalAs(UnmanagedType.Interface)]
       IWcDokument Dodaj([In, MarshalAs(UnmanagedType.Struct)] object vData);
    }
-   [ComImport, Guid("A724C9CA-6F33-4B6A-87F6-70CE22573079"), TypeIdentifier]
+   [ComImport, Guid("A724C9CA-6F33-4B6A-87F6-70CE22573079")]
    public interface LicInfo
    {
       [DispId(1)]
@@ -70,7 +70,7 @@ namespace InsERT
          get;
       }
    }
-   [ComImport, Guid("BA01B97F-46CE-4927-B5C9-7F27D698132E"), TypeIdentifier]
+   [ComImport, Guid("BA01B97F-46CE-4927-B5C9-7F27D698132E")]
    public interface DanePodmiotu : _Obiekt
    {
       [DispId(0)]
@@ -99,8 +99,8 @@ namespace InsERT
          get;
       }
    }
-   [ComImport, DefaultMember("Identyfikator"), Guid("B87D03F2-9801-483C-AF9E-B00C2532226E"), TypeIdentifier]
-   public interface SuDokument : _Obiekt
+   [ComImport, DefaultMember("Identyfikator"), Guid("B87D03F2-9801-483C-AF9E-B00C2532226E")]
+   public partial interface SuDokument : _Obiekt
    {
       [DispId(0)]
       object Identyfikator
@@ -113,7 +113,6 @@ namespace InsERT
    /// <summary>
    /// The values must match the external type library's enum. The numbers are sent as they are.
    /// </summary>
-   [TypeIdentifier("f1e91071-83cc-4766-90ba-e038b005ace5", "InsERT.AutentykacjaEnum")]
    public enum AutentykacjaEnum
    {
       gtaAutentykacjaMieszana = 0,

@@ -47,12 +47,12 @@ namespace elmeTia.Utilities.ProgramRegistration
                 vrpProgramRegistration.License = vrpOldProgramRegistration.License;
             }
 
+            vrpProgramRegistration.Id = vrpOldProgramRegistration.Id;
+            vrpProgramRegistration.ProgramScriptsVersion = vrpOldProgramRegistration.ProgramScriptsVersion;
+
             // Equals decides whether anything is written, so identical data adds no history entry.
             if (!vrpProgramRegistration.Equals(vrpOldProgramRegistration))
             {
-                vrpProgramRegistration.Id = vrpOldProgramRegistration.Id;
-                vrpProgramRegistration.ProgramScriptsVersion = vrpOldProgramRegistration.ProgramScriptsVersion;
-
                 // The save and its history entry commit together or not at all.
                 using (TransactionScope _TransactionScope = new TransactionScope())
                 {

@@ -37,7 +37,7 @@ namespace elmeTia.Utilities.Scripts
                     scriptExecutor.ExecuteCommand(frameScript.Command);
 
                     if (AfterExecutedScript != null)
-                        AfterExecutedScript(this, new Cl_ScriptEventArgs(String.Format("Uruchomiono skrypt{0}", frameScript.ScriptName)));
+                        AfterExecutedScript(this, new Cl_ScriptEventArgs(String.Format("Uruchomiono skrypt: {0}", frameScript.ScriptName)));
                 }
             }
             else

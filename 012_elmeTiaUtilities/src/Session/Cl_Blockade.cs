@@ -50,14 +50,14 @@ namespace elmeTia.Utilities.Session
 			var blk = vrcManager.GetBlockade(vrcObjectId, vrcObjectType, vrcProgramId);
 			if (blk != null)
 			{
-				vrcDate = blk.Date;
-				vrcComputer = blk.MachineName;
-				vrcUserName = blk.UserName;
-
 				if (blk.UserId == vrcUserId && blk.UserName == vrcUserName)
 				{
 					return false;
 				}
+
+				vrcDate = blk.Date;
+				vrcComputer = blk.MachineName;
+				vrcUserName = blk.UserName;
 
 				return true;
 			}

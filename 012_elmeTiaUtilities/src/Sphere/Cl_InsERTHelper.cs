@@ -68,10 +68,7 @@ namespace elmeTia.Utilities.Sphere
 
                 try
                 {
-                    vrlDodatki =
-                        (Dodatki)
-                            Activator.CreateInstance(
-                                Type.GetTypeFromCLSID(new Guid("E75FAF1E-827E-4971-A436-7921540C40DE")));
+                    vrlDodatki = new Dodatki();
                     // GT receives only this encrypted form, through InitGT. The Dodatki object is
                     // released even if creation or encryption throws.
                     DbUserPasswordEncrypted = vrlDodatki.Szyfruj(DbUserPassword);

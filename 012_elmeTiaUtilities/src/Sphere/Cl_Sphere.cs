@@ -3,6 +3,9 @@ using elmeTia.Utilities.Log.ExceptionHandler;
 using elmeTia.Utilities.Sphere.Utilities;
 using elmeTia.Utilities.Utilities;
 using InsERT;
+using E_InsertSystem = elmeTia.Utilities.MultiSystem.Utilities.E_SystemType;
+using E_SphereDocumentType = elmeTia.SystemInterfaces.Document.E_DocumentType;
+using E_SphereDocumentSubtype = elmeTia.SystemInterfaces.Document.E_DocumentSubtype;
 
 namespace elmeTia.Utilities.Sphere
 {
@@ -24,7 +27,7 @@ namespace elmeTia.Utilities.Sphere
             SystemType = vrpSystemType;
             // The GT object is created for every system type, including when an existing Navireo
             // is adopted.
-            vrcOGT = (GT) Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F8605331-7454-4A45-98DB-A69EBB3D2947")));
+            vrcOGT = new GT();
             vrcSubiekt = null;
             vrcNavireo = null;
 
@@ -70,6 +73,15 @@ namespace elmeTia.Utilities.Sphere
             {
                 throw new ArgumentException("Nieobsługiwany typ systemu.");
             }
+        }
+
+        /// <summary>
+        /// A Subiekt session that the caller connects itself, with ConnectSubiekt.
+        /// </summary>
+        public Cl_Sphere()
+        {
+            SystemType = E_InsertSystem.Subiekt;
+            vrcOGT = new GT();
         }
 
         public void Dispose()
@@ -137,8 +149,7 @@ namespace elmeTia.Utilities.Sphere
             // still releases GT and any Navireo object already assigned.
             vrcMustDispose = true;
 
-            Navireo =
-                (Navireo) Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("02A5FA83-938F-4AB2-87CE-BAB5A0B3DC57")));
+            Navireo = new Navireo();
 
             // The operator arguments reach only GT, through InitGT. The Navireo login itself uses
             // SystemUser.Id and SystemUser.Password with mixed authentication.

@@ -446,6 +446,29 @@ namespace draroLio.Entity
         public short SyncType { get; set; }
     }
     /// <summary>
+	/// Rozmiar ciasta
+	/// </summary>
+    public class ClE_CakeSize
+    {
+        public int Id { get; set; }
+        public string Symbol { get; set; }
+        public string Name { get; set; }
+        public int X { get; set; }
+        public int Y { get; set; }
+        public int Z { get; set; }
+        public int SolidId { get; set; }
+        public int PortionFrom { get; set; }
+        public int PortionTo { get; set; }
+        public byte Active { get; set; }
+        public string Notes { get; set; }
+
+        /// <summary>
+        /// Typ synchronizacji, jak w ClE_CakeTaste
+        /// </summary>
+        public short SyncType { get; set; }
+    }
+
+    /// <summary>
 	/// Smaki ciasta
 	/// </summary>
     public class ClE_CakeTaste

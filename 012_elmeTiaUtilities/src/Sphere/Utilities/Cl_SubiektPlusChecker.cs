@@ -1,3 +1,5 @@
+using E_InsertSystem = elmeTia.Utilities.MultiSystem.Utilities.E_SystemType;
+
 namespace elmeTia.Utilities.Sphere.Utilities
 {
     public class Cl_SubiektPlusChecker : I_PlusChecker

@@ -1,0 +1,19 @@
+namespace elmeTia.Utilities.License
+{
+    public enum E_LicenseError
+    {
+        NoErrors,
+        NoLicenseFile,
+        EmptyOrNotValid,
+        WrongLicenseProgramName,
+        WrongVatNumber,
+        LicenseExpired,
+        WrongLicenseExpireDate,
+        WrongLicenseNumber,
+        SameLicenseFile,
+        CannotCheckVersion,
+        WrongProgramVersion,
+        LicenseSaveFailed,
+        WrongSystem
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace elmeTia.Utilities.Scripts
+{
+    public interface I_AppFrameScriptLauncher
+    {
+        event EventHandler<Cl_ScriptEventArgs> AfterExecutedScript;
+        event EventHandler<Cl_ScriptEventArgs> BeforeExecutedScript;
+
+        void ExecuteAppFrameScripts();
+    }
+}

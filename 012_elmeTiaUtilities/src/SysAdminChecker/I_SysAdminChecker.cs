@@ -1,0 +1,7 @@
+namespace elmeTia.Utilities.SysAdminChecker
+{
+    public interface I_SysAdminChecker
+    {
+        bool IsRunningAsAdmin();
+    }
+}
