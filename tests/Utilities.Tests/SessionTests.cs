@@ -1,0 +1,23 @@
+using System;
+using elmeTia.Utilities.Session;
+using Xunit;
+
+namespace Utilities.Tests
+{
+    public class SessionTests
+    {
+        [Fact]
+        public void An_object_with_no_recent_blockade_row_is_free_and_blocking_needs_a_started_session()
+        {
+            using (var lcd_Database = new Database())
+            using (var lcs_Session = new Cl_Session(28, 7, "Jan Nowak"))
+            {
+                Assert.False(lcs_Session.IsObjectBlocked(15, 2));
+                Assert.Contains(lcd_Database.AllCalls, c => c.StartsWith("select * from tb_sys_Blockade") && c.Contains("@bl_obid=15") && c.Contains("@bl_prid=28"));
+
+                Assert.Throws<ArgumentException>(() => lcs_Session.BlockObject(15, 2));
+                Assert.Throws<ArgumentException>(() => lcs_Session.UnblockObject(15, 2));
+            }
+        }
+    }
+}
