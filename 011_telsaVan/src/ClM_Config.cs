@@ -751,7 +751,7 @@ namespace telsaVan
                 // the section are left as they are.
                 HostElement vrHost = sectionGroup.Services[0].Host;
                 vrHost.BaseAddresses.Clear();
-                vrHost.BaseAddresses[0] = new BaseAddressElement { BaseAddress = string.Format("http://{0}:{1}/", vrpConfig.Address, vrpConfig.Port) };
+                vrHost.BaseAddresses.Add(new BaseAddressElement { BaseAddress = string.Format("http://{0}:{1}/", vrpConfig.Address, vrpConfig.Port) });
                 vrlConfig.Save();
             }
             catch

@@ -1,4 +1,3 @@
-using telsaVan.ApiBusiness;
 using telsaVan.Business;
 using telsaVan.Entity;
 using telsaVan.Resources;

@@ -13,6 +13,7 @@ using telsaVan.Business;
 using telsaVan.Entity;
 using telsaVan.Presenter;
 using telsaVan.Utilities;
+using dalnoTiaServer.Utilities;
 using telsaVan.View;
 using Kjs.AppLife.Update.Controller;
 using Cursors = System.Windows.Input.Cursors;
@@ -147,7 +148,7 @@ namespace telsaVan
         internal void FillForm()
         {
             txtActiveDev.Content = Informations.ActiveDevices.ToString();
-            txtActiveUs.Content = Informations.ActiveDevices.ToString();
+            txtActiveUs.Content = Informations.ActiveUsers.ToString();
             txtInActiveDev.Content = Informations.InActiveDevices.ToString();
             txtInActiveUs.Content = Informations.InActiveUsers.ToString();
             txtWaitingDev.Content = Informations.WaitingDevices.ToString();

@@ -1,4 +1,3 @@
-using inMobilus.DocumentModel;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -267,6 +267,7 @@ namespace telsaVan
                     l_pin = new telsaVan.Resources.Cl_Pushpin()
                     {
                         Location = l_loc,
+                        UserId = l_Location.UserId,
                         DeviceName = l_Location.Name,
                         Cursor = Cursors.Hand
                     };

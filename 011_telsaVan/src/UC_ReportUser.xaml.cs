@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using telsaVan.Utilities;
-using ServiceReporterConnector;
 
 namespace telsaVan
 {	

@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using JSON;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

@@ -5,10 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using eltaVio.Configuration;
 using eltaVio.Utilities;
 using eltaVio.Entity;
-using dalnoTia.Common;
 
 namespace eltaVio.Buisness
 {

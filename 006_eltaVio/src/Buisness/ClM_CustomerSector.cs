@@ -11,7 +11,6 @@ using eltaVio.Buisness;
 using JSON;
 using System.Data.SqlClient;
 using System.Data;
-using dalnoTia.Common;
 
 
 namespace eltaVio.Buisness

@@ -11,7 +11,7 @@ using eltaVio.Buisness;
 using JSON;
 using System.Data.SqlClient;
 using System.Data;
-using dalnoTia.Common;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

@@ -148,7 +148,7 @@ namespace eltaVio.Buisness
                                         if ((_sfDocumentPos.TowarId == _lviProduct_ID))
                                             break;
                                         else
-                                            System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentPos);
+                                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentPos);
                                     }
                                 }
 
@@ -183,7 +183,7 @@ namespace eltaVio.Buisness
                             // is freed before the next Dodaj; null after release keeps the finally
                             // block from releasing it twice.
                             if (_sfDocumentPos != null)
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentPos);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentPos);
                             _sfDocumentPos = null;
                             Utilities.Cl_Diagnostics.LogEvent("zwolnienie pamieci", vrcDiagnostics);
                         }
@@ -290,7 +290,7 @@ namespace eltaVio.Buisness
 
                                 if (_sfDocument != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocument);
                                     _sfDocument = null;
                                 }
 
@@ -309,7 +309,7 @@ namespace eltaVio.Buisness
                         _sfDocument.Usun(false);
                         if (_sfDocument != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocument);
                             _sfDocument = null;
                         }
 
@@ -370,7 +370,7 @@ namespace eltaVio.Buisness
 
                                 // Each missing item is released as soon as it is copied; null
                                 // keeps finally from releasing it again.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentMissing);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentMissing);
                                 _sfDocumentMissing = null;
                                 _lalNotFoundProducts.Add(_lhtNotFoundProducts);
                             }
@@ -409,12 +409,12 @@ namespace eltaVio.Buisness
             {
                 // Releases every COM object still held on any exit path; each one already released
                 // earlier was set to null, so it is skipped here.
-                if (_sfDocument != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocument); _sfDocument = null; }
-                if (_sfDocumentsManager != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentsManager); _sfDocumentsManager = null; }
-                if (_sfDocumentPosList != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentPosList); _sfDocumentPosList = null; }
-                if (_sfDocumentPos != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentPos); _sfDocumentPos = null; }
-                if (_sfDocumentMissingList != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentMissingList); _sfDocumentMissingList = null; }
-                if (_sfDocumentMissing != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(_sfDocumentMissing); _sfDocumentMissing = null; }
+                if (_sfDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocument); _sfDocument = null; }
+                if (_sfDocumentsManager != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentsManager); _sfDocumentsManager = null; }
+                if (_sfDocumentPosList != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentPosList); _sfDocumentPosList = null; }
+                if (_sfDocumentPos != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentPos); _sfDocumentPos = null; }
+                if (_sfDocumentMissingList != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentMissingList); _sfDocumentMissingList = null; }
+                if (_sfDocumentMissing != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(_sfDocumentMissing); _sfDocumentMissing = null; }
             }
         }
     }

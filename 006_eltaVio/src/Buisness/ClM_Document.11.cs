@@ -204,7 +204,7 @@ namespace eltaVio.Buisness
                                         {
                                             break;
                                         }
-                                        Marshal.ReleaseComObject(slcPosition);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcPosition);
                                     }
                                 }
 
@@ -233,7 +233,7 @@ namespace eltaVio.Buisness
                             // time.
                             if (slcPosition != null)
                             {
-                                Marshal.ReleaseComObject(slcPosition);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcPosition);
                             }
                             slcPosition = null;
 
@@ -356,7 +356,7 @@ namespace eltaVio.Buisness
                                 slcDocument.Usun(false);
                                 // slcDocument is set to null here, so the outer catch does not
                                 // look for missing items and simply rethrows.
-                                Marshal.ReleaseComObject(slcDocument);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcDocument);
                                 slcDocument = null;
 
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + ex.Message);
@@ -372,7 +372,7 @@ namespace eltaVio.Buisness
                         String rlmError = rlmErrorMessageStart + Convert.ToString(slcDocument.NumerPelny) + "\r\nProszę zgłosić się do firmy w celu poprawy w systemie sprzedaży.";
 
                         slcDocument.Usun(false);
-                        Marshal.ReleaseComObject(slcDocument);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcDocument);
                         slcDocument = null;
 
                         throw new Exception(rlmError);
@@ -453,7 +453,7 @@ namespace eltaVio.Buisness
 
                                 // Each missing item is released as soon as it has been copied,
                                 // which leaves the finally block with nothing left to release.
-                                Marshal.ReleaseComObject(slcMissing);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcMissing);
                                 slcMissing = null;
 
                                 rlcReservations.Add(rlvReservationRecord);
@@ -496,32 +496,32 @@ namespace eltaVio.Buisness
                 // released twice.
                 if (slcDocument != null)
                 {
-                    Marshal.ReleaseComObject(slcDocument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcDocument);
                     slcDocument = null;
                 }
                 if (slcDocumentManager != null)
                 {
-                    Marshal.ReleaseComObject(slcDocumentManager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcDocumentManager);
                     slcDocumentManager = null;
                 }
                 if (slcPositions != null)
                 {
-                    Marshal.ReleaseComObject(slcPositions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcPositions);
                     slcPositions = null;
                 }
                 if (slcPosition != null)
                 {
-                    Marshal.ReleaseComObject(slcPosition);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcPosition);
                     slcPosition = null;
                 }
                 if (slcMissings != null)
                 {
-                    Marshal.ReleaseComObject(slcMissings);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcMissings);
                     slcMissings = null;
                 }
                 if (slcMissing != null)
                 {
-                    Marshal.ReleaseComObject(slcMissing);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(slcMissing);
                     slcMissing = null;
                 }
             }

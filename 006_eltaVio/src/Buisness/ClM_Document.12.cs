@@ -175,7 +175,7 @@ namespace eltaVio.Buisness
                                             break;
                                         }
                                         //Zwalniamy tymczasowy obiekt, poniewaz nie bedzie juz wiecej uzywany
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycja);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycja);
                                     }
                                 }
 
@@ -204,7 +204,7 @@ namespace eltaVio.Buisness
                             // from releasing it a second time.
                             if (vlSuPozycja != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycja);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycja);
                             }
                             vlSuPozycja = null;
                         }
@@ -347,7 +347,7 @@ namespace eltaVio.Buisness
                                 vlNavireoDocument.Usun(false);
                                 if (vlNavireoDocument != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlNavireoDocument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlNavireoDocument);
                                     vlNavireoDocument = null;
                                 }
                                 // The inner message is appended so the cause reaches the device.
@@ -364,7 +364,7 @@ namespace eltaVio.Buisness
                         vlNavireoDocument.Usun(false);
                         if (vlNavireoDocument != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(vlNavireoDocument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlNavireoDocument);
                             vlNavireoDocument = null;
                         }
                         throw new Exception(vlMessage);
@@ -450,7 +450,7 @@ namespace eltaVio.Buisness
 
                                 // Each shortage entry is released immediately after its values are
                                 // copied into plain strings.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuBrak);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuBrak);
                                 vlSuBrak = null;
 
                                 vlAbsentItems.Add(vlSubHs);
@@ -489,32 +489,32 @@ namespace eltaVio.Buisness
                 // release.
                 if (vlNavireoDocument != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlNavireoDocument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlNavireoDocument);
                     vlNavireoDocument = null;
                 }
                 if (vlSuDokumentyManager != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuDokumentyManager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuDokumentyManager);
                     vlSuDokumentyManager = null;
                 }
                 if (vlSuPozycje != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycje);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycje);
                     vlSuPozycje = null;
                 }
                 if (vlSuPozycja != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycja);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycja);
                     vlSuPozycja = null;
                 }
                 if (vlSuBraki != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuBraki);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuBraki);
                     vlSuBraki = null;
                 }
                 if (vlSuBrak != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuBrak);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuBrak);
                     vlSuBrak = null;
                 }
             }

@@ -153,7 +153,7 @@ namespace eltaVio.Buisness
                                         vrdPosition = (SuPozycja)vrdPositions.Wczytaj(vrpIndex);
                                         if (vrdPosition.TowarId == vrpProductId)
                                             break;
-                                        Marshal.ReleaseComObject(vrdPosition);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdPosition);
                                     }
                                 }
 
@@ -176,7 +176,7 @@ namespace eltaVio.Buisness
                             // Each row's position is released and cleared, so the finally block
                             // only releases one left over from a row interrupted by an exception.
                             if (vrdPosition != null)
-                                Marshal.ReleaseComObject(vrdPosition);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdPosition);
                             vrdPosition = null;
                         }
                     }
@@ -301,7 +301,7 @@ namespace eltaVio.Buisness
                                 vrdDocument.Usun(false);
                                 if (vrdDocument != null)
                                 {
-                                    Marshal.ReleaseComObject(vrdDocument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdDocument);
                                     vrdDocument = null;
                                 }
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + vrpException.Message);
@@ -320,7 +320,7 @@ namespace eltaVio.Buisness
                         vrdDocument.Usun(false);
                         if (vrdDocument != null)
                         {
-                            Marshal.ReleaseComObject(vrdDocument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdDocument);
                             vrdDocument = null;
                         }
                         throw new System.Exception(vrpMsg);
@@ -349,22 +349,22 @@ namespace eltaVio.Buisness
             {
                 if (vrdDocument != null)
                 {
-                    Marshal.ReleaseComObject(vrdDocument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdDocument);
                     vrdDocument = null;
                 }
                 if (vrdDocumentsManager != null)
                 {
-                    Marshal.ReleaseComObject(vrdDocumentsManager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdDocumentsManager);
                     vrdDocumentsManager = null;
                 }
                 if (vrdPositions != null)
                 {
-                    Marshal.ReleaseComObject(vrdPositions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdPositions);
                     vrdPositions = null;
                 }
                 if (vrdPosition != null)
                 {
-                    Marshal.ReleaseComObject(vrdPosition);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrdPosition);
                     vrdPosition = null;
                 }
             }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
-using dalnoTia.Common;
-using dalnoTia.Common.Common;
 using System.Data.SqlClient;
 using System.Data;
-using Sfera;
+using elmeTia.Utilities.Sphere;
 using System.Runtime.InteropServices;
 using eltaVio.Utilities;
 using InsERT;
@@ -25,7 +23,7 @@ namespace eltaVio.Buisness
         /// <param name="vrpSfera">instancja Sfery</param>
         /// <param name="vrpData">Lista argumentów dokumentu</param>
         /// <returns></returns>
-        internal static Hashtable SubiektWarehouseLossAdd(Cl_SferaGT1 vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
+        internal static Hashtable SubiektWarehouseLossAdd(Cl_Sphere vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
         {
 
             // Every Sfera COM object below is held in a local declared here, so the finally block
@@ -69,7 +67,7 @@ namespace eltaVio.Buisness
 
                 // A missing or negative parameter leaves Sfera's default status. Only a value of 0
                 // or more is cast to the status enum.
-                int? tmpDocStatus = dalnoTiaCommon.DalnoTiaParameters.GetParameterValue(x => x.DocumentStatusOnDeliveryNote);
+                int? tmpDocStatus = inMobilus.Common.Common.inMobilusCommon.InMobilusParameters.GetParameterValue(x => x.DocumentStatusOnDeliveryNote);
                 if (tmpDocStatus != null)
                     if (tmpDocStatus >= 0)
                         document.StatusDokumentu = (SubiektDokumentStatusEnum)tmpDocStatus;
@@ -190,7 +188,7 @@ namespace eltaVio.Buisness
                                         document_position = document_positions.Wczytaj(i);
                                         if (document_position.TowarId == productID)
                                             break;
-                                        Marshal.ReleaseComObject(document_position);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_position);
                                     }
                                 }
                                 #endregion policzenie pozycji do podglądu
@@ -214,7 +212,7 @@ namespace eltaVio.Buisness
                             // This is updated even for skipped rows, so the next comparison uses
                             // the actual row count.
                             documentNumberingPosition = document_positions.Liczba + 1;
-                            Marshal.ReleaseComObject(document_position);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_position);
                             document_position = null;
                         }
                     }
@@ -361,7 +359,7 @@ namespace eltaVio.Buisness
                                 document.Usun(false);
                                 if (document != null)
                                 {
-                                    Marshal.ReleaseComObject(document);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document);
                                     document = null;
                                 }
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + ex.Message);
@@ -380,7 +378,7 @@ namespace eltaVio.Buisness
                         document.Usun(false);
                         if (document != null)
                         {
-                            Marshal.ReleaseComObject(document);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document);
                             document = null;
                         }
 
@@ -455,7 +453,7 @@ namespace eltaVio.Buisness
                                     returnItem.Add("reservation", document_missing_position.MagazynRezerwacja.ToString());
                                 // Each missing position is released inside the loop, so only the
                                 // current one needs releasing in finally.
-                                Marshal.ReleaseComObject(document_missing_position);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_missing_position);
                                 document_missing_position = null;
                                 returnedItems.Add(returnItem); // brak
                             }
@@ -496,37 +494,37 @@ namespace eltaVio.Buisness
                 // variable to null prevents releasing the same object twice.
                 if (document != null)
                 {
-                    Marshal.ReleaseComObject(document);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document);
                     document = null;
                 }
 
                 if (documents != null)
                 {
-                    Marshal.ReleaseComObject(documents);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(documents);
                     documents = null;
                 }
 
                 if (document_positions != null)
                 {
-                    Marshal.ReleaseComObject(document_positions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_positions);
                     document_positions = null;
                 }
 
                 if (document_position != null)
                 {
-                    Marshal.ReleaseComObject(document_position);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_position);
                     document_position = null;
                 }
 
                 if (document_missing_positions != null)
                 {
-                    Marshal.ReleaseComObject(document_missing_positions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_missing_positions);
                     document_missing_positions = null;
                 }
 
                 if (document_missing_position != null)
                 {
-                    Marshal.ReleaseComObject(document_missing_position);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document_missing_position);
                     document_missing_position = null;
                 }
             }

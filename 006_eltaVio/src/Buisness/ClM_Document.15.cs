@@ -7,7 +7,7 @@ namespace eltaVio.Buisness
     using InsERT;
     using Microsoft.CSharp.RuntimeBinder;
     using MobileBase.Utilities;
-    using Sfera;
+    using elmeTia.Utilities.Sphere;
     using System;
     using System.Collections;
     using System.Data;
@@ -23,7 +23,7 @@ namespace eltaVio.Buisness
         /// io_idsys, io_nrful, io_id and io_status. Any failure is logged and rethrown, and the COM
         /// objects held here are released in finally.
         /// </summary>
-        internal static Hashtable SubiektWarehouseRevenueAdd(Cl_SferaGT1 vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
+        internal static Hashtable SubiektWarehouseRevenueAdd(Cl_Sphere vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
         {
             SuDokument document = null;
             SuDokumentyManager manager = null;
@@ -142,7 +142,7 @@ namespace eltaVio.Buisness
                                         {
                                             break;
                                         }
-                                        Marshal.ReleaseComObject(item);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(item);
                                         num3--;
                                     }
                                 }
@@ -165,7 +165,7 @@ namespace eltaVio.Buisness
                             // previous pass. Null checks alone do not stop a second release.
                             if (item != null)
                             {
-                                Marshal.ReleaseComObject(item);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(item);
                             }
                             item = null;
                         }
@@ -285,7 +285,7 @@ namespace eltaVio.Buisness
                                 // from releasing it again.
                                 if (document != null)
                                 {
-                                    Marshal.ReleaseComObject(document);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document);
                                     document = null;
                                 }
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + exception.Message);
@@ -298,7 +298,7 @@ namespace eltaVio.Buisness
                         document.Usun(false);
                         if (document != null)
                         {
-                            Marshal.ReleaseComObject(document);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document);
                             document = null;
                         }
                         throw new Exception(message);
@@ -333,22 +333,22 @@ namespace eltaVio.Buisness
                 // null so it is released only once.
                 if (document != null)
                 {
-                    Marshal.ReleaseComObject(document);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(document);
                     document = null;
                 }
                 if (manager != null)
                 {
-                    Marshal.ReleaseComObject(manager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(manager);
                     manager = null;
                 }
                 if (positions != null)
                 {
-                    Marshal.ReleaseComObject(positions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(positions);
                     positions = null;
                 }
                 if (item != null)
                 {
-                    Marshal.ReleaseComObject(item);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(item);
                     item = null;
                 }
             }

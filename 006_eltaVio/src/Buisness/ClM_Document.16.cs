@@ -5,8 +5,8 @@ using System.Collections;
 
 //link do biblioteki IxEntry
 using InsERT;
+using elmeTia.Utilities.Sphere;
 using System.Runtime.InteropServices; 
-using dalnoTia.Common;
 
 namespace eltaVio.Buisness
 {
@@ -21,7 +21,7 @@ namespace eltaVio.Buisness
         /// missing positions it holds io_id, io_error = "incomplete", io_date and io_incomplete (a
         /// list of per-item Hashtables). Any other failure is logged and rethrown.
         /// </summary>
-        internal static Hashtable SferaWarehouseReceiptAdd(Sfera.Cl_SferaGT1 vrpSfera, Hashtable vrpData, eltaVio.Entity.ClE_DocCategories vrpCategories)
+        internal static Hashtable SferaWarehouseReceiptAdd(Cl_Sphere vrpSfera, Hashtable vrpData, eltaVio.Entity.ClE_DocCategories vrpCategories)
         {
             SuDokument lcDocument = null;
             SuDokumentyManager dokManager = null;
@@ -54,7 +54,7 @@ namespace eltaVio.Buisness
 
 
                 // A null or negative configured value leaves the status Sfera assigns by default.
-                int? statusDocumentInt = dalnoTia.Common.Common.dalnoTiaCommon.DalnoTiaParameters.GetParameterValue<int?>(x => x.DocumentStatusOnWarehouseReceipt);
+                int? statusDocumentInt = inMobilus.Common.Common.inMobilusCommon.InMobilusParameters.GetParameterValue<int?>(x => x.DocumentStatusOnWarehouseReceipt);
                 if (statusDocumentInt != null)
                 {
                     if (statusDocumentInt >= 0)
@@ -194,7 +194,7 @@ namespace eltaVio.Buisness
                                         {
                                             break;
                                         }
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(lcPosition);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcPosition);
                                     }
                                 }
                                 // Products of kind 4 keep their own VAT rate; all other kinds take
@@ -217,7 +217,7 @@ namespace eltaVio.Buisness
                             // the finally block never releases it a second time.
                             if (lcPosition != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(lcPosition);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcPosition);
                             }
                             lcPosition = null;
                         }
@@ -342,7 +342,7 @@ namespace eltaVio.Buisness
                                 // check cannot change anything that happens before it.
                                 if (lcDocument != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lcDocument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcDocument);
                                     lcDocument = null;
                                 }
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + vrlEx.Message);
@@ -358,7 +358,7 @@ namespace eltaVio.Buisness
                         lcDocument.Usun(false);
                         if (lcDocument != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(lcDocument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcDocument);
                             lcDocument = null;
                         }
                         throw new Exception(vrlMessage);
@@ -427,7 +427,7 @@ namespace eltaVio.Buisness
                                 }
                                 // Each shortage item is released as soon as its fields are copied,
                                 // and nulled so the finally block does not release it twice.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(lcFNDP);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcFNDP);
                                 lcFNDP = null;
 
                                 vrpArray2D.Add(vrpDataFNDP);
@@ -465,32 +465,32 @@ namespace eltaVio.Buisness
             {
                 if (lcDocument != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lcDocument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcDocument);
                     lcDocument = null;
                 }
                 if (dokManager != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(dokManager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(dokManager);
                     dokManager = null;
                 }
                 if (lcPositions != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lcPositions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcPositions);
                     lcPositions = null;
                 }
                 if (lcPosition != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lcPosition);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcPosition);
                     lcPosition = null;
                 }
                 if (lcNotFoundedPositions != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lcNotFoundedPositions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcNotFoundedPositions);
                     lcNotFoundedPositions = null;
                 }
                 if (lcFNDP != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lcFNDP);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lcFNDP);
                     lcFNDP = null;
                 }
             }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using InsERT;
-using Sfera;
+using elmeTia.Utilities.Sphere;
 using inMobilus.Common.Common;
 using eltaVio.Utilities;
 using System.Data.SqlClient;
@@ -14,7 +14,7 @@ namespace eltaVio.Buisness
 {
     internal partial class ClM_Document
     {
-        internal static Hashtable SferaInvoiceAdd(Cl_SferaGT1 vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
+        internal static Hashtable SferaInvoiceAdd(Cl_Sphere vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
         {
             SuDokument vlcDocument = null;
             SuDokumentyManager vlcDocuments = null;
@@ -221,7 +221,7 @@ namespace eltaVio.Buisness
                                         }
                                         else
                                         {
-                                            Marshal.ReleaseComObject(vlcItem);
+                                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcItem);
                                         }
                                     }
                                 }
@@ -259,7 +259,7 @@ namespace eltaVio.Buisness
 
 
                             vlIndex = vlcItems.Liczba + 1;
-                            Marshal.ReleaseComObject(vlcItem);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcItem);
                             vlcItem = null;
                         }
                     }
@@ -466,7 +466,7 @@ namespace eltaVio.Buisness
                                 vlcDocument.Usun(false);
                                 if (vlcDocument != null)
                                 {
-                                    Marshal.ReleaseComObject(vlcDocument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcDocument);
                                     vlcDocument = null;
                                 }
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + vlcException2.Message);
@@ -483,7 +483,7 @@ namespace eltaVio.Buisness
                         vlcDocument.Usun(false);
                         if (vlcDocument != null)
                         {
-                            Marshal.ReleaseComObject(vlcDocument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcDocument);
                             vlcDocument = null;
                         }
                         throw new Exception(vlsMessage);
@@ -543,7 +543,7 @@ namespace eltaVio.Buisness
                                 {
                                     vlMissP.Add("reservation", vlcMissingP.MagazynRezerwacja.ToString());
                                 }
-                                Marshal.ReleaseComObject(vlcMissingP);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcMissingP);
                                 vlcMissingP = null;
                                 vlpBraki.Add(vlMissP);
                             }
@@ -577,32 +577,32 @@ namespace eltaVio.Buisness
                 
                 if (vlcDocument != null)
                 {
-                    Marshal.ReleaseComObject(vlcDocument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcDocument);
                     vlcDocument = null;
                 }
                 if (vlcDocuments != null)
                 {
-                    Marshal.ReleaseComObject(vlcDocuments);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcDocuments);
                     vlcDocuments = null;
                 }
                 if (vlcItems != null)
                 {
-                    Marshal.ReleaseComObject(vlcItems);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcItems);
                     vlcItems = null;
                 }
                 if (vlcItem != null)
                 {
-                    Marshal.ReleaseComObject(vlcItem);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcItem);
                     vlcItem = null;
                 }
                 if (vlcMissing != null)
                 {
-                    Marshal.ReleaseComObject(vlcMissing);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcMissing);
                     vlcMissing = null;
                 }
                 if (vlcMissingP != null)
                 {
-                    Marshal.ReleaseComObject(vlcMissingP);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlcMissingP);
                     vlcMissingP = null;
                 }
             }

@@ -247,7 +247,7 @@ namespace eltaVio.Buisness
                                         }
                                         else
                                         {
-                                            System.Runtime.InteropServices.Marshal.ReleaseComObject(loPosition);
+                                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loPosition);
                                         }
                                     }
                                 }
@@ -299,7 +299,7 @@ namespace eltaVio.Buisness
                             // Each line object is released and cleared per row. Otherwise the
                             // finally block would release a stale reference, and the position COM
                             // objects would pile up over long documents.
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(loPosition);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loPosition);
                             loPosition = null;
                         }
                     }
@@ -502,7 +502,7 @@ namespace eltaVio.Buisness
                                 // loDocument were null here, that call would throw before the
                                 // check is reached.
                                 loDocument.Usun(false);
-                                if (loDocument != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loDocument); loDocument = null; }
+                                if (loDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loDocument); loDocument = null; }
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + ex.Message);
                             }
                         }
@@ -513,7 +513,7 @@ namespace eltaVio.Buisness
                         // while the document still exists.
                         string ex = "Nie można dodać dokumentu z powodu zaburzenia numeracji." + Environment.NewLine + "Numer dokumentu inMobilus: " + Convert.ToString(vrpData["io_nrful"]) + Environment.NewLine + "Numer dokumentu w systemie: " + Convert.ToString(loDocument.NumerPelny) + Environment.NewLine + "Proszę zgłosić się do firmy w celu poprawy w systemie sprzedaży.";
                         loDocument.Usun(false);
-                        if (loDocument != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loDocument); loDocument = null; }
+                        if (loDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loDocument); loDocument = null; }
                         throw new Exception(ex);
                     }
                 }
@@ -579,7 +579,7 @@ namespace eltaVio.Buisness
                                 // Released inside the loop so that at most one shortage object is
                                 // held at a time. It is cleared so the finally block does not
                                 // release it a second time.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(loMissing);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loMissing);
                                 loMissing = null;
 
                                 lcList.Add(lcObject);
@@ -615,12 +615,12 @@ namespace eltaVio.Buisness
             {
                 // Every COM object is released here on both success and failure. Any object that
                 // is released early must be set to null so it is not released twice.
-                if (loDocument != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loDocument); loDocument = null; }
-                if (loDocumentManager != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loDocumentManager); loDocumentManager = null; }
-                if (loPositions != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loPositions); loPositions = null; }
-                if (loPosition != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loPosition); loPosition = null; }
-                if (loMissings != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loMissings); loMissings = null; }
-                if (loMissing != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(loMissing); loMissing = null; }
+                if (loDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loDocument); loDocument = null; }
+                if (loDocumentManager != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loDocumentManager); loDocumentManager = null; }
+                if (loPositions != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loPositions); loPositions = null; }
+                if (loPosition != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loPosition); loPosition = null; }
+                if (loMissings != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loMissings); loMissings = null; }
+                if (loMissing != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loMissing); loMissing = null; }
             }
         }
     }

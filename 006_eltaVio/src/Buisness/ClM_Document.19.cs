@@ -9,16 +9,13 @@ using System.Timers;
 using System.Runtime.InteropServices;
 using System.Data.Common;
 using InsERT;
+using elmeTia.Utilities.Sphere;
 using MobileBase.Buisness;
-using MobileBase.Entities;
 using MobileBase.Utilities;
 using eltaVio;
 using eltaVio.Entity;
 using eltaVio.Utilities;
 using Newtonsoft.Json.Linq;
-using inMobilus.Common.zzNU;
-using inMobilus.Common.Entity;
-using Exceptions;
 
 namespace eltaVio.Buisness
 {
@@ -32,7 +29,7 @@ namespace eltaVio.Buisness
         /// ms_nrful, the saved document is deleted again and the call throws. The method expects
         /// vrcConnection to be open, because every stored procedure call here runs on it.
         /// </summary>
-        public static Hashtable SferaSettlementAdd(Sfera.Cl_SferaGT1 vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
+        public static Hashtable SferaSettlementAdd(Cl_Sphere vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
         {
             Hashtable x = new Hashtable();
 
@@ -162,12 +159,12 @@ namespace eltaVio.Buisness
                             // and only the last one would be released there.
                             if (xFinDokumentt != null)
                             {
-                                Marshal.ReleaseComObject(xFinDokumentt);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokumentt);
                                 xFinDokumentt = null;
                             }
                             if (xFinRozliczenie != null)
                             {
-                                Marshal.ReleaseComObject(xFinRozliczenie);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinRozliczenie);
                                 xFinRozliczenie = null;
                             }
                         }
@@ -291,7 +288,7 @@ namespace eltaVio.Buisness
                             if (xFinDokument != null)
                             {
                                
-                                    Marshal.ReleaseComObject(xFinDokument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokument);
                                     xFinDokument = null;
                                
                             }
@@ -319,14 +316,14 @@ namespace eltaVio.Buisness
                 if (xFinDokument != null)
                 {
                     
-                        Marshal.ReleaseComObject(xFinDokument);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokument);
                         xFinDokument = null;
                     
                 }
                 if (xFinDokumentt != null)
                 {
                     
-                        Marshal.ReleaseComObject(xFinDokumentt);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokumentt);
                         xFinDokumentt = null;
                     
                 }
@@ -334,7 +331,7 @@ namespace eltaVio.Buisness
                 if (xFinRozliczenie != null)
                 {
                    
-                        Marshal.ReleaseComObject(xFinRozliczenie);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinRozliczenie);
                         xFinRozliczenie = null;
                     
                 }
@@ -342,7 +339,7 @@ namespace eltaVio.Buisness
                 if (xFinManager != null)
                 {
                   
-                        Marshal.ReleaseComObject(xFinManager);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinManager);
                         xFinManager = null;
                     
                 }
@@ -470,12 +467,12 @@ namespace eltaVio.Buisness
                             // references do not pile up across rows.
                             if (xFinDokumentt != null)
                             {
-                                Marshal.ReleaseComObject(xFinDokumentt);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokumentt);
                                 xFinDokumentt = null;
                             }
                             if (xFinRozliczenie != null)
                             {
-                                Marshal.ReleaseComObject(xFinRozliczenie);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinRozliczenie);
                                 xFinRozliczenie = null;
                             }
                         }
@@ -582,7 +579,7 @@ namespace eltaVio.Buisness
                             if (xFinDokument != null)
                             {
 
-                                Marshal.ReleaseComObject(xFinDokument);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokument);
                                 xFinDokument = null;
 
                             }
@@ -607,14 +604,14 @@ namespace eltaVio.Buisness
                 if (xFinDokument != null)
                 {
                    
-                        Marshal.ReleaseComObject(xFinDokument);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokument);
                         xFinDokument = null;
                     
                 }
                 if (xFinDokumentt != null)
                 {
                     
-                        Marshal.ReleaseComObject(xFinDokumentt);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinDokumentt);
                         xFinDokumentt = null;
                     
                 }
@@ -622,7 +619,7 @@ namespace eltaVio.Buisness
                 if (xFinRozliczenie != null)
                 {
                     
-                        Marshal.ReleaseComObject(xFinRozliczenie);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinRozliczenie);
                         xFinRozliczenie = null;
                     
                 }
@@ -630,7 +627,7 @@ namespace eltaVio.Buisness
                 if (xFinManager != null)
                 {
                   
-                        Marshal.ReleaseComObject(xFinManager);
+                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(xFinManager);
                         xFinManager = null;
                     
                 }

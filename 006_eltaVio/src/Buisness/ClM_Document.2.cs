@@ -44,7 +44,7 @@ namespace eltaVio.Buisness
                     {
                         ClM_Document.FiscalStatusUpdate(vrpConnection, vrlDocument);
                         vrlSynchronized.Add(vrlDocument);
-                        break;
+                        continue;
                     }
 
                     // Offers (type 51) skip the history check. Resending the same offer therefore

@@ -541,7 +541,7 @@ namespace eltaVio.Buisness
                                     // block instead.
                                     if (vlIns != null)
                                     {
-                                        Marshal.ReleaseComObject(vlIns);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlIns);
                                         vlIns = null;
                                     }
                                 }
@@ -564,7 +564,7 @@ namespace eltaVio.Buisness
                 // interrupted it.
                 if (vlIns != null)
                 {
-                    Marshal.ReleaseComObject(vlIns);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlIns);
                     vlIns = null;
                 }
             }

@@ -1,10 +1,8 @@
 using InsERT;
-using eltaVio.Classes;
 using System;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using dalnoTia.Common.Common;
 
 namespace eltaVio.Buisness
 {

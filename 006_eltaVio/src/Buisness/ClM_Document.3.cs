@@ -1,8 +1,8 @@
 using System;
 using System.IO.Pipes;
 using InsERT;
+using elmeTia.Utilities.Sphere;
 using System.Security.Cryptography.X509Certificates;
-using dalnoTia;
 using eltaVio.Utilities;
 using eltaVio.Entity;
 using System.Threading;
@@ -193,7 +193,7 @@ namespace eltaVio.Buisness
         /// </summary>
         internal static void SferaThread()
         {
-            Sfera.Cl_SferaGT1 vrlSfera = new Sfera.Cl_SferaGT1();
+            Cl_Sphere vrlSfera = new Cl_Sphere();
             try
             {
 
@@ -201,7 +201,7 @@ namespace eltaVio.Buisness
                 string vrlUser = Convert.ToString(vrcReturnTable["user"]);
                 string vrlPass = Convert.ToString(vrcReturnTable["pass"]);
 
-                vrlSfera.Polacz(vrlConnectionString, vrlUser, vrlPass);
+                vrlSfera.ConnectSubiekt(vrlConnectionString, vrlUser, vrlPass);
 
 
 
@@ -245,8 +245,8 @@ namespace eltaVio.Buisness
                             if (ex.Message.Contains("0x800706BA"))
                             {
                                 vrlSfera = null;
-                                vrlSfera = new Sfera.Cl_SferaGT1();
-                                vrlSfera.Polacz(vrlConnectionString, vrlUser, vrlPass);
+                                vrlSfera = new Cl_Sphere();
+                                vrlSfera.ConnectSubiekt(vrlConnectionString, vrlUser, vrlPass);
                                 // Gives the new session time to finish starting before it is used.
                                 Thread.Sleep(15000);
                                 ex = null;
@@ -388,7 +388,7 @@ namespace eltaVio.Buisness
                     {
                         // Sign-out failures are ignored so that they cannot hide the exception
                         // that ended the loop.
-                        vrlSfera.Rozlacz();
+                        vrlSfera.Dispose();
                     }
                     catch { }
                     finally { vrlSfera = null; }

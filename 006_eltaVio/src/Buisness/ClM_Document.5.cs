@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Runtime.InteropServices;
 using MobileBase.Utilities;
 using InsERT;
+using elmeTia.Utilities.Sphere;
 using eltaVio.Utilities;
 using inMobilus.Common.Common;
 
@@ -18,7 +19,7 @@ namespace eltaVio.Buisness
         /// <summary>
         /// Dodaje paragon
         /// </summary>
-        internal static Hashtable SferaReceiptAdd(Sfera.Cl_SferaGT1 vrpSfera, Hashtable vrpData, Entity.ClE_DocCategories vrpCategories)
+        internal static Hashtable SferaReceiptAdd(Cl_Sphere vrpSfera, Hashtable vrpData, Entity.ClE_DocCategories vrpCategories)
         {
             //Do zwrotki
             Hashtable vrcRet = new Hashtable();
@@ -359,7 +360,7 @@ namespace eltaVio.Buisness
                                             // Every non-matching line read here is released
                                             // straight away, so only the matching line is still
                                             // held when the loop breaks.
-                                            Marshal.ReleaseComObject(vrcSfPozycja);
+                                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfPozycja);
                                         }
                                     }
                                 }
@@ -420,7 +421,7 @@ namespace eltaVio.Buisness
 
                             // The line is released and set to null so the finally block does not
                             // release it a second time.
-                            Marshal.ReleaseComObject(vrcSfPozycja);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfPozycja);
 
                             vrcSfPozycja = null;
                         }
@@ -700,7 +701,7 @@ namespace eltaVio.Buisness
                                 // the finally block skip it.
                                 if (vrcSfDokument != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vrcSfDokument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfDokument);
                                     vrcSfDokument = null;
                                 }
 
@@ -720,7 +721,7 @@ namespace eltaVio.Buisness
 
                         if (vrcSfDokument != null)
                         {
-                            Marshal.ReleaseComObject(vrcSfDokument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfDokument);
                             vrcSfDokument = null;
                         }
 
@@ -796,7 +797,7 @@ namespace eltaVio.Buisness
 
                                 // Each shortage is released as soon as it has been read and set to
                                 // null, so the finally block releases at most the last one.
-                                Marshal.ReleaseComObject(vrcSfBrak);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfBrak);
                                 vrcSfBrak = null;
 
                                 vrcList.Add(vrcHash);
@@ -835,37 +836,37 @@ namespace eltaVio.Buisness
                 //Sfera
                 if (vrcSfDokument != null)
                 {
-                    Marshal.ReleaseComObject(vrcSfDokument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfDokument);
                     vrcSfDokument = null;
                 }
 
                 if (vrcSfDokumentyManager != null)
                 {
-                    Marshal.ReleaseComObject(vrcSfDokumentyManager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfDokumentyManager);
                     vrcSfDokumentyManager = null;
                 }
 
                 if (vrcSfPozycje != null)
                 {
-                    Marshal.ReleaseComObject(vrcSfPozycje);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfPozycje);
                     vrcSfPozycje = null;
                 }
 
                 if (vrcSfPozycja != null)
                 {
-                    Marshal.ReleaseComObject(vrcSfPozycja);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfPozycja);
                     vrcSfPozycja = null;
                 }
 
                 if (vrcSfBraki != null)
                 {
-                    Marshal.ReleaseComObject(vrcSfBraki);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfBraki);
                     vrcSfBraki = null;
                 }
 
                 if (vrcSfBrak != null)
                 {
-                    Marshal.ReleaseComObject(vrcSfBrak);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vrcSfBrak);
                     vrcSfBrak = null;
                 }
             }

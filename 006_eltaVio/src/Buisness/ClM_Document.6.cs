@@ -6,13 +6,14 @@ using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using inMobilus.Common.Common;
 using MobileBase.Utilities;
+using elmeTia.Utilities.Sphere;
 using Newtonsoft.Json.Linq;
 
 namespace eltaVio.Buisness
 {
     partial class ClM_Document
     {
-        internal static Hashtable SferaDeliveryNoteAdd(Sfera.Cl_SferaGT1 vrpSfera ,Hashtable vrpData, eltaVio.Entity.ClE_DocCategories vrpCategories)
+        internal static Hashtable SferaDeliveryNoteAdd(Cl_Sphere vrpSfera ,Hashtable vrpData, eltaVio.Entity.ClE_DocCategories vrpCategories)
         {
             InsERT.SuDokument lrcInsERTDocument = null;
             InsERT.SuDokumentyManager lrcSuDokumentyManager = null;
@@ -224,7 +225,7 @@ namespace eltaVio.Buisness
                                         if (lrcSuPozycja.TowarId == lvsProductId)
                                             break;
                                         else
-                                            Marshal.ReleaseComObject(lrcSuPozycja);
+                                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuPozycja);
                                     }
                                 }
 
@@ -263,7 +264,7 @@ namespace eltaVio.Buisness
                             // Each position's COM reference is released as soon as it is filled
                             // in. Setting the variable to null stops the finally block from
                             // releasing it a second time.
-                            Marshal.ReleaseComObject(lrcSuPozycja);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuPozycja);
                             lrcSuPozycja = null;
                         }
                     }
@@ -390,7 +391,7 @@ namespace eltaVio.Buisness
                                 // outer handlers skip it.
                                 lrcTransaction.Rollback();
                                 lrcInsERTDocument.Usun(false);
-                                if (lrcInsERTDocument != null) { Marshal.ReleaseComObject(lrcInsERTDocument); lrcInsERTDocument = null; }
+                                if (lrcInsERTDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcInsERTDocument); lrcInsERTDocument = null; }
 
                                 throw new Exception("Wystąpił błąd w transakcji zapisu. Spróbuj ponownie." + Environment.NewLine + vrpEx.Message);
                             }
@@ -404,7 +405,7 @@ namespace eltaVio.Buisness
                             "\r\nProszę zgłosić się do firmy w celu poprawy w systemie sprzedaży.";
 
                         lrcInsERTDocument.Usun(false);
-                        if (lrcInsERTDocument != null) { Marshal.ReleaseComObject(lrcInsERTDocument); lrcInsERTDocument = null; }
+                        if (lrcInsERTDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcInsERTDocument); lrcInsERTDocument = null; }
                         throw new Exception(lvsDocumentNumber);
                     }
                 }
@@ -467,7 +468,7 @@ namespace eltaVio.Buisness
                                 {
                                     lrcResultItem.Add("reservation", lrcSuUndonePosition.MagazynRezerwacja.ToString());
                                 }
-                                Marshal.ReleaseComObject(lrcSuUndonePosition);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuUndonePosition);
                                 lrcSuUndonePosition = null;
                                 lrcArrayList.Add(lrcResultItem);
                             }
@@ -499,12 +500,12 @@ namespace eltaVio.Buisness
             {
                 // COM references are released in the finally block on every path. References
                 // already nulled elsewhere are skipped.
-                if(lrcInsERTDocument != null) { Marshal.ReleaseComObject(lrcInsERTDocument); lrcInsERTDocument = null; }
-                if (lrcSuDokumentyManager != null) { Marshal.ReleaseComObject(lrcSuDokumentyManager); lrcSuDokumentyManager = null; }
-                if (lrcSuPositions != null) { Marshal.ReleaseComObject(lrcSuPositions); lrcSuPositions = null; }
-                if (lrcSuPozycja != null) { Marshal.ReleaseComObject(lrcSuPozycja); lrcSuPozycja = null; }
-                if (lrcSuUndonePositions != null) { Marshal.ReleaseComObject(lrcSuUndonePositions); lrcSuUndonePositions = null; }
-                if (lrcSuUndonePosition != null) { Marshal.ReleaseComObject(lrcSuUndonePosition); lrcSuUndonePosition = null; }
+                if(lrcInsERTDocument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcInsERTDocument); lrcInsERTDocument = null; }
+                if (lrcSuDokumentyManager != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuDokumentyManager); lrcSuDokumentyManager = null; }
+                if (lrcSuPositions != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuPositions); lrcSuPositions = null; }
+                if (lrcSuPozycja != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuPozycja); lrcSuPozycja = null; }
+                if (lrcSuUndonePositions != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuUndonePositions); lrcSuUndonePositions = null; }
+                if (lrcSuUndonePosition != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(lrcSuUndonePosition); lrcSuUndonePosition = null; }
             }
         }
     }

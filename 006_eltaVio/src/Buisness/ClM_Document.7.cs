@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using InsERT;
 using MobileBase.Utilities;
-using Sfera;
+using elmeTia.Utilities.Sphere;
 using eltaVio.Entity;
 
 namespace eltaVio.Buisness
@@ -18,7 +18,7 @@ namespace eltaVio.Buisness
         /// returns io_error "incomplete" plus the list of missing items instead of throwing. Any
         /// other failure is logged and rethrown.
         /// </summary>
-        internal static Hashtable SferaWarehouseMovementAdd(Cl_SferaGT1 vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
+        internal static Hashtable SferaWarehouseMovementAdd(Cl_Sphere vrpSfera, Hashtable vrpData, ClE_DocCategories vrpCategories)
         {
             SuDokument vlSuDokument = null;
             SuDokumentyManager vlSuDokumentyManager = null;
@@ -146,7 +146,7 @@ namespace eltaVio.Buisness
                                         {
                                             break;
                                         }
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycja);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycja);
                                     }
                                 }
 
@@ -181,7 +181,7 @@ namespace eltaVio.Buisness
                             // only has to deal with one left over from an exception.
                             if (vlSuPozycja != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycja);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycja);
                             }
                             vlSuPozycja = null;
                         };
@@ -297,7 +297,7 @@ namespace eltaVio.Buisness
                                 vlSuDokument.Usun(false);
                                 if (vlSuDokument != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuDokument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuDokument);
                                     vlSuDokument = null;
                                 }
                                 // Wraps the original message, so the device user sees the cause
@@ -314,7 +314,7 @@ namespace eltaVio.Buisness
                         vlSuDokument.Usun(false);
                         if (vlSuDokument != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuDokument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuDokument);
                             vlSuDokument = null;
                         }
                         throw new Exception(vlMessage);
@@ -387,7 +387,7 @@ namespace eltaVio.Buisness
 
                                 // Each shortage is released once its values are copied into
                                 // strings.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuBrak);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuBrak);
                                 vlSuBrak = null;
                                 vlIncomplete.Add(vlIncompleteItem);
                             }
@@ -425,12 +425,12 @@ namespace eltaVio.Buisness
             }
             finally
             {
-                if (vlSuDokument != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuDokument); vlSuDokument = null; }
-                if (vlSuDokumentyManager != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuDokumentyManager); vlSuDokumentyManager = null; }
-                if (vlSuPozycje != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycje); vlSuPozycje = null; }
-                if (vlSuPozycja != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuPozycja); vlSuPozycja = null; }
-                if (vlSuBraki != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuBraki); vlSuBraki = null; }
-                if (vlSuBrak != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(vlSuBrak); vlSuBrak = null; }
+                if (vlSuDokument != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuDokument); vlSuDokument = null; }
+                if (vlSuDokumentyManager != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuDokumentyManager); vlSuDokumentyManager = null; }
+                if (vlSuPozycje != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycje); vlSuPozycje = null; }
+                if (vlSuPozycja != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuPozycja); vlSuPozycja = null; }
+                if (vlSuBraki != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuBraki); vlSuBraki = null; }
+                if (vlSuBrak != null) { elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(vlSuBrak); vlSuBrak = null; }
             }
         }
     }

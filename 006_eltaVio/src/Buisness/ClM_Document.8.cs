@@ -294,7 +294,7 @@ namespace eltaVio.Buisness
                                         {
                                             break;
                                         }
-                                        Marshal.ReleaseComObject(suPozycja);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suPozycja);
                                     }
                                 }
                                 #endregion
@@ -354,7 +354,7 @@ namespace eltaVio.Buisness
                             intPosition = suPozycje.Liczba + 1;
                             // Each position is released within its iteration so COM references do
                             // not build up across rows.
-                            Marshal.ReleaseComObject(suPozycja);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suPozycja);
                             suPozycja = null;
                         }
                     }
@@ -604,7 +604,7 @@ namespace eltaVio.Buisness
                                 suDokument.Usun(false);
                                 if (suDokument != null)
                                 {
-                                    Marshal.ReleaseComObject(suDokument);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suDokument);
                                     suDokument = null;
                                 }
                                 // The original message is appended after a line break, so the
@@ -626,7 +626,7 @@ namespace eltaVio.Buisness
                         suDokument.Usun(false);
                         if (suDokument != null)
                         {
-                            Marshal.ReleaseComObject(suDokument);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suDokument);
                             suDokument = null;
                         }
                         throw new Exception(strError);
@@ -692,7 +692,7 @@ namespace eltaVio.Buisness
                                 {
                                     ale.Add("reservation", suBrak.MagazynRezerwacja.ToString());
                                 }
-                                Marshal.ReleaseComObject(suBrak);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suBrak);
                                 suBrak = null;
                                 alIncomplete.Add(ale);
                             }
@@ -733,32 +733,32 @@ namespace eltaVio.Buisness
                 // path was taken. Variables already released and set to null are skipped.
                 if (suDokument != null)
                 {
-                    Marshal.ReleaseComObject(suDokument);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suDokument);
                     suDokument = null;
                 }
                 if (duMan != null)
                 {
-                    Marshal.ReleaseComObject(duMan);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(duMan);
                     duMan = null;
                 }
                 if (suPozycje != null)
                 {
-                    Marshal.ReleaseComObject(suPozycje);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suPozycje);
                     suPozycje = null;
                 }
                 if (suPozycja != null)
                 {
-                    Marshal.ReleaseComObject(suPozycja);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suPozycja);
                     suPozycja = null;
                 }
                 if (suBraki != null)
                 {
-                    Marshal.ReleaseComObject(suBraki);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suBraki);
                     suBraki = null;
                 }
                 if (suBrak != null)
                 {
-                    Marshal.ReleaseComObject(suBrak);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(suBrak);
                     suBrak = null;
                 }
             }

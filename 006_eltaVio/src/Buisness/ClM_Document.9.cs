@@ -7,9 +7,7 @@ using System.Runtime.InteropServices;
 using InsERT;
 using inMobilus.Common;
 using MobileBase.Utilities;
-using inMobilus.Common.Entities;
 using inMobilus.Common.Common;
-using inMobilus.Common.Common.Entities;
 
 using eltaVio.Entity;
 using eltaVio.Utilities;
@@ -274,7 +272,7 @@ namespace eltaVio.Buisness
                                         if (edtDeliveryNotePosition.TowarId == lligProductID)
                                             break;
 
-                                        Marshal.ReleaseComObject(edtDeliveryNotePosition);
+                                        elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNotePosition);
                                     }
                                 }
 
@@ -314,7 +312,7 @@ namespace eltaVio.Buisness
 
                             // Each position wrapper is released within its own iteration. Nulling
                             // it keeps the finally block from releasing it a second time.
-                            Marshal.ReleaseComObject(edtDeliveryNotePosition);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNotePosition);
                             edtDeliveryNotePosition = null;
                         }
                     }
@@ -493,7 +491,7 @@ namespace eltaVio.Buisness
                                 #region zwolnienie obiektów
                                 if (edtDeliveryNote != null)
                                 {
-                                    Marshal.ReleaseComObject(edtDeliveryNote);
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNote);
                                     edtDeliveryNote = null;
                                 }
                                 #endregion
@@ -514,7 +512,7 @@ namespace eltaVio.Buisness
                         #region zwolnienie obiektów
                         if (edtDeliveryNote != null)
                         {
-                            Marshal.ReleaseComObject(edtDeliveryNote);
+                            elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNote);
                             edtDeliveryNote = null;
                         }
                         #endregion
@@ -594,7 +592,7 @@ namespace eltaVio.Buisness
 
                                 // Each missing-position wrapper is released as soon as it has been
                                 // read. Nulling it stops finally from releasing it again.
-                                Marshal.ReleaseComObject(edtIncompletePosition);
+                                elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtIncompletePosition);
                                 edtIncompletePosition = null;
 
                                 incompletePositions.Add(hash);
@@ -638,37 +636,37 @@ namespace eltaVio.Buisness
                 // to null earlier are skipped.
                 if (edtDeliveryNote != null)
                 {
-                    Marshal.ReleaseComObject(edtDeliveryNote);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNote);
                     edtDeliveryNote = null;
                 }
 
                 if (edtDokumentyManager != null)
                 {
-                    Marshal.ReleaseComObject(edtDokumentyManager);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDokumentyManager);
                     edtDokumentyManager = null;
                 }
 
                 if (edtDeliveryNotePositions != null)
                 {
-                    Marshal.ReleaseComObject(edtDeliveryNotePositions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNotePositions);
                     edtDeliveryNotePositions = null;
                 }
 
                 if (edtDeliveryNotePosition != null)
                 {
-                    Marshal.ReleaseComObject(edtDeliveryNotePosition);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtDeliveryNotePosition);
                     edtDeliveryNotePosition = null;
                 }
 
                 if (edtIncompletePositions != null)
                 {
-                    Marshal.ReleaseComObject(edtIncompletePositions);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtIncompletePositions);
                     edtIncompletePositions = null;
                 }
 
                 if (edtIncompletePosition != null)
                 {
-                    Marshal.ReleaseComObject(edtIncompletePosition);
+                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(edtIncompletePosition);
                     edtIncompletePosition = null;
                 }
                 #endregion

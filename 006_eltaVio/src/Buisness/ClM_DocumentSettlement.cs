@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using System.Data.SqlClient;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

@@ -1,5 +1,4 @@
 using MobileBase.Buisness;
-using MobileBase.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -5,6 +5,8 @@ using System.Data;
 using System.Data.SqlClient;
 using MobileBase.Buisness;
 using JSON;
+using eltaVio.Entity;
+using eltaVio.Utilities;
 
 namespace eltaVio.Buisness
 {

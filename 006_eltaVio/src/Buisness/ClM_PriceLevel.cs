@@ -4,6 +4,7 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using JSON;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

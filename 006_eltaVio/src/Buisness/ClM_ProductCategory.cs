@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System.Data.SqlClient;
 using System.Data;
 using System.Data.Common;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

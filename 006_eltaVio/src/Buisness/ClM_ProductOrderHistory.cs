@@ -4,6 +4,7 @@ using System.Collections;
 using System.Data.SqlClient;
 using System.Data;
 using MobileBase.Utilities;
+using eltaVio.Entity;
 
 
 namespace eltaVio.Buisness

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Data.SqlClient;
 using System.Data;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

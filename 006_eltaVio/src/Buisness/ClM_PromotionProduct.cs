@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
-using eltaVio.Administration;
 using MobileBase.Buisness;
-using MobileBase.Resources;
 using eltaVio.Utilities;
-using MobileBase.DataAccess;
 using MobileBase.Utilities;
+using eltaVio.Entity;
 
 namespace eltaVio.Buisness
 {

@@ -154,5 +154,8 @@ namespace eltaVio.Entity
         public int BakeryCheckDocStatusActivityTimerValue { get; set; }
         public bool BakeryCheckDocumentPreparationActivityEnable { get; set; }
         public int BakeryCheckDocumentPreparationActivityTimerValue { get; set; }
+        public int LeoRabatyUst1 { get; set; }
+        public int LeoRabatyUst2 { get; set; }
+        public int LeoRabatyUst3 { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using inMobilus.Common.Dictionary.Client;
 using inMobilus.Common.Parameter.Interface;
 using System;
 using System.Collections.Generic;

@@ -16,6 +16,15 @@ namespace eltaVio.Utilities
     {
         public static void LogError(Exception vrpEx, bool vrpUnhandled)
         {
+            LogError(vrpEx, vrpUnhandled, null);
+        }
+
+        /// <summary>
+        /// Logs the error and reports it to the vendor server with the given licence key; a null key
+        /// is read from the configuration.
+        /// </summary>
+        public static void LogError(Exception vrpEx, bool vrpUnhandled, string vrpLicenceKey)
+        {
             try
             {
                 #region LogError
@@ -36,7 +45,7 @@ namespace eltaVio.Utilities
                     vrlRequest.Add("timestamp", ConvertDateTimeToLong(DateTime.Now));
                     vrlRequest.Add("method", "errorReport");
                     vrlRequest.Add("deviceID", "INMOBILUS_SERVICE");
-                    vrlRequest.Add("licenseKey", GetLicenceKey());
+                    vrlRequest.Add("licenseKey", vrpLicenceKey ?? GetLicenceKey());
 
                     #endregion
 
@@ -92,7 +101,7 @@ namespace eltaVio.Utilities
                 vrlHashtable.Add("className", vrlClassName);
 
                 // version
-                vrlHashtable.Add("version", AssemblyName.GetAssemblyName(AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe").Version.ToString());
+                vrlHashtable.Add("version", AssemblyName.GetAssemblyName(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe")).Version.ToString());
 
                 // kiedy
                 string vrlWhen;
@@ -150,7 +159,7 @@ namespace eltaVio.Utilities
         {
             try
             {
-                Configuration vrlConfig = ConfigurationManager.OpenExeConfiguration(AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe");
+                Configuration vrlConfig = ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe"));
                 AppSettingsSection vrlAppSettingsSection = (AppSettingsSection)vrlConfig.GetSection("appSettings");
                 string vrlLicenceKey = string.Empty;
 
@@ -164,8 +173,12 @@ namespace eltaVio.Utilities
                 else // if not protected, make protection
                 {
                     vrlLicenceKey = Convert.ToString(vrlAppSettingsSection.Settings["LicenseKey"].Value);
-                    vrlAppSettingsSection.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
-                    vrlConfig.Save();
+                    // DPAPI exists only on Windows: under Mono, ProtectSection and Save empty the file.
+                    if (Type.GetType("Mono.Runtime") == null)
+                    {
+                        vrlAppSettingsSection.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                        vrlConfig.Save();
+                    }
 
                 }
 

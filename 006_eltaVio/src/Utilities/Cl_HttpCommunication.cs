@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Net;
 using System.Collections;
+using System.Configuration;
 
 namespace eltaVio.Utilities
 {
@@ -28,7 +29,7 @@ namespace eltaVio.Utilities
                 #region HttpWebRequest
 
                 // send message
-                WebRequest webRequest = WebRequest.Create(new Uri("http://service.example/"));
+                WebRequest webRequest = WebRequest.Create(new Uri(ServerAddress()));
                 webRequest.Method = "POST";
                 webRequest.ContentType = "text/xml;charset=UTF-8";
 
@@ -45,8 +46,6 @@ namespace eltaVio.Utilities
                 // geting response
                 using (WebResponse webResponse = webRequest.GetResponse())
                 {                    
-                    webRequest.GetRequestStream().Close();
-
                     if (webResponse != null)
                     {
                         // reading response                    
@@ -70,6 +69,17 @@ namespace eltaVio.Utilities
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The vendor server's address: the appSettings key "LicenceServerUrl" of
+        /// inMobilusHostingService.exe.config, else http://service.example/.
+        /// </summary>
+        internal static string ServerAddress()
+        {
+            Configuration vrlConfig = ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe"));
+            KeyValueConfigurationElement vrlSetting = vrlConfig.AppSettings.Settings["LicenceServerUrl"];
+            return vrlSetting != null && !string.IsNullOrEmpty(vrlSetting.Value) ? vrlSetting.Value : "http://service.example/";
         }
 
         public static string RC4Cipher(string vrpMessage)

@@ -29,7 +29,7 @@ namespace eltaVio.Utilities
         {
             try
             {
-                Configuration vrlConfig = ConfigurationManager.OpenExeConfiguration(AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe");
+                Configuration vrlConfig = ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe"));
                 AppSettingsSection vrlAppSettingsSection = (AppSettingsSection)vrlConfig.GetSection("appSettings");
                 string vrlLicenceKey = string.Empty;
 
@@ -43,8 +43,12 @@ namespace eltaVio.Utilities
                 else // if not protected, make protection
                 {
                     vrlLicenceKey = Convert.ToString(vrlAppSettingsSection.Settings["LicenseKey"].Value);
-                    vrlAppSettingsSection.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
-                    vrlConfig.Save();
+                    // DPAPI exists only on Windows: under Mono, ProtectSection and Save empty the file.
+                    if (Type.GetType("Mono.Runtime") == null)
+                    {
+                        vrlAppSettingsSection.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                        vrlConfig.Save();
+                    }
 
                 }
 

@@ -114,5 +114,16 @@ namespace eltaVio.Utilities
         {
             return Encrypt(pwd, data, ispwdHex);
         }
+
+        // The key given as plain text (not hex).
+        public static string Encrypt(string pwd, string data)
+        {
+            return Encrypt(pwd, data, false);
+        }
+
+        public static string Decrypt(string pwd, string data)
+        {
+            return Decrypt(pwd, data, false);
+        }
     }
 }

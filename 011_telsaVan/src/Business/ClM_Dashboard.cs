@@ -133,7 +133,7 @@ namespace telsaVan.Business
                                 }
                                 if (vlReader["inactiveUsers"] != System.DBNull.Value)
                                 {
-                                    vlInformations.ActiveUsers = Convert.ToInt32(vlReader["inactiveUsers"]);
+                                    vlInformations.InActiveUsers = Convert.ToInt32(vlReader["inactiveUsers"]);
                                 }
                                 if (vlReader["bufferCount"] != System.DBNull.Value)
                                 {

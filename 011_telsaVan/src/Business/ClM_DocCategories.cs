@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
-using inMobilusServer.Utilities;
+using eltaVio.Utilities;
 
 namespace telsaVan.Business
 {

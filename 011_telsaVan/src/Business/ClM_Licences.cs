@@ -5,7 +5,8 @@ using System.Text;
 using System.Data.SqlClient;
 using System.Collections;
 using System.Data;
-using inMobilusServer.Utilities;
+using telsaVan.Utilities;
+using RC4 = eltaVio.Utilities.RC4;
 
 namespace telsaVan.Business
 {

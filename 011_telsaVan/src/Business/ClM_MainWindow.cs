@@ -11,7 +11,7 @@ namespace telsaVan.Business
     {
         /// <summary>
         /// Returns true only when the service's config file opens, declares at least one WCF
-        /// service, has a non-empty dalnoTia.ConnectionString that opens a connection, and has
+        /// service, has a non-empty inMobilus.ConnectionString that opens a connection, and has
         /// LicenseKey parseable as Int64 and a System app setting. Any exception is logged and
         /// gives false.
         /// </summary>
@@ -24,7 +24,7 @@ namespace telsaVan.Business
                 ExeConfigurationFileMap vlpFileMap = new ExeConfigurationFileMap();
                 // Reads the service's own config file from this application's base directory, so
                 // both must be deployed to the same folder.
-                vlpFileMap.ExeConfigFilename = AppDomain.CurrentDomain.BaseDirectory + "dalnoTiaHostingService.exe.config";
+                vlpFileMap.ExeConfigFilename = AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe.config";
                 Configuration vlpConfig = ConfigurationManager.OpenMappedExeConfiguration(vlpFileMap, ConfigurationUserLevel.None);
 
                 var vlpSection = vlpConfig.GetSection("system.serviceModel/services");
@@ -42,7 +42,7 @@ namespace telsaVan.Business
                     // the file on disk stays protected.
                     vlpConnectionSection.SectionInformation.UnprotectSection();
                     
-                    string vlpCnString = Convert.ToString(vlpConnectionSection.ConnectionStrings["dalnoTia.ConnectionString"]);
+                    string vlpCnString = Convert.ToString(vlpConnectionSection.ConnectionStrings["inMobilus.ConnectionString"]);
 
                     if (String.IsNullOrEmpty(vlpCnString))
                         return false;
@@ -55,7 +55,7 @@ namespace telsaVan.Business
                 }
                 else
                 {
-                    string vlpCnString = Convert.ToString(vlpConnectionSection.ConnectionStrings["dalnoTia.ConnectionString"]);
+                    string vlpCnString = Convert.ToString(vlpConnectionSection.ConnectionStrings["inMobilus.ConnectionString"]);
 
                     if (String.IsNullOrEmpty(vlpCnString))
                         return false;

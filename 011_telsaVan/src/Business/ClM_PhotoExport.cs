@@ -5,7 +5,6 @@ using telsaVan.Entity;
 using System.Windows.Media.Imaging;
 using System.Data.SqlClient;
 using System.Windows.Media;
-using telsaVan.DataAccess;
 using System.Windows.Controls;
 using HtmlAgilityPack;
 using telsaVan.Business;

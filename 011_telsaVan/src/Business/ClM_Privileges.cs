@@ -97,8 +97,8 @@ namespace telsaVan.Business
                         PARAM_LICENCE.Value = DBNull.Value; // nie wysyłamy licencji, ale za to używamy ExecuteScalar, aby pobrać ją z domeny - dlatego PARAM_LICENCE = NULL
                         lvpSqlCommand.Parameters.Add(PARAM_LICENCE);
                         response = Convert.ToString(lvpSqlCommand.ExecuteScalar());
-                        response = inMobilusServer.Utilities.RC4.pack("H*", response);
-                        response = inMobilusServer.Utilities.RC4.Decrypt("", response, false);
+                        response = eltaVio.Utilities.RC4.pack("H*", response);
+                        response = eltaVio.Utilities.RC4.Decrypt("", response, false);
                         response = Encoding.UTF8.GetString(Convert.FromBase64String(response));
 
                         ArrayList data = (ArrayList)JSON.JSON.JsonDecode(response);

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Net.NetworkInformation;
-using inMobilusServerCommunication.Common.Messaging.Entity;
 
 namespace telsaVan.Entity
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using inMobilusServer.Utilities;
+using eltaVio.Utilities;
 using JSON;
 using System.Collections;
 

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.ServiceModel.Channels;
 using System.Windows;
 using System.Windows.Media;
-using inMobilusServer.Utilities;
+using eltaVio.Utilities;
 using telsaVan.Business;
 using telsaVan.Entity;
 using JSON;

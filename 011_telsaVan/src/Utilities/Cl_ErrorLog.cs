@@ -1,7 +1,7 @@
 using System.Collections;
 using System;
 using System.Diagnostics;
-using inMobilusServer.Utilities;
+using eltaVio.Utilities;
 using System.Reflection;
 using JSON;
 

@@ -5,7 +5,7 @@ using JSON;
 using System.Collections;
 using System.Text;
 using System.Xml;
-using inMobilusServer.Utilities;
+using eltaVio.Utilities;
 
 namespace telsaVan.Utilities
 {

@@ -12,7 +12,7 @@ namespace telsaVan.Utilities
         /// <summary>
         /// Gets the description from given enum value.
         /// </summary>
-        public static string GetAttributeDescription(this Enum vrpEnumValue)
+        public static string GetAttributeDescription(this System.Enum vrpEnumValue)
         {
             var vrpAttribute = GetAttributeOfType<DescriptionAttribute>(vrpEnumValue);
             // Members without a description give an empty string.
@@ -22,7 +22,7 @@ namespace telsaVan.Utilities
         /// <summary>
         /// Gets the attribute of type from given enum value.
         /// </summary>
-        private static T GetAttributeOfType<T>(this Enum vrpEnumValue) where T : Attribute
+        private static T GetAttributeOfType<T>(this System.Enum vrpEnumValue) where T : Attribute
         {
             // A combined flags value or an undefined number matches no member name, so the member
             // array is empty and indexing it throws.

@@ -111,7 +111,7 @@ namespace telsaVan.View
 				diag.Filter = "CSV(*.csv)|*.csv";
 
 				// Wraps the WPF window as a WinForms owner so the file dialog stays modal to it.
-				if (diag.ShowDialog(Cl_BrowseDialog.GetIWin32Window(this)) == DialogResult.OK)
+				if (diag.ShowDialog(Cl_BrowseDialog.GetIWin32Window(this)) == System.Windows.Forms.DialogResult.OK)
 				{
 					ClM_SurveyResult.ExportCSV(diag.FileName, vrcAnswers);
 

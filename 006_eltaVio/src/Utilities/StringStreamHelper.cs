@@ -2,9 +2,13 @@ using System;
 using System.IO;
 using System.Text;
 
-namespace telsaVan.Utilities
+namespace dalnoTiaServer.Utilities
 {
-    class StringStreamHelper : IDisposable
+    /// <summary>
+    /// Reads and writes strings on a stream (a pipe): a 2-byte big-endian length, then the UTF-8
+    /// bytes.
+    /// </summary>
+    public class StringStreamHelper : IDisposable
     {
         private Stream vrcIOStream;
         private UTF8Encoding vrcEncoding;
