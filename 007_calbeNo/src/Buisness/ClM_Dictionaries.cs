@@ -10,7 +10,6 @@ using System.Net.Mail;
 
 using MobileBase;
 using MobileBase.Buisness;
-using MobileBase.DataAcces;
 using MobileBase.Entity;
 using JSON;
 using calbeNo.Entity;

@@ -989,32 +989,28 @@ namespace calbeNo.Buisness
                 {
                     if (vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/desc") == null)
                     {
-                        // The new node goes straight under dalnotia. That does not satisfy the
-                        // "//dalnotia/fieldset/desc" lookup used a few lines below.
-                        vrlDalnotiaNode.AppendChild(new HtmlNode(HtmlNodeType.Element, vrlDocument, 0) { Name = "desc" });
+                        vrlDalnotiaNode.AppendChild(HtmlNode.CreateNode("<fieldset><legend style=\"color:blue;\">&nbsp;Opis&nbsp;</legend><desc></desc></fieldset>"));
                     }
 
                     if (vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/result") == null)
                     {
-                        vrlDalnotiaNode.AppendChild(new HtmlNode(HtmlNodeType.Element, vrlDocument, 0) { Name = "result" });
+                        vrlDalnotiaNode.AppendChild(HtmlNode.CreateNode("<fieldset><legend style=\"color:blue;\">&nbsp;Rezultat&nbsp;</legend><result></result></fieldset>"));
                     }
 
                     if (vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/survey") == null)
                     {
-                        vrlDalnotiaNode.AppendChild(new HtmlNode(HtmlNodeType.Element, vrlDocument, 0) { Name = "survey" });
+                        vrlDalnotiaNode.AppendChild(HtmlNode.CreateNode("<fieldset><legend style=\"color:blue;\">&nbsp;Ankieta&nbsp;</legend><survey></survey></fieldset>"));
                     }
 
                     if (vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/photo") == null)
                     {
-                        vrlDalnotiaNode.AppendChild(new HtmlNode(HtmlNodeType.Element, vrlDocument, 0) { Name = "photo" });
+                        vrlDalnotiaNode.AppendChild(HtmlNode.CreateNode("<fieldset><legend style=\"color:blue;\">&nbsp;Zdjęcia&nbsp;</legend><photo></photo></fieldset>"));
                     }
                 }
 
-                // Both lookups assume the desc and result nodes sit inside a fieldset under
-                // dalnotia. In the else branch, a missing node is appended directly to dalnotia,
-                // not inside a fieldset, so this path still finds nothing and throws
-                // NullReferenceException. The same happens when the document has no body, because
-                // no dalnotia node is created at all.
+                // Both lookups expect the desc and result nodes inside a fieldset under dalnotia.
+                // When the document has no body, no dalnotia node is created at all, and they
+                // throw NullReferenceException.
                 vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/desc").InnerHtml = HtmlDocument.HtmlEncode(vrpDesc ?? "");
                 vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/result").InnerHtml = HtmlDocument.HtmlEncode(vrpResult ?? "");
 
