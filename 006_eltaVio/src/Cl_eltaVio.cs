@@ -303,11 +303,14 @@ namespace eltaVio
            return MobileBase.Buisness.ClM_Object.ConvertChangesCountToJSON(ClM_Object.GetChangesCount(vrpConnection, "kh_Id", null, null, vrpDeviceId), vrpPacketSize);
        }
 
+       /// <summary>
+       /// Returns one customer as JSON, with the keys of CustomerGet.
+       /// </summary>
        public static string GetCustomer(
                          SqlConnection vrpConnection,
                          int vrpCustomerId)
        {
-          return "";
+          return JSON.JSON.JsonEncode(ClM_Customer.CustomerGet(vrpConnection, vrpCustomerId));
        }
 
        /// <summary>
@@ -3411,13 +3414,59 @@ namespace eltaVio
            return MobileBase.Buisness.ClM_Object.ConvertChangesCountToJSON(ClM_Object.GetChangesCount(vrpConnection, "flg_Id", null, null, vrpDeviceId), vrpPacketSize);
        }
 
+       /// <summary>
+       /// Returns one packet of changed flags, read as FlagsList reads flags; the row's
+       /// db_operationtype is its syncType, so a deleted flag (0) goes out as "id".
+       /// </summary>
        public static string FlagsChangesList(SqlConnection vrpConnection,
                                       int vrpPacketSize,
                                       int vrpPacketNumber,
                                       long vrpTimestamp,
                                       String vrpDeviceId)
        {
-           return "";
+           List<ClE_Flag> lrcFlags = new List<ClE_Flag>();
+
+           using (SqlCommand lrcCommand = new SqlCommand("sp_mob_FlagsChangesList", vrpConnection))
+           {
+               lrcCommand.CommandType = System.Data.CommandType.StoredProcedure;
+               lrcCommand.Parameters.Add("@numberofrecords", System.Data.SqlDbType.Int).Value = vrpPacketSize;
+               lrcCommand.Parameters.Add("@device_id", System.Data.SqlDbType.VarChar).Value = vrpDeviceId;
+               lrcCommand.Parameters.Add("@packetnumber", System.Data.SqlDbType.Int).Value = vrpPacketNumber;
+               lrcCommand.Parameters.Add("@timestamp", System.Data.SqlDbType.BigInt).Value = vrpTimestamp;
+
+               using (SqlDataReader lrcReader = lrcCommand.ExecuteReader())
+               {
+                   while (lrcReader.Read())
+                   {
+                       ClE_Flag lrcFlag = new ClE_Flag();
+
+                       if (lrcReader["flg_Id"] != DBNull.Value)
+                       {
+                           lrcFlag.Id = Convert.ToInt32(lrcReader["flg_Id"]);
+                       }
+                       if (lrcReader["flg_Numer"] != DBNull.Value)
+                       {
+                           lrcFlag.Number = Convert.ToInt32(lrcReader["flg_Numer"]);
+                       }
+                       if (lrcReader["flg_Text"] != DBNull.Value)
+                       {
+                           lrcFlag.Text = Convert.ToString(lrcReader["flg_Text"]);
+                       }
+                       if (lrcReader["flg_IdGrupy"] != DBNull.Value)
+                       {
+                           lrcFlag.ObjectType = Convert.ToInt32(lrcReader["flg_IdGrupy"]);
+                       }
+                       if (lrcReader["db_operationtype"] != DBNull.Value)
+                       {
+                           lrcFlag.SyncType = Convert.ToInt16(lrcReader["db_operationtype"]);
+                       }
+
+                       lrcFlags.Add(lrcFlag);
+                   }
+               }
+           }
+
+           return ClM_Flag.ConvertToJSON(lrcFlags);
        }
 
        /// <summary>

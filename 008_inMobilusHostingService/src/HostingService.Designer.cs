@@ -29,7 +29,7 @@ namespace inMobilusHostingService
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
-            ServiceName = "HostingService";
+            ServiceName = "inMobilusService";
         }
 
         #endregion

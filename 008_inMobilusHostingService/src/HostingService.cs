@@ -21,7 +21,10 @@ using System.Diagnostics;
 using JSON;
 using System.Linq;
 using System.Linq.Expressions;
-using inMobilusHostingService.Utilities;
+using eltaVio.Utilities;
+using eltaVio.Entity;
+using dalnoTiaServer.Utilities;
+using Utilities = eltaVio.Utilities;
 using inMobilus.Common.Common;
 
 namespace inMobilusHostingService
@@ -373,7 +376,7 @@ namespace inMobilusHostingService
         {
             try
             {
-                ConnectionStringsSection iCSS = (ConnectionStringsSection)ConfigurationManager.OpenExeConfiguration(AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe").GetSection("connectionStrings");
+                ConnectionStringsSection iCSS = (ConnectionStringsSection)ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe")).GetSection("connectionStrings");
                 if (iCSS.SectionInformation.IsProtected)
                 {
                     iCSS.SectionInformation.UnprotectSection();

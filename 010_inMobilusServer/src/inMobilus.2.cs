@@ -4,7 +4,6 @@ using System.ServiceModel;
 using System.Data.SqlClient;
 using inMobilusServer.Utilities;
 using MobileBase.Buisness;
-using MobileBase.Data;
 using MobileBase.Entity;
 
 

@@ -14,6 +14,7 @@ namespace inMobilusServer
 	using JSON;
 	using System.Reflection;
 	using CompressionLib;
+	using dalnoTiaServer.Utilities;
 
 	#region Using directives
 
@@ -223,6 +224,11 @@ namespace inMobilusServer
 			}
 		}
 
+		/// <summary>
+		/// The RC4 key of the device protocol, read from the appSettings key "RC4Key" beside LicenseKey.
+		/// </summary>
+		public static string RC4Key { get; set; }
+
 		private static string vrcLicenseKey;
 		private static string vrcSystem;
 
@@ -238,7 +244,7 @@ namespace inMobilusServer
 				{
 					string rc4Packed = RC4.pack("H*", value);
 					string enStr = string.Empty;
-					enStr = RC4.Decrypt("", rc4Packed, false);
+					enStr = RC4.Decrypt(RC4Key, rc4Packed, false);
 
 					var json = CompressionLib.LZMA.Decompress(enStr);
 

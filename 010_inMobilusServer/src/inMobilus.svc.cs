@@ -7,7 +7,6 @@ using eltaVio;
 using eltaVio.Buisness;
 using inMobilusServer.Synchronization.ClientToServer.Status;
 using CustomPrices;
-using eltaVio.Sigma;
 using mimeRo.Buisness;
 
 

@@ -3,7 +3,6 @@ using System.Configuration;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
 using System.Text;
-using MobileBase.Data;
 
 using System.Data;
 using System.Resources;
@@ -19,6 +18,13 @@ namespace inMobilusServer.Utilities
       /// </summary>
       public const string cnsEncryptKey = "ENCRYPT_KEY_PLACEHOLDER";
 
+      /// <summary>
+      /// DPAPI protection of the configuration sections exists only on Windows. Under Mono,
+      /// ProtectSection and Save empty the file, and a Save of a section that was only read drops it,
+      /// so there the sections stay plain and are not saved back after a read.
+      /// </summary>
+      internal static bool CanProtect => Type.GetType("Mono.Runtime") == null;
+
 
       /// <summary>
       /// Reads the connection string from the hosting service's exe config. On first use it
@@ -28,7 +34,7 @@ namespace inMobilusServer.Utilities
       {
          try
          {
-            Configuration vrlWcfServicesConfig = ConfigurationManager.OpenExeConfiguration(AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe");
+            Configuration vrlWcfServicesConfig = ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe"));
             ConnectionStringsSection vrpConnStrSect = (ConnectionStringsSection)vrlWcfServicesConfig.GetSection("connectionStrings");
             string vrlConnectionString = string.Empty;
 
@@ -65,8 +71,11 @@ namespace inMobilusServer.Utilities
 
                // The plaintext section is encrypted with DPAPI on its first read. The file can
                // then only be decrypted on this machine.
-               vrpConnStrSect.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
-               vrlWcfServicesConfig.Save();
+               if (CanProtect)
+               {
+                  vrpConnStrSect.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                  vrlWcfServicesConfig.Save();
+               }
             }
 
             return vrlConnectionString;
@@ -130,7 +139,7 @@ namespace inMobilusServer.Utilities
       {
          try
          {
-            Configuration vrlWcfServicesConfig = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe.config" }, ConfigurationUserLevel.None);
+            Configuration vrlWcfServicesConfig = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe.config") }, ConfigurationUserLevel.None);
             ConnectionStringsSection vrpConnStrSect = (ConnectionStringsSection)vrlWcfServicesConfig.GetSection("connectionStrings");
 
             if (vrpConnStrSect.SectionInformation.IsProtected)
@@ -153,7 +162,10 @@ namespace inMobilusServer.Utilities
                vrpConnSettings.ProviderName = "System.Data.SqlClient";
 
                vrpConnStrSect.ConnectionStrings.Add(vrpConnSettings);
-               vrpConnStrSect.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+               if (CanProtect)
+               {
+                  vrpConnStrSect.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+               }
                vrlWcfServicesConfig.Save();
             }
          }
@@ -171,7 +183,7 @@ namespace inMobilusServer.Utilities
       {
          try
          {
-            Configuration vrlWcfServicesConfig = ConfigurationManager.OpenExeConfiguration(AppDomain.CurrentDomain.BaseDirectory + "inMobilusHostingService.exe");
+            Configuration vrlWcfServicesConfig = ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe"));
             AppSettingsSection vrlAppSettings = (AppSettingsSection)vrlWcfServicesConfig.GetSection("appSettings");
 
             if (vrlAppSettings.SectionInformation.IsProtected)
@@ -179,6 +191,7 @@ namespace inMobilusServer.Utilities
                //unprotect
                vrlAppSettings.SectionInformation.UnprotectSection();
                inMobilus.LicenseKey = Convert.ToString(vrlAppSettings.Settings["LicenseKey"].Value);
+               inMobilus.RC4Key = Convert.ToString(vrlAppSettings.Settings["RC4Key"]?.Value);
                inMobilus.PacketSize = Convert.ToInt32(vrlAppSettings.Settings["PacketSize"].Value);
                inMobilus.SferaUser = Convert.ToString(vrlAppSettings.Settings["SferaUser"].Value);
                inMobilus.SferaPass = Convert.ToString(vrlAppSettings.Settings["SferaPass"].Value);
@@ -202,6 +215,7 @@ namespace inMobilusServer.Utilities
                inMobilus.SferaPass = Convert.ToString(vrlAppSettings.Settings["SferaPass"].Value);
                inMobilus.PhotoSize = Convert.ToInt32(vrlAppSettings.Settings["PhotoSize"].Value);
                inMobilus.LicenseKey = Convert.ToString(vrlAppSettings.Settings["LicenseKey"].Value);
+               inMobilus.RC4Key = Convert.ToString(vrlAppSettings.Settings["RC4Key"]?.Value);
                inMobilus.PacketSize = Convert.ToInt32(vrlAppSettings.Settings["PacketSize"].Value);
                inMobilus.ERPSystem = Convert.ToString(vrlAppSettings.Settings["System"].Value);
 
@@ -216,8 +230,11 @@ namespace inMobilusServer.Utilities
 
                // Settings that were read unencrypted are encrypted and saved, so the next start
                // takes the first branch.
-               vrlAppSettings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
-               vrlWcfServicesConfig.Save();
+               if (CanProtect)
+               {
+                  vrlAppSettings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                  vrlWcfServicesConfig.Save();
+               }
             }
          }
          catch (Exception Ex)

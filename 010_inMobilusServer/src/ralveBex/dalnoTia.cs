@@ -3,9 +3,9 @@ using System.Collections;
 using System.Data.SqlClient;
 using eltaVio;
 
-namespace ralveBex
+namespace inMobilusServer
 {     
-    public partial class dalnoTia : I_dalnoTia, IDisposable
+    public partial class inMobilus : I_inMobilus, IDisposable
     {
         /// <summary>
         /// Pobranie pakietu zmian słowników atrybutów produktów
@@ -307,10 +307,10 @@ namespace ralveBex
             // the exception goes to the WCF caller.
             System.Version clientVersion = new System.Version(Convert.ToString(vrlTable["version"]));
 
-            // The server version is read from the file version of dalnoTiaHostingService.exe in
+            // The server version is read from the file version of inMobilusHostingService.exe in
             // the application base directory, not from this assembly. If that file is missing or
             // has no file version, this throws.
-            System.Version thisInstanceVersion = new System.Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.BaseDirectory + "dalnoTiaHostingService.exe").FileVersion);
+            System.Version thisInstanceVersion = new System.Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe")).FileVersion);
 
             // Only Major and Minor are compared. For example, 2.5.1 on the device and 2.5.9 on the
             // server count as matching, while 2.5 and 2.6 do not.
