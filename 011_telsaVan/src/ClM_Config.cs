@@ -20,6 +20,17 @@ namespace telsaVan
     internal class ClM_Config
     {
         /// <summary>
+        /// DPAPI (DataProtectionConfigurationProvider) exists only on Windows: under Mono the
+        /// sections stay plain and a section only read is not saved back, as in the server's Cl_Config.
+        /// </summary>
+        private static readonly bool vrcCanProtect = Type.GetType("Mono.Runtime") == null;
+
+        /// <summary>
+        /// The appSettings keys SaveApplicationConfig writes.
+        /// </summary>
+        private static readonly string[] vrcAppSettingsKeys = { "PacketSize", "LicenseKey", "PhotoSize", "SferaUser", "SferaPass", "System", "Accuracy" };
+
+        /// <summary>
         /// Builds the configuration from the service's config file and then from the database. Only
         /// SqlException is handled here; any other error reaches the caller.
         /// </summary>
@@ -133,8 +144,11 @@ namespace telsaVan
                 {
                     vrpConfig.ConnectionString = Convert.ToString(connectionStrings.ConnectionStrings["inMobilus.ConnectionString"]);
                     // From here on the connection string is stored only in encrypted form.
-                    connectionStrings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
-                    vrlConfig.Save();
+                    if (vrcCanProtect)
+                    {
+                        connectionStrings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                        vrlConfig.Save();
+                    }
                 }
 
                 return vrpConfig;
@@ -283,8 +297,11 @@ namespace telsaVan
                     }
                     // An unprotected appSettings section is encrypted and saved as a side effect
                     // of reading it.
-                    appSettings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
-                    vrlConfig.Save();
+                    if (vrcCanProtect)
+                    {
+                        appSettings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                        vrlConfig.Save();
+                    }
                 }
 
                 return vrpConfig;
@@ -573,7 +590,8 @@ namespace telsaVan
                     ConnectionStringSettings cnString = new ConnectionStringSettings("inMobilus.ConnectionString", vrpConfig.ConnectionString);
                     cnString.ProviderName = "System.Data.SqlClient";
                     connectionStrings.ConnectionStrings.Add(cnString);
-                    connectionStrings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                    if (vrcCanProtect)
+                        connectionStrings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
                     vrlConfig.Save();
                 }
             }
@@ -698,9 +716,10 @@ namespace telsaVan
                 if (appSettings.SectionInformation.IsProtected)
                 {
                     appSettings.SectionInformation.UnprotectSection();
-                    // The whole section is rebuilt on every save, so any key not listed here is
-                    // dropped from the file.
-                    appSettings.Settings.Clear();
+                    // The keys written here are replaced; other keys the service reads (RC4Key,
+                    // LicenceServerUrl) stay in the file.
+                    foreach (string vrlKey in vrcAppSettingsKeys)
+                        appSettings.Settings.Remove(vrlKey);
                     // PacketSize is always written as "250" and does not come from the
                     // configuration object.
                     appSettings.Settings.Add("PacketSize", "250");
@@ -721,7 +740,8 @@ namespace telsaVan
                 }
                 else
                 {
-                    appSettings.Settings.Clear();
+                    foreach (string vrlKey in vrcAppSettingsKeys)
+                        appSettings.Settings.Remove(vrlKey);
                     appSettings.Settings.Add("PacketSize", "250");
                     appSettings.Settings.Add("LicenseKey", vrpConfig.LicenseKey);
                     appSettings.Settings.Add("PhotoSize", String.IsNullOrEmpty(vrpConfig.PhotoSize) ? "" : vrpConfig.PhotoSize);
@@ -729,7 +749,8 @@ namespace telsaVan
                     appSettings.Settings.Add("SferaPass", String.IsNullOrEmpty(vrpConfig.SferaPassword) ? "" : vrpConfig.SferaPassword);
                     appSettings.Settings.Add("System", vrpConfig.System.ToString());
                     appSettings.Settings.Add("Accuracy", vrpConfig.Accuracy);
-                    appSettings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
+                    if (vrcCanProtect)
+                        appSettings.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
                     vrlConfig.Save();
                 }
             }

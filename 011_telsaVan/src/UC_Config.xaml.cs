@@ -28,6 +28,7 @@ namespace telsaVan
             try
             {
                 vrcPresenter.GetConfiguration();
+                lblInstanceContextMode.Content = ClM_Config.GetServiceInstanceContextMode();
             }
             catch (Exception vrlEx)
             {
@@ -144,6 +145,25 @@ namespace telsaVan
         }
 
         /// <summary>
+        /// Pola, które usługa czyta jako liczby (port adresu bazowego, PhotoSize, Accuracy).
+        /// </summary>
+        private void Validate()
+        {
+            CheckNumber(txtPort, 1, 65535);
+            CheckNumber(txtPhotoSize, int.MinValue, int.MaxValue);
+            CheckNumber(txtAccuracy, 0, 255);
+        }
+
+        private void CheckNumber(TextBox vrpBox, int vrpMin, int vrpMax)
+        {
+            int vrlValue;
+            bool vrlValid = int.TryParse(vrpBox.Text, out vrlValue) && vrlValue >= vrpMin && vrlValue <= vrpMax;
+            vrpBox.Style = (Style)FindResource(vrlValid ? "stlInput" : "stlInputError");
+            if (!vrlValid)
+                throw new FormatException("Niepoprawna wartość liczbowa: " + vrpBox.Text);
+        }
+
+        /// <summary>
         /// Liczba z pola; błędne pole dostaje styl błędu i zatrzymuje zapis.
         /// </summary>
         private short ToShort(TextBox vrpBox)
@@ -207,6 +227,7 @@ namespace telsaVan
         {
             try
             {
+                Validate();
                 ClM_Config.SetConfiguration(ReadForm());
                 new W_Dialog(E_DialogType.Info, "Poprawnie zapisano konfigurację.", "Sukces").ShowDialog();
             }

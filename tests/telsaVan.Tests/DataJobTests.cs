@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using SqlServerStandIn;
 using telsaVan;
 using telsaVan.Business;
@@ -139,25 +142,88 @@ namespace telsaVan.Tests
             Assert.Equal(5.50m, lcl_Info.PhotoSize);
         }
 
-        [Fact]
-        public void UserSettingsAreReadAndSavedAsNamedParameters()
+        /// <summary>The parameters of the logged statement that holds the given text, by name.</summary>
+        private Dictionary<string, string> Sent(string vrpStatement)
         {
-            Data("sp_mob_ConfUserSettingsGet", "name:varchar\tvalue:nvarchar",
-                "us_id\t8", "us_uz_id\t3", "de_id\t2", "pa_warehouses\t1,4", "pa_buffer\tTrue", "pa_settingspass\tNULL");
+            string lcs_Line = mcl_Server.Calls.Single(x => x.Contains(vrpStatement));
+            return Regex.Matches(lcs_Line, @"@(\w+)=(.*?)(?=, @\w+=|$)").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+        }
+
+        [Fact]
+        public void DeviceSettingsSavedAreTheOnesTheServerReadsBack()
+        {
+            Data("sp_mob_DeviceUserIdGet", "id:int", "8");
+            Start();
+
+            ClE_DeviceUser lcl_Device = ClM_DeviceUserItem.GetDeviceInformation(2);
+            lcl_Device.SubiektUserId = 3;
+            lcl_Device.DocumentExtension = "AB";
+            lcl_Device.CashMethod = true;
+            lcl_Device.Documents = "ZK,FS,";
+            lcl_Device.SettingsPass = "tajne";
+            lcl_Device.Warehouses = new[] { "1", "4" };
+            ClM_DeviceUserItem.SaveDevice(lcl_Device);
+
+            Assert.Equal(8, lcl_Device.inMobUserId);
+            Assert.Contains("@us_id=8", mcl_Server.Calls.Single(x => x.StartsWith("select us_name")));
+            Dictionary<string, string> lcd_Sent = Sent("update tb_mob_parameters set");
+            Assert.Equal("2", lcd_Sent["de_id"]);
+            Assert.Equal("1,4", lcd_Sent["pa_warehouses"]);
+            // The device reads its user's row of tb_mob_user and tb_mob_parameters through sp_mob_UserParametersList.
+            Data("sp_mob_UserParametersList", new[] { "table:varchar\tname:varchar\tvalue:varchar",
+                "tb_mob_user\tus_uz_id\t" + lcd_Sent["us_uz_id"], "tb_mob_user\tus_prefix\t" + lcd_Sent["us_prefix"] }
+                .Concat(lcd_Sent.Where(x => x.Key.StartsWith("pa_")).Select(x => "tb_mob_parameters\t" + x.Key + "\t" + x.Value)).ToArray());
+            using (SqlConnection lcl_Connection = new SqlConnection(mcl_Server.ConnectionString))
+            {
+                lcl_Connection.Open();
+                Hashtable lht_Params = (Hashtable)((Hashtable)JSON.JSON.JsonDecode(eltaVio.Cl_eltaVio.UserParametersGet(lcl_Connection, "DEV2", 2, "1.0")))["params"];
+                Assert.Equal(3, Convert.ToInt32(lht_Params["userID"]));
+                Assert.Equal("AB", lht_Params["docPrefix"]);
+                Assert.Equal(1, Convert.ToInt32(lht_Params["allowCashMethod"]));
+                Assert.Equal("ZK,FS,", lht_Params["docTypes"]);
+                Assert.Equal("tajne", lht_Params["settingsPass"]);
+            }
+        }
+
+        [Fact]
+        public void UserSettingsAreLoadedWithTheirDeviceAndADeviceWithoutUserIsOnlyUnbound()
+        {
+            Data("sp_mob_DeviceUserIdGet", "id:int", "2");
             Start();
 
             ClE_DeviceUser lcl_User = ClM_DeviceUserItem.GetUserInformations(8);
-            lcl_User.CashMethod = true;
-            ClM_DeviceUserItem.SaveUser(lcl_User);
+            ClM_DeviceUserItem.SaveDevice(new ClE_DeviceUser { DeviceId = 5 });
 
-            Assert.Equal(new[] { "1", "4" }, (string[])lcl_User.Warehouses);
-            Assert.True(lcl_User.Buffer);
-            Assert.Null(lcl_User.PassString);
-            Assert.Contains("@us_id=8", Call("sp_mob_ConfUserSettingsGet"));
-            Assert.Contains("@us_uz_id=3", Call("sp_mob_ConfUserSave"));
-            string[] lca_Saved = mcl_Server.Calls.Where(x => x.StartsWith("sp_mob_ConfUserParameterSave")).ToArray();
-            Assert.Contains(lca_Saved, x => x.Contains("@name=pa_warehouses") && x.Contains("@value=1,4"));
-            Assert.Contains(lca_Saved, x => x.Contains("@name=pa_cashmethod") && x.Contains("@value=True"));
+            Assert.Equal(2, lcl_User.DeviceId);
+            Assert.NotNull(lcl_User.AvailableCashReg);
+            Assert.Contains("@id=8, @type=0", Call("sp_mob_DeviceUserIdGet"));
+            string lcs_Saved = mcl_Server.Calls.Single(x => x.Contains("update tb_mob_device"));
+            Assert.DoesNotContain("tb_mob_parameters", lcs_Saved);
+            Assert.EndsWith("@us_id=NULL, @de_id=5", lcs_Saved);
+        }
+
+        [Fact]
+        public void NewUserIsInsertedWithItsSettingsAndDevice()
+        {
+            Start();
+
+            ClM_DeviceUserItem.SaveNewUser(new ClE_DeviceUser { inMobUserName = "Ola", DeviceId = 5, Buffer = true });
+
+            Dictionary<string, string> lcd_Sent = Sent("insert into tb_mob_user");
+            Assert.Equal("Ola", lcd_Sent["us_name"]);
+            Assert.Equal("5", lcd_Sent["de_id"]);
+            Assert.Equal("True", lcd_Sent["pa_buffer"]);
+        }
+
+        [Fact]
+        public void DeviceBindingIsCheckedThroughItsUser()
+        {
+            Start();
+            Assert.False(ClM_DeviceUserItem.CheckDeviceBinding(2));
+            Data("sp_mob_DeviceUserIdGet", "id:int", "8");
+
+            Assert.True(ClM_DeviceUserItem.CheckDeviceBinding(2));
+            Assert.Contains("@id=2, @type=1", mcl_Server.Calls.Last());
         }
 
         private sealed class ClT_ReportView : I_AddOrEditReport

@@ -2,31 +2,35 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using telsaVan.Entity;
+using telsaVan.Utilities;
 
 namespace telsaVan.Business
 {
     /// <summary>
-    /// Dane okna ustawień urządzenia/użytkownika (W_DeviceUserItem): odczyt i zapis ustawień
-    /// użytkownika mobilnego oraz słowniki do wyboru. Ustawienia są parami nazwa/wartość
-    /// (klucze pa_*), tymi samymi, które usługa odczytuje przy synchronizacji urządzenia.
+    /// Dane okna ustawień urządzenia/użytkownika (W_DeviceUserItem) oraz lista użytkowników
+    /// okien raportów i celów. Ustawienia użytkownika leżą w tb_mob_user (us_*) i w jego wierszu
+    /// tb_mob_parameters (kolumny pa_*): te same nazwy usługa odczytuje dla urządzenia przez
+    /// sp_mob_UserParametersList (006 ClM_Device.UserParametersGet); powiązanie urządzenia
+    /// z użytkownikiem to tb_mob_device.de_us_id.
     /// </summary>
-    class ClM_DeviceUserItem : Utilities.Cl_Common
+    class ClM_DeviceUserItem : Cl_Common
     {
-        #region Ustawienia
+        #region Settings
 
         /// <summary>
-        /// Klucze pa_* i pola ClE_DeviceUser, które je niosą.
+        /// Kolumny pa_* tb_mob_parameters i pola ClE_DeviceUser, z których są zapisywane. Wartości
+        /// idą jako tekst, jak w ClM_Config.SaveProfiling ("True"/"False" dla pól logicznych).
         /// </summary>
-        private static readonly Dictionary<string, Func<ClE_DeviceUser, string>> vrcGetters = new Dictionary<string, Func<ClE_DeviceUser, string>>
+        private static readonly Dictionary<string, Func<ClE_DeviceUser, string>> vrcParameters = new Dictionary<string, Func<ClE_DeviceUser, string>>
         {
             { "pa_pricelevels", x => Join(x.PriceLevels) },
             { "pa_settlements", x => Convert.ToString(x.Settlements) },
             { "pa_cubby", x => Convert.ToString(x.Cubby) },
             { "pa_buffer", x => Convert.ToString(x.Buffer) },
-            { "pa_marginvalue", x => Convert.ToString(x.MarginValue, System.Globalization.CultureInfo.InvariantCulture) },
-            { "pa_margintype", x => Convert.ToString(x.MarginType) },
+            { "pa_marginvalue", x => x.MarginValue.ToString(CultureInfo.InvariantCulture) },
             { "pa_canchangeprice", x => Convert.ToString(x.CanChangePrice) },
             { "pa_canchangesellingstrategy", x => Convert.ToString(x.CanChangeSellingStrategy) },
             { "pa_canseemargin", x => Convert.ToString(x.CanSeeMargin) },
@@ -51,8 +55,6 @@ namespace telsaVan.Business
             { "pa_customerpaymentsedit", x => Convert.ToString(x.CustomerPaymentEdit) },
             { "pa_defaultcash", x => Convert.ToString(x.DefaultCashRegister) },
             { "pa_offlinecash", x => Convert.ToString(x.OfflineCashReg) },
-            { "pa_availablecash", x => Join(x.AvailableCashReg) },
-            { "pa_autosettlements", x => Convert.ToString(x.AutoSettlements) },
             { "pa_notsyncdocsaction", x => Convert.ToString(x.NotSyncDocAction) },
             { "pa_cardpayment", x => Convert.ToString(x.CardPayment) },
             { "pa_singlecustomer", x => Convert.ToString(x.SingleCustomerId) },
@@ -60,12 +62,16 @@ namespace telsaVan.Business
             { "pa_canchangecalculationtype", x => Convert.ToString(x.CanChangeCalculationType) },
             { "pa_overwritevisittime", x => Convert.ToString(x.OverwriteVisitTime) },
             { "pa_appmodules", x => x.ApplicationModules },
+            // Usługa nie czyta ich w kodzie (czytają je procedury bazy): zapisywane pod
+            // nazwami kluczy domyślnych (pa_Margin, pa_AutoSettlements) i pól okna.
+            { "pa_margin", x => Convert.ToString(x.MarginType) },
+            { "pa_autosettlements", x => Convert.ToString(x.AutoSettlements) },
+            { "pa_availablecash", x => Join(x.AvailableCashReg) },
             { "pa_onlinepricelevels", x => x.OnlinePriceLevels },
             { "pa_warehouses", x => Join(x.Warehouses) },
             { "pa_productprofiling", x => Join(x.ProductsProfiling) },
             { "pa_customerprofiling", x => Join(x.CustomersProfiling) },
-            { "pa_color", x => x.Color },
-            { "pa_showmargin", x => Convert.ToString(x.ShowMargin) }
+            { "pa_payeddocuments", x => Convert.ToString(x.PayedDocuments) }
         };
 
         private static string Join(Array vrpValues)
@@ -73,48 +79,39 @@ namespace telsaVan.Business
             return vrpValues == null ? null : string.Join(",", vrpValues.Cast<object>());
         }
 
-        private static string[] Split(string vrpValue)
-        {
-            return string.IsNullOrEmpty(vrpValue) ? null : vrpValue.Split(',');
-        }
-
         /// <summary>
-        /// Przepisuje jedną parę nazwa/wartość na pole ClE_DeviceUser.
+        /// Przepisuje kolumnę tb_mob_user lub tb_mob_parameters na pole ClE_DeviceUser.
         /// </summary>
-        private static void SetValue(ClE_DeviceUser vrpInfo, string vrpName, string vrpValue)
+        private static void SetValue(ClE_DeviceUser vrpInfo, string vrpName, object vrpValue)
         {
             switch (vrpName)
             {
-                case "de_id": vrpInfo.DeviceId = Convert.ToInt32(vrpValue); break;
-                case "de_deviceid": vrpInfo.DeviceGUID = vrpValue; break;
-                case "de_name": vrpInfo.DeviceName = vrpValue; break;
-                case "us_id": vrpInfo.inMobUserId = Convert.ToInt32(vrpValue); break;
-                case "us_name": vrpInfo.inMobUserName = vrpValue; break;
+                case "us_name": vrpInfo.inMobUserName = Convert.ToString(vrpValue); break;
                 case "us_uz_id": vrpInfo.SubiektUserId = Convert.ToInt32(vrpValue); break;
-                case "us_prefix": vrpInfo.DocumentExtension = vrpValue; break;
-                case "uz_name": vrpInfo.SubiektUser = vrpValue; break;
-                case "pa_pricelevels": vrpInfo.PriceLevels = Split(vrpValue); break;
+                case "us_prefix": vrpInfo.DocumentExtension = Convert.ToString(vrpValue); break;
+                case "us_color": vrpInfo.Color = Convert.ToString(vrpValue); break;
+                case "pa_pricelevels": vrpInfo.PriceLevels = Convert.ToString(vrpValue).Split(','); break;
                 case "pa_settlements": vrpInfo.Settlements = Convert.ToInt16(vrpValue); break;
                 case "pa_cubby": vrpInfo.Cubby = Convert.ToBoolean(vrpValue); break;
                 case "pa_buffer": vrpInfo.Buffer = Convert.ToBoolean(vrpValue); break;
-                case "pa_marginvalue": vrpInfo.MarginValue = Convert.ToDecimal(vrpValue, System.Globalization.CultureInfo.InvariantCulture); break;
-                case "pa_margintype": vrpInfo.MarginType = Convert.ToInt32(vrpValue); break;
+                case "pa_marginvalue": vrpInfo.MarginValue = Convert.ToDecimal(vrpValue, CultureInfo.InvariantCulture); break;
                 case "pa_canchangeprice": vrpInfo.CanChangePrice = Convert.ToInt16(vrpValue); break;
                 case "pa_canchangesellingstrategy": vrpInfo.CanChangeSellingStrategy = Convert.ToBoolean(vrpValue); break;
-                case "pa_canseemargin": vrpInfo.CanSeeMargin = Convert.ToBoolean(vrpValue); break;
+                // Okno pokazuje ShowMargin, a zapisuje CanSeeMargin: oba z jednej kolumny.
+                case "pa_canseemargin": vrpInfo.CanSeeMargin = vrpInfo.ShowMargin = Convert.ToBoolean(vrpValue); break;
                 case "pa_paymentdate": vrpInfo.CanChangePaymentDate = Convert.ToBoolean(vrpValue); break;
                 case "pa_canchangediscount": vrpInfo.CanChangeDiscount = Convert.ToBoolean(vrpValue); break;
                 case "pa_ownwarehouse": vrpInfo.WarehouseID = Convert.ToInt32(vrpValue); break;
                 case "pa_defaultsellingstrategy": vrpInfo.DefaultSellingStrategy = Convert.ToInt16(vrpValue); break;
-                case "pa_maxdiscount": vrpInfo.MaxDiscount = vrpValue; break;
+                case "pa_maxdiscount": vrpInfo.MaxDiscount = Convert.ToString(vrpValue); break;
                 case "pa_buffersetnumber": vrpInfo.SetNumberInBuffer = Convert.ToBoolean(vrpValue); break;
-                case "pa_doctypes": vrpInfo.Documents = vrpValue; break;
+                case "pa_doctypes": vrpInfo.Documents = Convert.ToString(vrpValue); break;
                 case "pa_onetimeproduct": vrpInfo.OneTimeProduct = Convert.ToBoolean(vrpValue); break;
                 case "pa_bufferdelete": vrpInfo.CanDeleteFromBuffer = Convert.ToBoolean(vrpValue); break;
                 case "pa_cashmethod": vrpInfo.CashMethod = Convert.ToBoolean(vrpValue); break;
                 case "pa_phoneadd": vrpInfo.PhonesAdd = Convert.ToBoolean(vrpValue); break;
                 case "pa_phoneedit": vrpInfo.PhonesEdit = Convert.ToBoolean(vrpValue); break;
-                case "pa_settingspass": vrpInfo.PassString = vrpValue; break;
+                case "pa_settingspass": vrpInfo.PassString = Convert.ToString(vrpValue); break;
                 case "pa_customeredit": vrpInfo.CustomerEdit = Convert.ToBoolean(vrpValue); break;
                 case "pa_customeradd": vrpInfo.CustomerAdd = Convert.ToBoolean(vrpValue); break;
                 case "pa_attributesedit": vrpInfo.CustomerAttrEdit = Convert.ToBoolean(vrpValue); break;
@@ -123,120 +120,137 @@ namespace telsaVan.Business
                 case "pa_customerpaymentsedit": vrpInfo.CustomerPaymentEdit = Convert.ToBoolean(vrpValue); break;
                 case "pa_defaultcash": vrpInfo.DefaultCashRegister = Convert.ToInt32(vrpValue); break;
                 case "pa_offlinecash": vrpInfo.OfflineCashReg = Convert.ToInt32(vrpValue); break;
-                case "pa_availablecash": vrpInfo.AvailableCashReg = vrpValue.Split(','); break;
-                case "pa_autosettlements": vrpInfo.AutoSettlements = Convert.ToBoolean(vrpValue); break;
                 case "pa_notsyncdocsaction": vrpInfo.NotSyncDocAction = Convert.ToInt16(vrpValue); break;
                 case "pa_cardpayment": vrpInfo.CardPayment = Convert.ToBoolean(vrpValue); break;
                 case "pa_singlecustomer": vrpInfo.SingleCustomerId = Convert.ToInt32(vrpValue); break;
                 case "pa_notsyncdocsexitaction": vrpInfo.NotSyncDocsExitAction = Convert.ToInt16(vrpValue); break;
                 case "pa_canchangecalculationtype": vrpInfo.CanChangeCalculationType = Convert.ToBoolean(vrpValue); break;
                 case "pa_overwritevisittime": vrpInfo.OverwriteVisitTime = Convert.ToBoolean(vrpValue); break;
-                case "pa_appmodules": vrpInfo.ApplicationModules = vrpValue; break;
-                case "pa_onlinepricelevels": vrpInfo.OnlinePriceLevels = vrpValue; break;
-                case "pa_warehouses": vrpInfo.Warehouses = Split(vrpValue); break;
-                case "pa_productprofiling": vrpInfo.ProductsProfiling = Split(vrpValue); break;
-                case "pa_customerprofiling": vrpInfo.CustomersProfiling = Split(vrpValue); break;
-                case "pa_color": vrpInfo.Color = vrpValue; break;
-                case "pa_showmargin": vrpInfo.ShowMargin = Convert.ToBoolean(vrpValue); break;
+                case "pa_appmodules": vrpInfo.ApplicationModules = Convert.ToString(vrpValue); break;
+                case "pa_margin": vrpInfo.MarginType = Convert.ToInt32(vrpValue); break;
+                case "pa_autosettlements": vrpInfo.AutoSettlements = Convert.ToBoolean(vrpValue); break;
+                case "pa_availablecash": vrpInfo.AvailableCashReg = Convert.ToString(vrpValue).Split(','); break;
+                case "pa_onlinepricelevels": vrpInfo.OnlinePriceLevels = Convert.ToString(vrpValue); break;
+                case "pa_warehouses": vrpInfo.Warehouses = Convert.ToString(vrpValue).Split(','); break;
+                case "pa_productprofiling": vrpInfo.ProductsProfiling = Convert.ToString(vrpValue).Split(','); break;
+                case "pa_customerprofiling": vrpInfo.CustomersProfiling = Convert.ToString(vrpValue).Split(','); break;
+                case "pa_payeddocuments": vrpInfo.PayedDocuments = Convert.ToInt32(vrpValue); break;
             }
         }
 
         /// <summary>
-        /// Odczyt ustawień: urządzenia (i jego użytkownika) albo użytkownika (i jego urządzenia).
-        /// Wiersze name/value; pusta wartość zostawia domyślną wartość pola.
+        /// Wczytuje wiersz tb_mob_user i wiersz tb_mob_parameters użytkownika.
         /// </summary>
-        private static ClE_DeviceUser GetSettings(int? vrpDeviceId, int? vrpUserId)
+        private static void ReadUser(ClE_DeviceUser vrpInfo)
         {
-            ClE_DeviceUser vrlInfo = new ClE_DeviceUser();
-            // Bez zapisanej listy kas okno i tak przegląda AvailableCashReg.
-            vrlInfo.AvailableCashReg = new string[0];
             using (SqlConnection vrlConnection = new SqlConnection(GetConnectionString()))
-            using (SqlCommand vrlCommand = new SqlCommand("sp_mob_ConfUserSettingsGet", vrlConnection) { CommandType = CommandType.StoredProcedure })
+            using (SqlCommand vrlCommand = new SqlCommand("select us_name, us_uz_id, us_prefix, us_color from tb_mob_user where us_id = @us_id; "
+                + "select " + string.Join(", ", vrcParameters.Keys) + " from tb_mob_parameters where pa_us_id = @us_id", vrlConnection))
             {
-                vrlCommand.Parameters.Add(new SqlParameter("@de_id", SqlDbType.Int) { Value = (object)vrpDeviceId ?? DBNull.Value });
-                vrlCommand.Parameters.Add(new SqlParameter("@us_id", SqlDbType.Int) { Value = (object)vrpUserId ?? DBNull.Value });
+                vrlCommand.Parameters.Add(new SqlParameter("@us_id", SqlDbType.Int) { Value = vrpInfo.inMobUserId });
                 vrlConnection.Open();
                 using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
                 {
-                    while (vrlReader.Read())
+                    do
                     {
-                        if (vrlReader["name"] != DBNull.Value && vrlReader["value"] != DBNull.Value)
-                            SetValue(vrlInfo, Convert.ToString(vrlReader["name"]), Convert.ToString(vrlReader["value"]));
+                        while (vrlReader.Read())
+                            for (int i = 0; i < vrlReader.FieldCount; i++)
+                                if (!vrlReader.IsDBNull(i))
+                                    SetValue(vrpInfo, vrlReader.GetName(i), vrlReader.GetValue(i));
                     }
+                    while (vrlReader.NextResult());
                 }
             }
+        }
+
+        /// <summary>
+        /// Ustawienia urządzenia: jego użytkownika (sp_mob_DeviceUserIdGet) i ustawienia tego użytkownika.
+        /// </summary>
+        internal static ClE_DeviceUser GetDeviceInformation(int vrpDeviceId)
+        {
+            // Okno przegląda AvailableCashReg także wtedy, gdy lista nie była zapisana.
+            ClE_DeviceUser vrlInfo = new ClE_DeviceUser { DeviceId = vrpDeviceId, AvailableCashReg = new string[0] };
+            vrlInfo.inMobUserId = Math.Max(ClM_Privileges.GetDeviceUser(vrpDeviceId), 0);
+            if (vrlInfo.inMobUserId > 0)
+                ReadUser(vrlInfo);
             return vrlInfo;
         }
 
-        internal static ClE_DeviceUser GetDeviceInformation(int vrpDeviceId)
-        {
-            return GetSettings(vrpDeviceId, null);
-        }
-
+        /// <summary>
+        /// Ustawienia użytkownika i jego urządzenie (sp_mob_DeviceUserIdGet).
+        /// </summary>
         internal static ClE_DeviceUser GetUserInformations(int vrpUserId)
         {
-            return GetSettings(null, vrpUserId);
+            ClE_DeviceUser vrlInfo = new ClE_DeviceUser { inMobUserId = vrpUserId, AvailableCashReg = new string[0] };
+            vrlInfo.DeviceId = ClM_Privileges.GetUserDevice(vrpUserId);
+            ReadUser(vrlInfo);
+            return vrlInfo;
         }
 
         /// <summary>
-        /// Zapisuje użytkownika (nazwa tylko gdy podana, użytkownik systemu, prefiks, urządzenie)
-        /// i wszystkie jego ustawienia pa_*. Zwraca identyfikator użytkownika (nowy dla 0).
+        /// Zapisuje w jednej partii: użytkownika (nowego lub istniejącego; nazwa zostaje, gdy nie
+        /// podana), jego wiersz tb_mob_parameters i powiązanie z urządzeniem DeviceId (inne
+        /// urządzenie użytkownika traci powiązanie). Bez użytkownika urządzenie zostaje bez
+        /// powiązania. Zwraca identyfikator użytkownika.
         /// </summary>
-        private static int SaveSettings(ClE_DeviceUser vrpInfo, int vrpUserId)
+        private static int Save(ClE_DeviceUser vrpInfo, bool vrpNewUser)
         {
-            using (SqlConnection vrlConnection = new SqlConnection(GetConnectionString()))
-            {
-                vrlConnection.Open();
-                using (SqlTransaction vrlTransaction = vrlConnection.BeginTransaction())
-                {
-                    SqlParameter vrlUserId = new SqlParameter("@us_id", SqlDbType.Int) { Value = vrpUserId, Direction = ParameterDirection.InputOutput };
-                    using (SqlCommand vrlCommand = new SqlCommand("sp_mob_ConfUserSave", vrlConnection, vrlTransaction) { CommandType = CommandType.StoredProcedure })
-                    {
-                        vrlCommand.Parameters.Add(vrlUserId);
-                        vrlCommand.Parameters.Add(new SqlParameter("@us_name", SqlDbType.VarChar) { Value = (object)vrpInfo.inMobUserName ?? DBNull.Value });
-                        vrlCommand.Parameters.Add(new SqlParameter("@us_uz_id", SqlDbType.Int) { Value = vrpInfo.SubiektUserId });
-                        vrlCommand.Parameters.Add(new SqlParameter("@us_prefix", SqlDbType.VarChar) { Value = (object)vrpInfo.DocumentExtension ?? DBNull.Value });
-                        vrlCommand.Parameters.Add(new SqlParameter("@de_id", SqlDbType.Int) { Value = vrpInfo.DeviceId });
-                        vrlCommand.ExecuteNonQuery();
-                    }
-                    int vrlId = Convert.ToInt32(vrlUserId.Value);
+            string vrlSql = string.Empty;
+            bool vrlUser = vrpNewUser || vrpInfo.inMobUserId > 0;
+            if (vrpNewUser)
+                vrlSql = "insert into tb_mob_user (us_name, us_uz_id, us_prefix, us_color) values (@us_name, @us_uz_id, @us_prefix, @us_color); "
+                    + "set @us_id = scope_identity(); ";
+            else if (vrlUser)
+                vrlSql = "update tb_mob_user set us_name = isnull(@us_name, us_name), us_uz_id = @us_uz_id, us_prefix = @us_prefix, us_color = @us_color where us_id = @us_id; ";
+            if (vrlUser)
+                vrlSql += "if not exists (select 1 from tb_mob_parameters where pa_us_id = @us_id) insert into tb_mob_parameters (pa_us_id) values (@us_id); "
+                    + "update tb_mob_parameters set " + string.Join(", ", vrcParameters.Keys.Select(x => x + " = @" + x)) + " where pa_us_id = @us_id; ";
+            vrlSql += "update tb_mob_device set de_us_id = null where de_us_id = @us_id and de_id <> @de_id; "
+                + "update tb_mob_device set de_us_id = @us_id where de_id = @de_id";
 
-                    foreach (var vrlItem in vrcGetters)
-                    {
-                        using (SqlCommand vrlCommand = new SqlCommand("sp_mob_ConfUserParameterSave", vrlConnection, vrlTransaction) { CommandType = CommandType.StoredProcedure })
-                        {
-                            vrlCommand.Parameters.Add(new SqlParameter("@us_id", SqlDbType.Int) { Value = vrlId });
-                            vrlCommand.Parameters.Add(new SqlParameter("@name", SqlDbType.VarChar) { Value = vrlItem.Key });
-                            vrlCommand.Parameters.Add(new SqlParameter("@value", SqlDbType.VarChar) { Value = (object)vrlItem.Value(vrpInfo) ?? DBNull.Value });
-                            vrlCommand.ExecuteNonQuery();
-                        }
-                    }
-                    vrlTransaction.Commit();
-                    return vrlId;
+            using (SqlConnection vrlConnection = new SqlConnection(GetConnectionString()))
+            using (SqlCommand vrlCommand = new SqlCommand(vrlSql, vrlConnection))
+            {
+                SqlParameter vrlUserId = new SqlParameter("@us_id", SqlDbType.Int) { Direction = ParameterDirection.InputOutput };
+                vrlUserId.Value = vrlUser ? (object)vrpInfo.inMobUserId : DBNull.Value;
+                vrlCommand.Parameters.Add(vrlUserId);
+                vrlCommand.Parameters.Add(new SqlParameter("@de_id", SqlDbType.Int) { Value = vrpInfo.DeviceId });
+                if (vrlUser)
+                {
+                    vrlCommand.Parameters.Add(new SqlParameter("@us_name", SqlDbType.VarChar) { Value = (object)vrpInfo.inMobUserName ?? DBNull.Value });
+                    vrlCommand.Parameters.Add(new SqlParameter("@us_uz_id", SqlDbType.Int) { Value = vrpInfo.SubiektUserId });
+                    vrlCommand.Parameters.Add(new SqlParameter("@us_prefix", SqlDbType.VarChar) { Value = (object)vrpInfo.DocumentExtension ?? DBNull.Value });
+                    vrlCommand.Parameters.Add(new SqlParameter("@us_color", SqlDbType.VarChar) { Value = (object)vrpInfo.Color ?? DBNull.Value });
+                    foreach (var vrlItem in vrcParameters)
+                        vrlCommand.Parameters.Add(new SqlParameter("@" + vrlItem.Key, SqlDbType.VarChar) { Value = (object)vrlItem.Value(vrpInfo) ?? DBNull.Value });
                 }
+                vrlConnection.Open();
+                vrlCommand.ExecuteNonQuery();
+                return vrlUserId.Value == DBNull.Value ? 0 : Convert.ToInt32(vrlUserId.Value);
             }
         }
 
         /// <summary>
-        /// Okno urządzenia: ustawienia należą do wybranego użytkownika inMobilus.
+        /// Okno urządzenia: ustawienia należą do użytkownika wybranego dla urządzenia DeviceId.
         /// </summary>
         internal static void SaveDevice(ClE_DeviceUser vrpInfo)
         {
-            SaveSettings(vrpInfo, vrpInfo.inMobUserId);
+            Save(vrpInfo, false);
         }
 
         internal static void SaveUser(ClE_DeviceUser vrpInfo)
         {
-            SaveSettings(vrpInfo, vrpInfo.inMobUserId);
+            Save(vrpInfo, false);
         }
 
         internal static int SaveNewUser(ClE_DeviceUser vrpInfo)
         {
-            return SaveSettings(vrpInfo, 0);
+            return Save(vrpInfo, true);
         }
 
         /// <summary>
-        /// Domyślne ustawienia nowego użytkownika: parametry programu (pa_prid = 28) po nazwie.
+        /// Ustawienia domyślne nowego użytkownika: parametry programu (pa_prid = 28) po nazwie
+        /// (pa_Buffer, pa_Cubby, pa_OrderReservation, pa_Margin, pa_AutoSettlements...).
         /// </summary>
         internal static Dictionary<string, string> DefaultsGet()
         {
@@ -248,17 +262,15 @@ namespace telsaVan.Business
                 using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
                 {
                     while (vrlReader.Read())
-                    {
                         if (vrlReader["pa_nazwa"] != DBNull.Value)
                             vrlDefaults[Convert.ToString(vrlReader["pa_nazwa"])] = Convert.ToString(vrlReader["pa_wartosc"]);
-                    }
                 }
             }
             return vrlDefaults;
         }
 
         /// <summary>
-        /// Czy urządzenie jest już przypisane do użytkownika.
+        /// Czy urządzenie jest przypisane do użytkownika.
         /// </summary>
         internal static bool CheckDeviceBinding(int vrpDeviceId)
         {
@@ -266,7 +278,7 @@ namespace telsaVan.Business
         }
 
         /// <summary>
-        /// Czy użytkownik jest już przypisany do urządzenia.
+        /// Czy użytkownik jest przypisany do urządzenia.
         /// </summary>
         internal static bool CheckUserBinding(int vrpUserId)
         {
@@ -275,54 +287,34 @@ namespace telsaVan.Business
 
         #endregion
 
-        #region Słowniki
+        #region Dictionaries
 
         /// <summary>
-        /// Lista wielokrotnego wyboru: trzy pozycje nagłówka ("liczba", "&lt;żaden&gt;",
-        /// "&lt;wszystkie&gt;"), potem pozycje słownika; DicType wskazuje listę w oknie.
+        /// DicType wskazuje oknu listę, której nagłówek ("Wybrano x z y") odświeżyć.
+        /// </summary>
+        private static List<ClE_DictionaryObject> Tagged(string vrpDicType, List<ClE_DictionaryObject> vrpItems)
+        {
+            foreach (ClE_DictionaryObject vrlItem in vrpItems)
+                vrlItem.DicType = vrpDicType;
+            return vrpItems;
+        }
+
+        /// <summary>
+        /// Trzy pozycje nagłówka ("liczba", "&lt;żaden&gt;", "&lt;wszystkie&gt;"), jak w listach ClM_Target.
         /// </summary>
         private static List<ClE_DictionaryObject> WithHeader(string vrpDicType, IEnumerable<ClE_DictionaryObject> vrpItems)
         {
             List<ClE_DictionaryObject> vrlList = new List<ClE_DictionaryObject>();
-            vrlList.Add(new ClE_DictionaryObject { ObjectId = -100, PrimaryName = "liczba", Curr = vrlList, DicType = vrpDicType });
-            vrlList.Add(new ClE_DictionaryObject { ObjectId = -99, PrimaryName = "<żaden>", Curr = vrlList, DicType = vrpDicType });
-            vrlList.Add(new ClE_DictionaryObject { ObjectId = -98, PrimaryName = "<wszystkie>", Curr = vrlList, DicType = vrpDicType });
-            foreach (ClE_DictionaryObject vrlItem in vrpItems)
-            {
-                vrlItem.DicType = vrpDicType;
-                vrlList.Add(vrlItem);
-            }
-            return vrlList;
-        }
-
-        /// <summary>
-        /// Pozycje sp_mob_DictionariesList danego typu (kolumny Id, Name).
-        /// </summary>
-        private static List<ClE_DictionaryObject> DictionaryList(short vrpDicType)
-        {
-            List<ClE_DictionaryObject> vrlList = new List<ClE_DictionaryObject>();
-            using (SqlConnection vrlConnection = new SqlConnection(GetConnectionString()))
-            using (SqlCommand vrlCommand = new SqlCommand("sp_mob_DictionariesList", vrlConnection) { CommandType = CommandType.StoredProcedure })
-            {
-                vrlCommand.Parameters.Add(new SqlParameter("@dictype", SqlDbType.SmallInt) { Value = vrpDicType });
-                vrlConnection.Open();
-                using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
-                {
-                    while (vrlReader.Read())
-                    {
-                        ClE_DictionaryObject vrlItem = new ClE_DictionaryObject();
-                        if (vrlReader["Id"] != DBNull.Value) vrlItem.ObjectId = Convert.ToInt32(vrlReader["Id"]);
-                        if (vrlReader["Name"] != DBNull.Value) vrlItem.PrimaryName = Convert.ToString(vrlReader["Name"]);
-                        vrlList.Add(vrlItem);
-                    }
-                }
-            }
-            return vrlList;
+            vrlList.Add(new ClE_DictionaryObject { ObjectId = -100, PrimaryName = "liczba", Curr = vrlList });
+            vrlList.Add(new ClE_DictionaryObject { ObjectId = -99, PrimaryName = "<żaden>", Curr = vrlList });
+            vrlList.Add(new ClE_DictionaryObject { ObjectId = -98, PrimaryName = "<wszystkie>", Curr = vrlList });
+            vrlList.AddRange(vrpItems);
+            return Tagged(vrpDicType, vrlList);
         }
 
         internal static List<ClE_DictionaryObject> GetWarehouses()
         {
-            return WithHeader("Warehouse", DictionaryList(1));
+            return Tagged("Warehouse", ClM_Target.WarehousesList());
         }
 
         /// <summary>
@@ -330,7 +322,7 @@ namespace telsaVan.Business
         /// </summary>
         internal static List<ClE_DictionaryObject> GetCustomers()
         {
-            return WithHeader("Customer", DictionaryList(17));
+            return Tagged("Customer", ClM_Target.CustomerAttributesList());
         }
 
         /// <summary>
@@ -338,7 +330,7 @@ namespace telsaVan.Business
         /// </summary>
         internal static List<ClE_DictionaryObject> GetProducts()
         {
-            return WithHeader("Product", DictionaryList(16));
+            return Tagged("Product", ClM_Target.ProductAttributesList());
         }
 
         internal static List<ClE_DictionaryObject> GetSubiektUsers()
@@ -348,56 +340,65 @@ namespace telsaVan.Business
 
         internal static List<ClE_DictionaryObject> GetinMobilusUsers()
         {
-            List<ClE_DictionaryObject> vrlUsers = new List<ClE_DictionaryObject>();
-            using (SqlConnection vrlConnection = new SqlConnection(GetConnectionString()))
-            using (SqlCommand vrlCommand = new SqlCommand("SELECT us_Id[Id], us_Name[Name] FROM tb_mob_user", vrlConnection))
-            {
-                vrlConnection.Open();
-                using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
-                {
-                    while (vrlReader.Read())
-                    {
-                        ClE_DictionaryObject vrlUser = new ClE_DictionaryObject();
-                        if (vrlReader["Id"] != DBNull.Value) vrlUser.ObjectId = Convert.ToInt32(vrlReader["Id"]);
-                        if (vrlReader["Name"] != DBNull.Value) vrlUser.PrimaryName = Convert.ToString(vrlReader["Name"]);
-                        vrlUsers.Add(vrlUser);
-                    }
-                }
-            }
-            return vrlUsers;
+            return ClM_Users.GetUsersList().Select(x => new ClE_DictionaryObject { ObjectId = x.UserId, PrimaryName = x.UserName }).ToList();
         }
 
         internal static List<ClE_DictionaryObject> GetDevices()
         {
-            return ClM_Devices.GetDevicesList()
-                .Select(x => new ClE_DictionaryObject { ObjectId = x.DeviceId, PrimaryName = x.DeviceGUID, SecondaryName = x.DeviceName })
-                .ToList();
+            return ClM_Devices.GetDevicesList().Select(x => new ClE_DictionaryObject { ObjectId = x.DeviceId, PrimaryName = x.DeviceGUID, SecondaryName = x.DeviceName }).ToList();
+        }
+
+        /// <summary>
+        /// Poziomy cen systemu z konfiguracji (jak w UC_Config).
+        /// </summary>
+        private static List<ClE_DictionaryObject> PriceLevels()
+        {
+            return GetSystem() == "Nexo" ? ClM_Config.GetPriceLevelsNexo(GetConnectionString()) : ClM_Config.GetPriceLevels(GetConnectionString());
         }
 
         internal static List<ClE_DictionaryObject> GetPriceLevels()
         {
-            return WithHeader("Price", ClM_Config.GetPriceLevels(GetConnectionString()));
+            return WithHeader("Price", PriceLevels());
         }
 
         internal static List<ClE_DictionaryObject> GetOnLinePriceLevels()
         {
-            return WithHeader("OnlinePrice", ClM_Config.GetPriceLevels(GetConnectionString()));
+            return WithHeader("OnlinePrice", PriceLevels());
         }
 
         /// <summary>
-        /// Kasy (słownik typu 18).
+        /// Kasy z sp_mob_CashRegistersList (kolumny ks_*, jak w 006 ClM_CashRegister), bez
+        /// urządzenia: wszystkie.
         /// </summary>
         internal static List<ClE_DictionaryObject> GetCashRegisters()
         {
-            return WithHeader("Cash", DictionaryList(18));
+            List<ClE_DictionaryObject> vrlCash = new List<ClE_DictionaryObject>();
+            using (SqlConnection vrlConnection = new SqlConnection(GetConnectionString()))
+            using (SqlCommand vrlCommand = new SqlCommand("sp_mob_CashRegistersList", vrlConnection) { CommandType = CommandType.StoredProcedure })
+            {
+                vrlCommand.Parameters.Add(new SqlParameter("@device_id", SqlDbType.VarChar) { Value = DBNull.Value });
+                vrlCommand.Parameters.Add(new SqlParameter("@numberofrecords", SqlDbType.Int) { Value = int.MaxValue });
+                vrlConnection.Open();
+                using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
+                {
+                    while (vrlReader.Read())
+                        vrlCash.Add(new ClE_DictionaryObject
+                        {
+                            ObjectId = Convert.ToInt32(vrlReader["ks_id"]),
+                            PrimaryName = Convert.ToString(vrlReader["ks_nazwa"]),
+                            SecondaryName = Convert.ToString(vrlReader["ks_symbol"])
+                        });
+                }
+            }
+            return WithHeader("Cash", vrlCash);
         }
 
         /// <summary>
-        /// Kontrahenci do wyboru jako jedyny kontrahent użytkownika.
+        /// Kontrahenci do wyboru jako jedyny kontrahent użytkownika (bez pozycji nagłówka).
         /// </summary>
         internal static List<ClE_DictionaryObject> GetSingleCustomers()
         {
-            return DictionaryList(12);
+            return ClM_Target.CustomersList().Where(x => x.ObjectId > -98).ToList();
         }
 
         #endregion
