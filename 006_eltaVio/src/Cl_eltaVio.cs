@@ -1558,6 +1558,39 @@ namespace eltaVio
         }
 
         /// <summary>
+        /// Returns one packet of changed calendar entries. The business call takes the device id
+        /// before the record count.
+        /// </summary>
+        public static string ListCalendarChanges(SqlConnection vrpConnection,
+                                                 int vrpNumberOfRecords,
+                                                 int vrpPacketNumber,
+                                                 long vrpTimestamp,
+                                                 string vrpDeviceId)
+        {
+            return ClM_Calendar.ConvertToJSON(ClM_Calendar.sp_mob_CalendarChangesList(vrpConnection, vrpDeviceId, vrpNumberOfRecords, vrpPacketNumber, vrpTimestamp));
+        }
+
+        /// <summary>
+        /// Acknowledges a packet of calendar changes keyed on "zd_Id" and "zadanie", as counted by
+        /// GetCalendarChangesCount.
+        /// </summary>
+        public static void CalendarChangesOK(SqlConnection vrpConnection,
+                                      int vrpNumberOfRecords,
+                                      string vrpDeviceId, int vrpPacketNumber, long vrpTimestamp)
+        {
+            MobileBase.Buisness.ClM_Object.ProcedureModifiedOK(vrpConnection, vrpNumberOfRecords, vrpDeviceId, "zd_Id", "zadanie", null, vrpPacketNumber, vrpTimestamp);
+        }
+
+        /// <summary>
+        /// Closes the calendar change transfer for this timestamp.
+        /// </summary>
+        public static void CalendarChangesEND(SqlConnection vrpConnection,
+                                            string vrpDeviceId, long vrpTimestamp)
+        {
+            MobileBase.Buisness.ClM_Object.ProcedureModifiedEND(vrpConnection, vrpDeviceId, vrpTimestamp, "zd_Id", "zadanie", null);
+        }
+
+        /// <summary>
         /// VAT changes are counted on "vat_Id".
         /// </summary>
         public static string GetVatChangesCount(SqlConnection vrpConnection, string vrpDeviceId, int vrpPacketSize)

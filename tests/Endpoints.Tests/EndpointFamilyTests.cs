@@ -173,6 +173,30 @@ namespace Endpoints.Tests
         }
 
         [Fact]
+        public void Calendar_changes_are_confirmed_on_zadanie_then_listed_and_ended()
+        {
+            int lci_Mark = TestEnvironment.Sql.Calls.Count;
+            ArrayList lcl_Packet = (ArrayList)Call("getCalendarChangePacket", "DEV-CAL", new Hashtable { { "number", 1 }, { "changesTimestamp", 66 } })["data"];
+            Hashtable lch_Entry = (Hashtable)lcl_Packet[0];
+            Assert.Equal(31, Convert.ToInt32(lch_Entry["ts_id"]));
+            Assert.Equal("Spotkanie", lch_Entry["ts_title"]);
+            Assert.Equal(1, Convert.ToInt32(lch_Entry["syncType"]));
+            // A deletion (operation 0) goes out as id with syncType 0.
+            Assert.Equal(32, Convert.ToInt32(((Hashtable)lcl_Packet[1])["id"]));
+            Assert.Equal(0, Convert.ToInt32(((Hashtable)lcl_Packet[1])["syncType"]));
+            string[] lca_Calls = TestEnvironment.SqlCallsFrom(lci_Mark);
+            int lci_OK = Array.FindIndex(lca_Calls, c => c.StartsWith("sp_mob_ChangesOK ") && c.Contains("zd_Id") && c.Contains("zadanie"));
+            Assert.InRange(lci_OK, 0, Index(lca_Calls, "sp_mob_CalendarChangesList") - 1);
+            Assert.Contains(lca_Calls, c => c.StartsWith("sp_mob_CalendarChangesList") && c.Contains("@timestamp=66"));
+
+            lci_Mark = TestEnvironment.Sql.Calls.Count;
+            Call("getCalendarChangePacket", "DEV-CAL", new Hashtable { { "number", -1 }, { "changesTimestamp", 66 } });
+            lca_Calls = TestEnvironment.SqlCallsFrom(lci_Mark);
+            Assert.Contains(lca_Calls, c => c.StartsWith("sp_mob_ChangesEND") && c.Contains("zadanie"));
+            Assert.Equal(-1, Index(lca_Calls, "sp_mob_CalendarChangesList"));
+        }
+
+        [Fact]
         public void Messages_are_listed_and_acknowledged()
         {
             Hashtable lch_Message = (Hashtable)((ArrayList)Call("getMessages", "DEV-MSG")["data"])[0];

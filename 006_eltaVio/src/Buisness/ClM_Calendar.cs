@@ -39,6 +39,8 @@ namespace eltaVio.Buisness
                         while (vrlReader.Read())
                         {
                             vrlCalendar = new Entity.ClE_Calendar();
+                            // A full list marks every entry with SyncType 1, as the flag lists do.
+                            vrlCalendar.SyncType = 1;
                             if (vrlReader["zd_Id"] != System.DBNull.Value)
                             {
                                 vrlCalendar.Id = Convert.ToInt32(vrlReader["zd_Id"]);
@@ -135,7 +137,144 @@ namespace eltaVio.Buisness
             }
         }
         /// <summary>
-        /// Each calendar entry becomes one JSON object with a fixed key set. Dates go through
+        /// Reads calendar entries changed since vrpTimestamp, one packet at a time. It maps columns
+        /// like sp_mob_CalendarList and takes SyncType from db_operationtype (0 deletion, 1 upsert).
+        /// </summary>
+        internal static List<Entity.ClE_Calendar> sp_mob_CalendarChangesList(SqlConnection vrpConnection, string vrpDeviceId, int vrpNumOfRecords, int vrpPacketNumber, long vrpTimestamp)
+        {
+            try
+            {
+                SqlCommand vrlCommand = new SqlCommand("sp_mob_CalendarChangesList");
+                vrlCommand.CommandType = CommandType.StoredProcedure;
+                vrlCommand.Connection = vrpConnection;
+                using (vrlCommand)
+                {
+                    List<Entity.ClE_Calendar> vrlCalendarList = new List<Entity.ClE_Calendar>();
+                    // One new entity is created per row, so list items never share an instance.
+                    Entity.ClE_Calendar vrlCalendar = null ;
+                    SqlParameter vrlDeviceId = new SqlParameter("@device_id", SqlDbType.VarChar);
+                    vrlDeviceId.Direction = ParameterDirection.Input;
+                    vrlDeviceId.Value = vrpDeviceId;
+                    SqlParameter vrlNumberOfRecords = new SqlParameter("@numberofrecords", SqlDbType.Int);
+                    vrlNumberOfRecords.Direction = ParameterDirection.Input;
+                    vrlNumberOfRecords.Value = vrpNumOfRecords;
+                    SqlParameter vrlPacketNumber = new SqlParameter("@packetnumber", SqlDbType.Int);
+                    vrlPacketNumber.Direction = ParameterDirection.Input;
+                    vrlPacketNumber.Value = vrpPacketNumber;
+                    SqlParameter vrlTimestamp = new SqlParameter("@timestamp", SqlDbType.BigInt);
+                    vrlTimestamp.Direction = ParameterDirection.Input;
+                    vrlTimestamp.Value = vrpTimestamp;
+                    vrlCommand.Parameters.Add(vrlDeviceId);
+                    vrlCommand.Parameters.Add(vrlNumberOfRecords);
+                    vrlCommand.Parameters.Add(vrlPacketNumber);
+                    vrlCommand.Parameters.Add(vrlTimestamp);
+                    using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
+                    {
+                        while (vrlReader.Read())
+                        {
+                            vrlCalendar = new Entity.ClE_Calendar();
+                            if (vrlReader["zd_Id"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Id = Convert.ToInt32(vrlReader["zd_Id"]);
+                            }
+                            if (vrlReader["zd_Poczatek"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Begin = Convert.ToDateTime(vrlReader["zd_Poczatek"]);
+                            }
+                            if (vrlReader["zd_Koniec"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.End = Convert.ToDateTime(vrlReader["zd_Koniec"]);
+                            }
+                            if (vrlReader["zd_Uwagi"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Comment = Convert.ToString(vrlReader["zd_Uwagi"]);
+                            }
+                            if (vrlReader["zd_Lokalizacja"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Localisation = Convert.ToString(vrlReader["zd_Lokalizacja"]);
+                            }
+                            if (vrlReader["zd_Status"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Status = Convert.ToInt32(vrlReader["zd_Status"]);
+                            }
+                            else
+                            {
+                                // A NULL status is stored as -1, which sets it apart from a real
+                                // status 0 on the device.
+                                vrlCalendar.Status = -1;
+                            }
+                            if (vrlReader["zd_Temat"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Topic = Convert.ToString(vrlReader["zd_Temat"]);
+                            }
+                            if (vrlReader["zd_Interwal"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Interval = Convert.ToInt32(vrlReader["zd_Interwal"]);
+                            }
+                            if (vrlReader["zd_CoIle"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.HowOften = Convert.ToInt32(vrlReader["zd_CoIle"]);
+                            }
+                            if (vrlReader["zd_Robocze"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Workdays = Convert.ToBoolean(vrlReader["zd_Robocze"]);
+                            }
+                            if (vrlReader["zd_DniTygodnia"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Weekdays = Convert.ToInt32(vrlReader["zd_DniTygodnia"]);
+                            }
+                            if (vrlReader["zd_DzienMiesiaca"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.MontDay = Convert.ToInt32(vrlReader["zd_DzienMiesiaca"]);
+                            }
+                            if (vrlReader["zd_DefinicjaZlozona"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.CombinedDefinition = Convert.ToBoolean(vrlReader["zd_DefinicjaZlozona"]);
+                            }
+                            if (vrlReader["zd_DzienPorzadek"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.DayOrder = Convert.ToInt32(vrlReader["zd_DzienPorzadek"]);
+                            }
+                            if (vrlReader["zd_DzienRodzaj"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.DayType = Convert.ToInt32(vrlReader["zd_DzienRodzaj"]);
+                            }
+                            if (vrlReader["zd_Miesiac"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.Month = Convert.ToInt32(vrlReader["zd_Miesiac"]);
+                            }
+                            if (vrlReader["zd_RodzajPowtorzen"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.RepetitionType = Convert.ToInt32(vrlReader["zd_RodzajPowtorzen"]);
+                            }
+                            if (vrlReader["zd_IlePowtorzen"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.HowManyRepetitions = Convert.ToInt32(vrlReader["zd_IlePowtorzen"]);
+                            }
+                            if (vrlReader["zd_KoniecPowtorzen"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.EndRepetition = Convert.ToDateTime(vrlReader["zd_KoniecPowtorzen"]);
+                            }
+                            if (vrlReader["db_operationtype"] != System.DBNull.Value)
+                            {
+                                vrlCalendar.SyncType = Convert.ToInt16(vrlReader["db_operationtype"]);
+                            }
+                            vrlCalendarList.Add(vrlCalendar);
+                        }
+                        vrlReader.Close();
+                    }
+                    return vrlCalendarList;
+                }
+            }
+            catch
+            {
+
+                throw;
+            }
+        }
+        /// <summary>
+        /// Each calendar entry becomes one JSON object with a fixed key set, its id under "ts_id", or
+        /// under "id" for a deletion, beside its syncType. Dates go through
         /// ConvertDateTimeToLong, so unset dates (NULL columns) are converted from the entity's
         /// default value rather than omitted.
         /// </summary>
@@ -147,7 +286,16 @@ namespace eltaVio.Buisness
                 foreach (Entity.ClE_Calendar vrlObject in vrpObjectList)
                 {
                     Hashtable vrlSingleTable = new Hashtable();
-                    vrlSingleTable.Add("ts_id", vrlObject.Id);
+                    // A deletion (SyncType 0) goes out under "id", any other entry under "ts_id".
+                    if (vrlObject.SyncType == 0)
+                    {
+                        vrlSingleTable.Add("id", vrlObject.Id);
+                    }
+                    else
+                    {
+                        vrlSingleTable.Add("ts_id", vrlObject.Id);
+                    }
+                    vrlSingleTable.Add("syncType", vrlObject.SyncType);
                     vrlSingleTable.Add("ts_start", Cl_Converter.ConvertDateTimeToLong(vrlObject.Begin));
                     vrlSingleTable.Add("ts_end", Cl_Converter.ConvertDateTimeToLong(vrlObject.End));
                     vrlSingleTable.Add("ts_desc", vrlObject.Comment);

@@ -23,5 +23,6 @@ namespace eltaVio.Entity
         public int RepetitionType { get; set; }
         public int HowManyRepetitions { get; set; }
         public DateTime EndRepetition { get; set; }
+        public short SyncType { get; set; }
     }
 }
