@@ -75,7 +75,7 @@ namespace eltaVio.Utilities
         /// The vendor server's address: the appSettings key "LicenceServerUrl" of
         /// inMobilusHostingService.exe.config, else http://service.example/.
         /// </summary>
-        internal static string ServerAddress()
+        public static string ServerAddress()
         {
             Configuration vrlConfig = ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe"));
             KeyValueConfigurationElement vrlSetting = vrlConfig.AppSettings.Settings["LicenceServerUrl"];

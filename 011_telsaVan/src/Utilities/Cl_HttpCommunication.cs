@@ -33,7 +33,7 @@ namespace telsaVan.Utilities
                 //Buduje kopertę SOAP
                 vrlJsonString = vrcEnvelopeBegining + RC4Cipher(vrlJsonString) + vrcEnvelopeEnd;
 
-                WebRequest vrlWebRequest = WebRequest.Create(new Uri("http://service.example/"));
+                WebRequest vrlWebRequest = WebRequest.Create(new Uri(eltaVio.Utilities.Cl_HttpCommunication.ServerAddress()));
                 vrlWebRequest.Method = "POST";
                 vrlWebRequest.ContentType = "text/xml;charset=UTF-8";
 
@@ -46,7 +46,6 @@ namespace telsaVan.Utilities
 
                 using (WebResponse vrlWebResponse = vrlWebRequest.GetResponse())
                 {
-                    vrlWebRequest.GetRequestStream().Close();
                     if (vrlWebResponse != null)
                     {
                         using (StreamReader responseReader = new StreamReader(vrlWebResponse.GetResponseStream(), vrlEncoding))
