@@ -1567,7 +1567,7 @@ namespace eltaVio
                                                  long vrpTimestamp,
                                                  string vrpDeviceId)
         {
-            return ClM_Calendar.ConvertToJSON(ClM_Calendar.sp_mob_CalendarChangesList(vrpConnection, vrpDeviceId, vrpNumberOfRecords, vrpPacketNumber, vrpTimestamp));
+            return ClM_Calendar.ConvertToJSON(ClM_Calendar.sp_mob_CalendarChangesList(vrpConnection, vrpDeviceId, vrpNumberOfRecords, vrpPacketNumber, vrpTimestamp), true);
         }
 
         /// <summary>

@@ -149,17 +149,15 @@ namespace telsaVan
         /// </summary>
         private void Validate()
         {
-            CheckNumber(txtPort, 1, 65535);
-            CheckNumber(txtPhotoSize, int.MinValue, int.MaxValue);
-            CheckNumber(txtAccuracy, 0, 255);
+            CheckNumber(txtPort, int.TryParse(txtPort.Text, out _));
+            CheckNumber(txtPhotoSize, int.TryParse(txtPhotoSize.Text, out _));
+            CheckNumber(txtAccuracy, byte.TryParse(txtAccuracy.Text, out _));
         }
 
-        private void CheckNumber(TextBox vrpBox, int vrpMin, int vrpMax)
+        private void CheckNumber(TextBox vrpBox, bool vrpValid)
         {
-            int vrlValue;
-            bool vrlValid = int.TryParse(vrpBox.Text, out vrlValue) && vrlValue >= vrpMin && vrlValue <= vrpMax;
-            vrpBox.Style = (Style)FindResource(vrlValid ? "stlInput" : "stlInputError");
-            if (!vrlValid)
+            vrpBox.Style = (Style)FindResource(vrpValid ? "stlInput" : "stlInputError");
+            if (!vrpValid)
                 throw new FormatException("Niepoprawna wartość liczbowa: " + vrpBox.Text);
         }
 

@@ -2,7 +2,8 @@
 // procedure returns, read from the data folder. File "<procedure name>.txt", UTF-8, tab-separated;
 // first line the columns as name:type (int, bigint, smallint, tinyint, decimal, float, nvarchar,
 // varchar, datetime, bit, varbinary as hex), then one row per line; the literal NULL is a null;
-// datetime as yyyy-MM-dd HH:mm:ss.
+// datetime as yyyy-MM-dd HH:mm:ss. A column named "@name" holds no rows: its first row's value is
+// what the procedure sets in its output parameter @name.
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
@@ -90,42 +91,63 @@ namespace SqlServerStandIn
             }
         }
 
+        private int[] Columns { get { return Enumerable.Range(0, marr_Names.Length).Where(i => !marr_Names[i].StartsWith("@")).ToArray(); } }
+
+        /// <summary>Whether the procedure returns rows (columns other than output values).</summary>
+        internal bool HasResult { get { return Columns.Length > 0; } }
+
+        /// <summary>Writes TYPE_INFO and the value of output parameter vrpName, if the file sets it.</summary>
+        internal bool WriteOutput(BinaryWriter vrpWriter, string vrpName)
+        {
+            int lci_Column = Array.FindIndex(marr_Names, n => n.StartsWith("@") && n.Equals(vrpName, StringComparison.OrdinalIgnoreCase));
+            if (lci_Column < 0 || Rows.Count == 0)
+                return false;
+            WriteType(vrpWriter, lci_Column);
+            WriteValue(vrpWriter, lci_Column, Rows[0][lci_Column]);
+            return true;
+        }
+
         /// <summary>Writes COLMETADATA and one ROW token per row, all columns nullable.</summary>
         internal void Write(BinaryWriter vrpWriter)
         {
             vrpWriter.Write((byte)0x81);
-            vrpWriter.Write((ushort)marr_Names.Length);
-            for (int i = 0; i < marr_Names.Length; i++)
+            vrpWriter.Write((ushort)Columns.Length);
+            foreach (int i in Columns)
             {
                 vrpWriter.Write(0u);                // UserType
                 vrpWriter.Write((ushort)0x0001);    // Flags: nullable
-                switch (marr_Types[i])
-                {
-                    case "int": vrpWriter.Write(new byte[] { 0x26, 4 }); break;
-                    case "bigint": vrpWriter.Write(new byte[] { 0x26, 8 }); break;
-                    case "smallint": vrpWriter.Write(new byte[] { 0x26, 2 }); break;
-                    case "tinyint": vrpWriter.Write(new byte[] { 0x26, 1 }); break;
-                    case "decimal": vrpWriter.Write(new byte[] { 0x6A, 17, 38, marr_Scales[i] }); break;
-                    case "float": vrpWriter.Write(new byte[] { 0x6D, 8 }); break;
-                    case "datetime": vrpWriter.Write(new byte[] { 0x6F, 8 }); break;
-                    case "bit": vrpWriter.Write(new byte[] { 0x68, 1 }); break;
-                    case "varbinary":
-                        vrpWriter.Write((byte)0xA5);
-                        vrpWriter.Write((ushort)(marr_Max[i] ? 0xFFFF : 8000));
-                        break;
-                    default:
-                        vrpWriter.Write((byte)0xE7);
-                        vrpWriter.Write((ushort)(marr_Max[i] ? 0xFFFF : 8000));
-                        vrpWriter.Write(Tds.Collation);
-                        break;
-                }
+                WriteType(vrpWriter, i);
                 Tds.WriteBVarChar(vrpWriter, marr_Names[i]);
             }
             foreach (object[] lco_Row in Rows)
             {
                 vrpWriter.Write((byte)0xD1);
-                for (int i = 0; i < marr_Names.Length; i++)
+                foreach (int i in Columns)
                     WriteValue(vrpWriter, i, lco_Row[i]);
+            }
+        }
+
+        private void WriteType(BinaryWriter vrpWriter, int i)
+        {
+            switch (marr_Types[i])
+            {
+                case "int": vrpWriter.Write(new byte[] { 0x26, 4 }); break;
+                case "bigint": vrpWriter.Write(new byte[] { 0x26, 8 }); break;
+                case "smallint": vrpWriter.Write(new byte[] { 0x26, 2 }); break;
+                case "tinyint": vrpWriter.Write(new byte[] { 0x26, 1 }); break;
+                case "decimal": vrpWriter.Write(new byte[] { 0x6A, 17, 38, marr_Scales[i] }); break;
+                case "float": vrpWriter.Write(new byte[] { 0x6D, 8 }); break;
+                case "datetime": vrpWriter.Write(new byte[] { 0x6F, 8 }); break;
+                case "bit": vrpWriter.Write(new byte[] { 0x68, 1 }); break;
+                case "varbinary":
+                    vrpWriter.Write((byte)0xA5);
+                    vrpWriter.Write((ushort)(marr_Max[i] ? 0xFFFF : 8000));
+                    break;
+                default:
+                    vrpWriter.Write((byte)0xE7);
+                    vrpWriter.Write((ushort)(marr_Max[i] ? 0xFFFF : 8000));
+                    vrpWriter.Write(Tds.Collation);
+                    break;
             }
         }
 

@@ -310,7 +310,7 @@ namespace SqlServerStandIn
         private int WriteData(string vrpProcedureName, BinaryWriter vrpWriter)
         {
             ClS_ProcedureData lcd_Data = mcl_Server.FindData(vrpProcedureName);
-            if (lcd_Data == null)
+            if (lcd_Data == null || !lcd_Data.HasResult)
                 return 0;
             lcd_Data.Write(vrpWriter);
             Tds.WriteDone(vrpWriter, 0xFF, DONE_MORE | DONE_COUNT, CMD_SELECT, lcd_Data.Rows.Count);
@@ -360,6 +360,7 @@ namespace SqlServerStandIn
                 mcl_Server.LogCall(lcs_Values.Length > 0 ? lcs_Line + " " + lcs_Values : lcs_Line);
 
                 int lci_Rows = WriteData(lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name, vrpWriter);
+                ClS_ProcedureData lcd_Data = mcl_Server.FindData(lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name);
                 vrpWriter.Write((byte)0x79);    // RETURNSTATUS 0
                 vrpWriter.Write(0);
                 for (int i = 0; i < lcl_Params.Count; i++)
@@ -367,14 +368,15 @@ namespace SqlServerStandIn
                     ClS_Param lcp_Param = lcl_Params[i];
                     if ((lcp_Param.Status & 0x01) == 0)
                         continue;
-                    // RETURNVALUE: the output parameter as sent, same name and TYPE_INFO.
+                    // RETURNVALUE: the value the data file sets, else the output parameter as sent, same name and TYPE_INFO.
                     vrpWriter.Write((byte)0xAC);
                     vrpWriter.Write((ushort)i);
                     Tds.WriteBVarChar(vrpWriter, lcp_Param.Name);
                     vrpWriter.Write((byte)0x01);
                     vrpWriter.Write(0u);
                     vrpWriter.Write((ushort)0);
-                    vrpWriter.Write(vrpMessage, lcp_Param.TypeStart, lcp_Param.ValueEnd - lcp_Param.TypeStart);
+                    if (lcd_Data == null || !lcd_Data.WriteOutput(vrpWriter, lcp_Param.Name))
+                        vrpWriter.Write(vrpMessage, lcp_Param.TypeStart, lcp_Param.ValueEnd - lcp_Param.TypeStart);
                 }
                 Tds.WriteDone(vrpWriter, 0xFE, DONE_COUNT | (lcb_More ? DONE_MORE : 0), CMD_EXECUTE, lci_Rows);
             }

@@ -3,7 +3,7 @@
 // System.Data.SqlClient connects to without TLS, with MARS through the SMP session layer. It knows
 // no stored procedures and holds no ERP data: a procedure call or batch returns no rows, return
 // status 0 and its output parameters as sent, unless the data folder holds "<procedure name>.txt"
-// with rows for it (see ClS_ProcedureData). Each call is written as one line to Output and kept in
+// with rows or output values for it (see ClS_ProcedureData). Each call is written as one line to Output and kept in
 // Calls.
 using System;
 using System.Collections.Generic;

@@ -197,6 +197,35 @@ namespace Endpoints.Tests
         }
 
         [Fact]
+        public void An_invoice_is_written_into_the_ERP_and_the_device_gets_its_number()
+        {
+            // An FS (type 2) goes to the documents thread and its ERP session (System Subiekt in the
+            // shipped config); its line comes from sp_mob_DocumentPositionsList, and the ERP's total
+            // (2 x 12.30, gross = net in the stand-in) must match io_valgros for the save to go on.
+            Hashtable lch_Invoice = new Hashtable { { "io_id", 7 }, { "io_dotyp", 2 }, { "io_idsys", 0 }, { "io_timestamp", 1718000000L },
+                { "io_datereal", 1718000000L }, { "io_datepay", 0 }, { "io_xwa_id", 1 }, { "io_cu_id", 11 }, { "io_cu_idrec", 11 }, { "io_tl_id", 1 },
+                { "io_calcnetto", 1 }, { "io_cs_id", 0 }, { "io_ca_id", 0 }, { "io_valgros", 24.6m }, { "io_nrful", "" }, { "io_idsysreal", 0 } };
+            int lci_Mark = TestEnvironment.Sql.Calls.Count;
+            Hashtable lch_Saved;
+            try
+            {
+                lch_Saved = (Hashtable)((ArrayList)Call("sendOrderPacket", "DEV-ORD", new Hashtable { { "data", new ArrayList { lch_Invoice } } })["data"])[0];
+            }
+            finally
+            {
+                // Ends the documents thread, so that its pipe does not outlive the test.
+                eltaVio.Cl_eltaVio.DisposeThread();
+            }
+
+            Assert.Equal("FS 1/2024", lch_Saved["io_nrful"]);
+            Assert.Equal(7, Convert.ToInt32(lch_Saved["io_id"]));
+            string[] lca_Calls = TestEnvironment.SqlCallsFrom(lci_Mark);
+            Assert.InRange(Index(lca_Calls, "sp_mob_CheckDocumentHistory"), 0, Index(lca_Calls, "sp_mob_DocumentPositionsList") - 1);
+            Assert.Contains(lca_Calls, c => c.StartsWith("sp_mob_DocumentPositionsList") && c.Contains("@iol_io_id=7"));
+            Assert.Contains(lca_Calls, c => c.StartsWith("sp_mob_DocumentHistoryAdd") && c.Contains("@io_id=7") && c.Contains("@doc_type=2"));
+        }
+
+        [Fact]
         public void Messages_are_listed_and_acknowledged()
         {
             Hashtable lch_Message = (Hashtable)((ArrayList)Call("getMessages", "DEV-MSG")["data"])[0];

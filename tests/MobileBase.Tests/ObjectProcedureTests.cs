@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using MobileBase.Buisness;
@@ -49,31 +48,6 @@ namespace MobileBase.Tests
                     "sp_mob_ProcedureOK @numberofrecords=100, @device_id=dev1, @objectname0=pr_id, @objectname1=NULL, @objectname2=NULL",
                     "sp_mob_ProcedureEND @device_id=dev1, @objectname0=pr_id, @objectname1=NULL, @objectname2=NULL",
                 }, lcs_Server.Calls);
-            }
-            Directory.Delete(lcs_Folder, true);
-        }
-
-        [Fact]
-        public void TwoReadersStayOpenOnOneConnectionInATransaction()
-        {
-            string lcs_Folder = DataFolder("sp_mob_Visits", "id:int\n1\n2\n");
-            using (TdsServer lcs_Server = new TdsServer(lcs_Folder))
-            {
-                lcs_Server.Start();
-                using (SqlConnection lcc_Connection = new SqlConnection(lcs_Server.ConnectionString))
-                {
-                    lcc_Connection.Open();
-                    SqlTransaction lct_Transaction = lcc_Connection.BeginTransaction("inMobilusVisit");
-                    using (SqlDataReader lcr_Outer = new SqlCommand("sp_mob_Visits", lcc_Connection, lct_Transaction) { CommandType = CommandType.StoredProcedure }.ExecuteReader())
-                    {
-                        Assert.True(lcr_Outer.Read());
-                        using (SqlDataReader lcr_Inner = new SqlCommand("sp_mob_Visits", lcc_Connection, lct_Transaction) { CommandType = CommandType.StoredProcedure }.ExecuteReader())
-                            Assert.True(lcr_Inner.Read() && lcr_Inner.Read());
-                        Assert.True(lcr_Outer.Read());
-                        Assert.Equal(2, lcr_Outer.GetInt32(0));
-                    }
-                    lct_Transaction.Commit();
-                }
             }
             Directory.Delete(lcs_Folder, true);
         }

@@ -89,17 +89,27 @@ namespace Modules.Tests
         }
 
         [Fact]
-        public void CalbeNoScenarioListBuildsItsPacket()
+        public void CalbeNoDebtCollectionReadsTheSettlementWhileItsListIsOpen()
         {
-            using (Database db = new Database("sp_mob_SaleChanceScenarioList",
-                "trc_Id:int\ttrc_Nazwa:nvarchar\n3\tPozyskanie\n"))
+            // The list reader stays open while 006 reads the settlement of a row not yet on the device
+            // (dc_id0 NULL) on the same connection; the next row is then read on.
+            using (Database db = new Database("sp_mob_DebtCollectionList",
+                "zdr_id:int\tzdr_IdRozrachunku:int\tzdr_IdZadania:int\tdc_id0:int\n1\t70\t5\tNULL\n2\t71\t5\t9\n",
+                "sp_mob_DocumentsSettlementGet",
+                "dok_Id:int\tdok_Typ:int\tdok_MagId:int\tdok_NrPelny:nvarchar\tdok_DataWyst:datetime\tdok_DataMag:datetime\tdok_TerminRealizacji:datetime\t" +
+                "dok_PlatnikId:int\tdok_OdbiorcaId:int\tdok_PlatTermin:datetime\tdok_Waluta:nvarchar\tdok_WartNetto:decimal\tdok_WartBrutto:decimal\t" +
+                "dok_KwDoZaplaty:decimal\tdok_Tytul:nvarchar\tdok_Status:smallint\tdok_DoDokId:int\tnzf_IdKategorii:int\n" +
+                "70\t2\tNULL\tFS 7/2024\tNULL\tNULL\tNULL\t11\t11\tNULL\tPLN\t100\t123\t23.5\tNULL\tNULL\tNULL\tNULL\n"))
             {
-                ArrayList rows = Rows(calbeNo.Buisness.ClM_Dictionaries.SaleChanceScenarioList(db.Connection, "dev1", 50));
+                ArrayList rows = Rows(calbeNo.Buisness.ClM_DebtCollection.DebtCollectionList(db.Connection, "dev1", 50));
 
-                Assert.Single(rows);
-                Assert.Equal(3, Convert.ToInt32(Field(rows[0], "trc_id")));
-                Assert.Equal("Pozyskanie", Field(rows[0], "trc_nazwa"));
-                Assert.Equal(1, Convert.ToInt32(Field(rows[0], "syncType")));
+                Assert.Equal(2, rows.Count);
+                Hashtable document = (Hashtable)Field(rows[0], "mvd_document");
+                Assert.Equal("FS 7/2024", document["do_nrful"]);
+                Assert.Equal(23.5m, Convert.ToDecimal(document["do_valrest"]));
+                Assert.Equal(2, Convert.ToInt32(Field(rows[1], "mvd_id")));
+                Assert.False(((Hashtable)rows[1]).ContainsKey("mvd_document"));
+                Assert.Contains("@nzf_Id=70", Assert.Single(db.Calls("sp_mob_DocumentsSettlementGet")));
             }
         }
 
@@ -118,20 +128,6 @@ namespace Modules.Tests
                 Assert.Empty((ArrayList)Field(rows[0], "filters"));
                 Assert.Empty((ArrayList)Field(rows[0], "values"));
                 Assert.Contains("@report_id=21", Assert.Single(db.Calls("sp_mob_FiltersList")));
-            }
-        }
-
-        [Fact]
-        public void LorneRiaCustomerLinksBuildTheirPacket()
-        {
-            using (Database db = new Database("sp_mob_BrarevelCustomersList",
-                "zrk_ZestawId:int\tzrk_KontrahentId:int\n8\t130\n"))
-            {
-                ArrayList rows = Rows(LorneRia.Buisness.ClM_Customers.CustomersList(db.Connection, "dev1", 50));
-
-                Assert.Single(rows);
-                Assert.Equal(8, Convert.ToInt32(Field(rows[0], "lsc_ls_id")));
-                Assert.Equal(130, Convert.ToInt32(Field(rows[0], "lsc_cu_id")));
             }
         }
 

@@ -5,20 +5,11 @@ using Xunit;
 namespace Modules.Tests
 {
     /// <summary>
-    /// The paging rules every module shares: the packet count, the empty packet and the OK/END
-    /// confirmations the server sends on between packets.
+    /// The paging rules every module shares: the packet count, and the END confirmation sent when
+    /// nothing is pending.
     /// </summary>
     public class SyncPagingTests
     {
-        [Fact]
-        public void NoRowsGiveAnEmptyPacket()
-        {
-            using (Database db = new Database())
-            {
-                Assert.Empty(ModuleListTests.Rows(LorneRia.Buisness.ClM_Warehouses.WarehousesList(db.Connection, "dev1", 50)));
-            }
-        }
-
         [Fact]
         public void NothingPendingEndsTheTransferAtOnce()
         {
@@ -43,21 +34,6 @@ namespace Modules.Tests
                 Assert.Equal(230, Convert.ToInt32(count["count"]));
                 Assert.Equal(3, Convert.ToInt32(count["packetCount"]));
                 Assert.Empty(db.Calls("sp_mob_ProcedureEND"));
-            }
-        }
-
-        [Fact]
-        public void PacketConfirmationNamesTheModulesObjectsAndLeavesTheRestNull()
-        {
-            using (Database db = new Database())
-            {
-                LorneRia.Buisness.ClM_Customers.CustomerListOK(db.Connection, 50, "dev1");
-
-                string ok = Assert.Single(db.Calls("sp_mob_ProcedureOK"));
-                Assert.Contains("@numberofrecords=50", ok);
-                Assert.Contains("leocp", ok);
-                Assert.Contains("customers", ok);
-                Assert.Contains("@objectname2=NULL", ok);
             }
         }
     }

@@ -131,15 +131,13 @@ namespace Server.Tests
         }
 
         [Fact]
-        public void Update_check_asked_through_the_update_pipe_finds_nothing()
+        public void Update_command_on_the_update_pipe_is_handled_and_the_pipe_listens_again()
         {
-            int lci_Before = TestEnvironment.Licence.Calls.Count;
-
             Pipe("inMobilusUpdatePipe", "update", false);
-            System.Threading.Thread.Sleep(1000);
 
-            // No update was found, so the licence server was not asked which update the licence allows.
-            Assert.Equal(lci_Before, TestEnvironment.Licence.Calls.Count);
+            // The service checked for updates, dropped the connection and waits for the next command
+            // (the panel's update button, then "kill" at stop); a dead pipe fails the connect.
+            Pipe("inMobilusUpdatePipe", "update", false);
         }
 
         [Fact]

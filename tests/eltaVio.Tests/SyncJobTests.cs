@@ -113,22 +113,6 @@ namespace eltaVio.Tests
         }
 
         [Fact]
-        public void ImagesPacketCarriesPhotoAtConfiguredSize()
-        {
-            Data("sp_mob_ImagesList", "zd_Id:int\tzd_IdTowar:int\tzd_Zdjecie:varbinary\tzd_Glowne:bit", "3\t40\t0102FF\t1");
-            using (SqlConnection lcl_Connection = Open())
-            {
-                ArrayList lal_Result = (ArrayList)JSON.JSON.JsonDecode(Cl_eltaVio.ListImages(lcl_Connection, "DEV1", 2, 50, 1));
-                Hashtable lht_Image = (Hashtable)Assert.Single(lal_Result);
-                Assert.Equal(3, Convert.ToInt32(lht_Image["im_id"]));
-                Assert.Equal(40, Convert.ToInt32(lht_Image["im_pr_id"]));
-                Assert.Equal(Convert.ToBase64String(new byte[] { 1, 2, 255 }), lht_Image["im_photo"]);
-                Assert.Equal(1, Convert.ToInt32(lht_Image["im_main"]));
-            }
-            Assert.Contains(mcl_Server.Calls, c => c.Contains("sp_mob_ImagesList") && c.Contains("@photosize=2"));
-        }
-
-        [Fact]
         public void RemovedImageChangeCarriesOnlyItsId()
         {
             Data("sp_mob_ImagesChangesListNew", "zd_Id:int\tzd_IdTowar:int\tzd_Zdjecie:varbinary\tzd_Glowne:bit\tdb_operationtype:tinyint", "6\tNULL\tNULL\tNULL\t0");

@@ -39,8 +39,6 @@ namespace eltaVio.Buisness
                         while (vrlReader.Read())
                         {
                             vrlCalendar = new Entity.ClE_Calendar();
-                            // A full list marks every entry with SyncType 1, as the flag lists do.
-                            vrlCalendar.SyncType = 1;
                             if (vrlReader["zd_Id"] != System.DBNull.Value)
                             {
                                 vrlCalendar.Id = Convert.ToInt32(vrlReader["zd_Id"]);
@@ -273,12 +271,13 @@ namespace eltaVio.Buisness
             }
         }
         /// <summary>
-        /// Each calendar entry becomes one JSON object with a fixed key set, its id under "ts_id", or
-        /// under "id" for a deletion, beside its syncType. Dates go through
+        /// Each calendar entry becomes one JSON object with a fixed key set. Dates go through
         /// ConvertDateTimeToLong, so unset dates (NULL columns) are converted from the entity's
         /// default value rather than omitted.
+        /// A change list (vrpChanges) also carries syncType, and a deletion (SyncType 0) has its id
+        /// under "id" instead of "ts_id".
         /// </summary>
-        internal static string ConvertToJSON(List<Entity.ClE_Calendar> vrpObjectList)
+        internal static string ConvertToJSON(List<Entity.ClE_Calendar> vrpObjectList, bool vrpChanges = false)
         {
             try
             {
@@ -286,16 +285,11 @@ namespace eltaVio.Buisness
                 foreach (Entity.ClE_Calendar vrlObject in vrpObjectList)
                 {
                     Hashtable vrlSingleTable = new Hashtable();
-                    // A deletion (SyncType 0) goes out under "id", any other entry under "ts_id".
-                    if (vrlObject.SyncType == 0)
+                    vrlSingleTable.Add(vrpChanges && vrlObject.SyncType == 0 ? "id" : "ts_id", vrlObject.Id);
+                    if (vrpChanges)
                     {
-                        vrlSingleTable.Add("id", vrlObject.Id);
+                        vrlSingleTable.Add("syncType", vrlObject.SyncType);
                     }
-                    else
-                    {
-                        vrlSingleTable.Add("ts_id", vrlObject.Id);
-                    }
-                    vrlSingleTable.Add("syncType", vrlObject.SyncType);
                     vrlSingleTable.Add("ts_start", Cl_Converter.ConvertDateTimeToLong(vrlObject.Begin));
                     vrlSingleTable.Add("ts_end", Cl_Converter.ConvertDateTimeToLong(vrlObject.End));
                     vrlSingleTable.Add("ts_desc", vrlObject.Comment);
