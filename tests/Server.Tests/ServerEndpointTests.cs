@@ -59,6 +59,15 @@ namespace Server.Tests
         }
 
         [Fact]
+        public void App_version_is_compared_with_the_services_major_and_minor()
+        {
+            Version lcv_Service = new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "inMobilusHostingService.exe")).FileVersion);
+
+            Assert.Equal("ok", Call("checkAppVersion", "DEV-1", new Hashtable { { "version", lcv_Service.Major + "." + lcv_Service.Minor + ".9" } })["data"]);
+            Assert.StartsWith("Wersje programu", (string)Call("checkAppVersion", "DEV-1", new Hashtable { { "version", lcv_Service.Major + "." + (lcv_Service.Minor + 1) } })["data"]);
+        }
+
+        [Fact]
         public void Device_activation_is_refused_by_the_licence_server()
         {
             int lci_Before = TestEnvironment.Licence.Calls.Count;
