@@ -15,19 +15,12 @@ namespace ModuleEndpoints.Tests
     /// </summary>
     public class ModuleEndpointTests
     {
-        private static readonly inMobilusHostingService.HostingService mcl_Host;
         private readonly ClS_Server mcl_Server;
-
-        static ModuleEndpointTests()
-        {
-            Assert.NotNull(TestEnvironment.Sql);
-            // The host program is created as at start: it opens the shared connection that the
-            // settings read (Cl_Connection), before any request is served.
-            mcl_Host = new inMobilusHostingService.HostingService();
-        }
 
         public ModuleEndpointTests()
         {
+            // The test environment starts the stand-ins and creates the host program as at start.
+            Assert.NotNull(TestEnvironment.Sql);
             mcl_Server = new ClS_Server();
         }
 
