@@ -92,6 +92,8 @@ namespace draroLio.Buisness
                         if (dsSQLDataReader["tdl_description"] != System.DBNull.Value) { vrlDocumentLine.Description = Convert.ToString(dsSQLDataReader["tdl_description"]); }
                         if (dsSQLDataReader["tdl_privilege"] != System.DBNull.Value) { vrlDocumentLine.Privilege = Convert.ToByte(dsSQLDataReader["tdl_privilege"]); }
                         if (dsSQLDataReader["tdl_string2"] != System.DBNull.Value) { vrlDocumentLine.String2 = Convert.ToString(dsSQLDataReader["tdl_string2"]); }
+                        // The full list only carries current rows, so every row is an insert/update (1).
+                        vrlDocumentLine.Sync = 1;
                        
                         vrlDocumentLineList.Add(vrlDocumentLine);
                     }
@@ -114,11 +116,11 @@ namespace draroLio.Buisness
             {
                 System.Collections.Hashtable ht = new System.Collections.Hashtable();
                 
-                // A row whose description equals this exact text goes out under the key "id" with
-                // syncType 0. Every other row goes out under "tdl_Id" with syncType 1. The device
-                // tells the two kinds apart by these keys, so the text has to match the value the
-                // stored procedure returns.
-                if (vrlDocumentLine.Description == "detele")
+                // A row whose description equals this exact text, or a change of operation type 0,
+                // goes out under the key "id" with syncType 0. Every other row goes out under
+                // "tdl_Id" with syncType 1. The device tells the two kinds apart by these keys, so
+                // the text has to match the value the stored procedure returns.
+                if (vrlDocumentLine.Description == "detele" || vrlDocumentLine.Sync == 0)
                 {
                     ht.Add("id", vrlDocumentLine.Id);
                     ht.Add("syncType", 0);
@@ -172,6 +174,59 @@ namespace draroLio.Buisness
         {
             // Closes the transfer for the device, using tdl_id as the key column.
             ProcedureEND(vrpConnection, vrpDeviceId, "tdl_id", null, null);
+        }
+
+        /*==========================================================*/
+        /*==========================================================*/
+        //DocumentLineChangesList
+        public static string DocumentLineChangesList(SqlConnection vrpConnection, int vrpNumberOfRecords, long vrpTimestamp, string vrpDeviceId)
+        {
+            // Returns the lines changed after the device's timestamp, each with its operation type.
+            using (SqlCommand vrlSelectCommand = new SqlCommand("sp_mob_CakeDocumentLineChangesList"))
+            {
+                vrlSelectCommand.CommandType = CommandType.StoredProcedure;
+                vrlSelectCommand.Connection = vrpConnection;
+
+                List<ClE_DocumentLine> vrlDocumentLineList = new List<ClE_DocumentLine>();
+                ClE_DocumentLine        vrlDocumentLine = null;
+
+                vrlSelectCommand.Parameters.Add(new SqlParameter("@timestamp", SqlDbType.BigInt) { Value = vrpTimestamp });
+                vrlSelectCommand.Parameters.Add(new SqlParameter("@numberofrecords", SqlDbType.Int) { Value = vrpNumberOfRecords });
+                vrlSelectCommand.Parameters.Add(new SqlParameter("@device_id", SqlDbType.VarChar) { Value = vrpDeviceId });
+
+                using (SqlDataReader dsSQLDataReader = vrlSelectCommand.ExecuteReader())
+                {
+                    while (dsSQLDataReader.Read())
+                    {
+                        vrlDocumentLine = new ClE_DocumentLine();
+
+                        if (dsSQLDataReader["tdl_id"] != System.DBNull.Value) { vrlDocumentLine.Id = vrlDocumentLine.SysId = Convert.ToInt32(dsSQLDataReader["tdl_id"]); }
+                        if (dsSQLDataReader["tdl_no"] != System.DBNull.Value) { vrlDocumentLine.No = Convert.ToInt32(dsSQLDataReader["tdl_no"]); }
+                        if (dsSQLDataReader["tdl_tdl_id"] != System.DBNull.Value) { vrlDocumentLine.ConnectedLineId = Convert.ToInt32(dsSQLDataReader["tdl_tdl_id"]); }
+                        if (dsSQLDataReader["tdl_tdo_id"] != System.DBNull.Value) { vrlDocumentLine.DocumentId = Convert.ToInt32(dsSQLDataReader["tdl_tdo_id"]); }
+                        if (dsSQLDataReader["tdl_obid"] != System.DBNull.Value) { vrlDocumentLine.ObId = Convert.ToInt32(dsSQLDataReader["tdl_obid"]); }
+                        if (dsSQLDataReader["tdl_obtype"] != System.DBNull.Value) { vrlDocumentLine.ObType = Convert.ToInt32(dsSQLDataReader["tdl_obtype"]); }
+                        if (dsSQLDataReader["tdl_pr_id"] != System.DBNull.Value) { vrlDocumentLine.ProductId = Convert.ToInt32(dsSQLDataReader["tdl_pr_id"]); }
+                        if (dsSQLDataReader["tdl_type"] != System.DBNull.Value) { vrlDocumentLine.Type = Convert.ToInt32(dsSQLDataReader["tdl_type"]); }
+                        if (dsSQLDataReader["tdl_Dec1"] != System.DBNull.Value) { vrlDocumentLine.Dec1 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec1"]); }
+                        if (dsSQLDataReader["tdl_UoM1"] != System.DBNull.Value) { vrlDocumentLine.UoM1 = Convert.ToString(dsSQLDataReader["tdl_UoM1"]); }
+                        if (dsSQLDataReader["tdl_Dec2"] != System.DBNull.Value) { vrlDocumentLine.Dec2 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec2"]); }
+                        if (dsSQLDataReader["tdl_UoM2"] != System.DBNull.Value) { vrlDocumentLine.UoM2 = Convert.ToString(dsSQLDataReader["tdl_UoM2"]); }
+                        if (dsSQLDataReader["tdl_string1"] != System.DBNull.Value) { vrlDocumentLine.String1 = Convert.ToString(dsSQLDataReader["tdl_string1"]); }
+                        if (dsSQLDataReader["tdl_date"] != System.DBNull.Value) { vrlDocumentLine.Date = Convert.ToDateTime(dsSQLDataReader["tdl_date"]); }
+                        if (dsSQLDataReader["tdl_description"] != System.DBNull.Value) { vrlDocumentLine.Description = Convert.ToString(dsSQLDataReader["tdl_description"]); }
+                        if (dsSQLDataReader["tdl_privilege"] != System.DBNull.Value) { vrlDocumentLine.Privilege = Convert.ToByte(dsSQLDataReader["tdl_privilege"]); }
+                        if (dsSQLDataReader["tdl_string2"] != System.DBNull.Value) { vrlDocumentLine.String2 = Convert.ToString(dsSQLDataReader["tdl_string2"]); }
+                        // The operation type decides delete (0) or insert/update (1); a NULL leaves 0.
+                        if (dsSQLDataReader["db_operationtype"] != System.DBNull.Value) { vrlDocumentLine.Sync = Convert.ToByte(dsSQLDataReader["db_operationtype"]); }
+
+                        vrlDocumentLineList.Add(vrlDocumentLine);
+                    }
+                    dsSQLDataReader.Close();
+                }
+
+                return ConvertToJSON(vrlDocumentLineList);
+            }
         }
 
         public static string DocumentLineChangesCountGet(SqlConnection vrpConnectiopn, string vrpDeviceId, int vrpPacketSize)

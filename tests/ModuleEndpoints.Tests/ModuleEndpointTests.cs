@@ -164,5 +164,26 @@ namespace ModuleEndpoints.Tests
             Assert.Equal(new[] { "sp_mob_CakeOrderFormSave", "zzs_cor_dalnoTiaDocumentLinesCreate", "sp_mob_CakeOrderFormGet", "sp_mob_CakeOrderFormLinesList" }, lca_Calls.Select(c => c.Split(' ')[0]));
             Assert.Contains("@documentType=3", lca_Calls[1]);
         }
+
+        [Fact]
+        public void draroLio_005_document_line_changes_are_downloaded_and_confirmed_on_tdl_id()
+        {
+            int lci_Mark = TestEnvironment.Sql.Calls.Count;
+            Call("getCakeDocumentLineChangePacketCount", new Hashtable());
+            Hashtable lch_Change = new Hashtable { { "changesTimestamp", 1700000000L } };
+            lch_Change["number"] = 0;
+            ArrayList lcl_Lines = (ArrayList)Call("getCakeDocumentLineChangePacket", lch_Change)["data"];
+            lch_Change["number"] = -1;
+            Call("getCakeDocumentLineChangePacket", lch_Change);
+
+            // An operation type of 1 goes out under tdl_Id, a 0 (deleted) under id.
+            Hashtable[] lca_Lines = lcl_Lines.Cast<Hashtable>().ToArray();
+            Assert.Equal(new[] { 101, 1 }, new[] { Convert.ToInt32(lca_Lines[0]["tdl_Id"]), Convert.ToInt32(lca_Lines[0]["syncType"]) });
+            Assert.Equal(new[] { 102, 0 }, new[] { Convert.ToInt32(lca_Lines[1]["id"]), Convert.ToInt32(lca_Lines[1]["syncType"]) });
+            string[] lca_Calls = TestEnvironment.SqlCallsFrom(lci_Mark);
+            Assert.Equal(new[] { "sp_mob_ChangesCountNew", "sp_mob_CakeDocumentLineChangesList", "sp_mob_ChangesOKNew", "sp_mob_ChangesENDNew" }, lca_Calls.Select(c => c.Split(' ')[0]));
+            Assert.All(lca_Calls.Where(c => !c.StartsWith("sp_mob_CakeDocumentLine")), c => Assert.Contains("@objectname0=tdl_id", c));
+            Assert.Contains("@timestamp=1700000000", lca_Calls[1]);
+        }
     }
 }

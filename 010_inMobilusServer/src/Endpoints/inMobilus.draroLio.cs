@@ -577,6 +577,64 @@ namespace inMobilusServer
             }
         }
 
+        public string getCakeDocumentLineChangePacketCount(Hashtable vrlTable)
+        {
+            using (SqlConnection sqlConn = new SqlConnection(ConnectionString))
+            {
+                try
+                {
+                    sqlConn.Open();
+                    return response(ClM_DocumentLine.DocumentLineChangesCountGet(sqlConn, Convert.ToString(vrlTable["deviceID"]), PacketSize));
+                }
+                catch (Exception ex)
+                {
+                    return response("\"not ok\"", ex);
+                }
+                finally
+                {
+                    sqlConn.Close();
+                }
+            }
+        }
+
+        public string getCakeDocumentLineChangePacket(Hashtable vrlTable)
+        {
+            using (SqlConnection sqlConn = new SqlConnection(ConnectionString))
+            {
+                try
+                {
+                    int number = Convert.ToInt32(vrlTable["number"]);
+                    string packet = string.Empty;
+
+                    sqlConn.Open();
+                    if (number == 0)
+                    {
+                        packet = ClM_DocumentLine.DocumentLineChangesList(sqlConn, PacketSize, Convert.ToInt64(vrlTable["changesTimestamp"]), Convert.ToString(vrlTable["deviceID"]));
+                    }
+                    if ((number > 0))
+                    {
+                        ClM_DocumentLine.DocumentLineChangesOK(sqlConn, PacketSize, Convert.ToString(vrlTable["deviceID"]), Convert.ToInt64(vrlTable["changesTimestamp"]));
+                        packet = ClM_DocumentLine.DocumentLineChangesList(sqlConn, PacketSize, Convert.ToInt64(vrlTable["changesTimestamp"]), Convert.ToString(vrlTable["deviceID"]));
+                    }
+                    if ((number == -1))
+                    {
+                        ClM_DocumentLine.DocumentLineChangesOK(sqlConn, PacketSize, Convert.ToString(vrlTable["deviceID"]), Convert.ToInt64(vrlTable["changesTimestamp"]));
+                        ClM_DocumentLine.DocumentLineChangesEND(sqlConn, Convert.ToString(vrlTable["deviceID"]), Convert.ToInt64(vrlTable["changesTimestamp"]));
+                    }
+
+                    return response(packet);
+                }
+                catch (Exception ex)
+                {
+                    return response("\"not ok\"", ex);
+                }
+                finally
+                {
+                    sqlConn.Close();
+                }
+            }
+        }
+
         #endregion
 
         #region CakeOrderForm
