@@ -48,9 +48,6 @@ namespace draroLio.Buisness
                 vrlSelectCommand.CommandType = CommandType.StoredProcedure;
                 vrlSelectCommand.Connection = vrpConnection;
 
-                List<ClE_DocumentLine> vrlDocumentLineList = new List<ClE_DocumentLine>();
-                ClE_DocumentLine        vrlDocumentLine = null;
-
                 //define sp params 
                 SqlParameter paramPacketSize = new SqlParameter("@packetSize", SqlDbType.Int);
                 paramPacketSize.Value = vrpPacketSize;
@@ -63,50 +60,60 @@ namespace draroLio.Buisness
                 vrlSelectCommand.Parameters.Add(paramDeviceId);
                 vrlSelectCommand.Parameters.Add(paramPacketSize);
                 
-                // The reader holds the connection busy until it is disposed, so no other command
-                // can run on vrpConnection inside this block.
-                using (SqlDataReader dsSQLDataReader = vrlSelectCommand.ExecuteReader())
-                {
-                    while (dsSQLDataReader.Read())
-                    {
-                        //get object
-                        vrlDocumentLine = new ClE_DocumentLine();
-
-                        // Each column is copied only when it is not DBNull, so a NULL leaves the
-                        // property at whatever a new ClE_DocumentLine starts with. Id and SysId
-                        // both get the same tdl_id.
-                        if (dsSQLDataReader["tdl_id"] != System.DBNull.Value) { vrlDocumentLine.Id = vrlDocumentLine.SysId = Convert.ToInt32(dsSQLDataReader["tdl_id"]); }
-                        if (dsSQLDataReader["tdl_no"] != System.DBNull.Value) { vrlDocumentLine.No = Convert.ToInt32(dsSQLDataReader["tdl_no"]); }
-                        if (dsSQLDataReader["tdl_tdl_id"] != System.DBNull.Value) { vrlDocumentLine.ConnectedLineId = Convert.ToInt32(dsSQLDataReader["tdl_tdl_id"]); }
-                        if (dsSQLDataReader["tdl_tdo_id"] != System.DBNull.Value) { vrlDocumentLine.DocumentId = Convert.ToInt32(dsSQLDataReader["tdl_tdo_id"]); }
-                        if (dsSQLDataReader["tdl_obid"] != System.DBNull.Value) { vrlDocumentLine.ObId = Convert.ToInt32(dsSQLDataReader["tdl_obid"]); }
-                        if (dsSQLDataReader["tdl_obtype"] != System.DBNull.Value) { vrlDocumentLine.ObType = Convert.ToInt32(dsSQLDataReader["tdl_obtype"]); }
-                        if (dsSQLDataReader["tdl_pr_id"] != System.DBNull.Value) { vrlDocumentLine.ProductId = Convert.ToInt32(dsSQLDataReader["tdl_pr_id"]); }
-                        if (dsSQLDataReader["tdl_type"] != System.DBNull.Value) { vrlDocumentLine.Type = Convert.ToInt32(dsSQLDataReader["tdl_type"]); }
-                        if (dsSQLDataReader["tdl_Dec1"] != System.DBNull.Value) { vrlDocumentLine.Dec1 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec1"]); }
-                        if (dsSQLDataReader["tdl_UoM1"] != System.DBNull.Value) { vrlDocumentLine.UoM1 = Convert.ToString(dsSQLDataReader["tdl_UoM1"]); }
-                        if (dsSQLDataReader["tdl_Dec2"] != System.DBNull.Value) { vrlDocumentLine.Dec2 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec2"]); }
-                        if (dsSQLDataReader["tdl_UoM2"] != System.DBNull.Value) { vrlDocumentLine.UoM2 = Convert.ToString(dsSQLDataReader["tdl_UoM2"]); }
-                        if (dsSQLDataReader["tdl_string1"] != System.DBNull.Value) { vrlDocumentLine.String1 = Convert.ToString(dsSQLDataReader["tdl_string1"]); }
-                        if (dsSQLDataReader["tdl_date"] != System.DBNull.Value) { vrlDocumentLine.Date = Convert.ToDateTime(dsSQLDataReader["tdl_date"]); }
-                        if (dsSQLDataReader["tdl_description"] != System.DBNull.Value) { vrlDocumentLine.Description = Convert.ToString(dsSQLDataReader["tdl_description"]); }
-                        if (dsSQLDataReader["tdl_privilege"] != System.DBNull.Value) { vrlDocumentLine.Privilege = Convert.ToByte(dsSQLDataReader["tdl_privilege"]); }
-                        if (dsSQLDataReader["tdl_string2"] != System.DBNull.Value) { vrlDocumentLine.String2 = Convert.ToString(dsSQLDataReader["tdl_string2"]); }
-                        // The full list only carries current rows, so every row is an insert/update (1).
-                        vrlDocumentLine.Sync = 1;
-                       
-                        vrlDocumentLineList.Add(vrlDocumentLine);
-                    }
-                    dsSQLDataReader.Close();
-                }
-
-                //return it 
-                return ConvertToJSON(vrlDocumentLineList);
+                return ReadDocumentLines(vrlSelectCommand, false);
             }
         }
 
         /*==========================================================*/
         /*==========================================================*/
+        // Maps the rows of a document-line list procedure and serializes them.
+        private static string ReadDocumentLines(SqlCommand vrlSelectCommand, bool vrpChanges)
+        {
+            List<ClE_DocumentLine> vrlDocumentLineList = new List<ClE_DocumentLine>();
+            ClE_DocumentLine        vrlDocumentLine = null;
+
+            // The reader holds the connection busy until it is disposed, so no other command
+            // can run on vrpConnection inside this block.
+            using (SqlDataReader dsSQLDataReader = vrlSelectCommand.ExecuteReader())
+            {
+                while (dsSQLDataReader.Read())
+                {
+                    //get object
+                    vrlDocumentLine = new ClE_DocumentLine();
+
+                    // Each column is copied only when it is not DBNull, so a NULL leaves the
+                    // property at whatever a new ClE_DocumentLine starts with. Id and SysId
+                    // both get the same tdl_id.
+                    if (dsSQLDataReader["tdl_id"] != System.DBNull.Value) { vrlDocumentLine.Id = vrlDocumentLine.SysId = Convert.ToInt32(dsSQLDataReader["tdl_id"]); }
+                    if (dsSQLDataReader["tdl_no"] != System.DBNull.Value) { vrlDocumentLine.No = Convert.ToInt32(dsSQLDataReader["tdl_no"]); }
+                    if (dsSQLDataReader["tdl_tdl_id"] != System.DBNull.Value) { vrlDocumentLine.ConnectedLineId = Convert.ToInt32(dsSQLDataReader["tdl_tdl_id"]); }
+                    if (dsSQLDataReader["tdl_tdo_id"] != System.DBNull.Value) { vrlDocumentLine.DocumentId = Convert.ToInt32(dsSQLDataReader["tdl_tdo_id"]); }
+                    if (dsSQLDataReader["tdl_obid"] != System.DBNull.Value) { vrlDocumentLine.ObId = Convert.ToInt32(dsSQLDataReader["tdl_obid"]); }
+                    if (dsSQLDataReader["tdl_obtype"] != System.DBNull.Value) { vrlDocumentLine.ObType = Convert.ToInt32(dsSQLDataReader["tdl_obtype"]); }
+                    if (dsSQLDataReader["tdl_pr_id"] != System.DBNull.Value) { vrlDocumentLine.ProductId = Convert.ToInt32(dsSQLDataReader["tdl_pr_id"]); }
+                    if (dsSQLDataReader["tdl_type"] != System.DBNull.Value) { vrlDocumentLine.Type = Convert.ToInt32(dsSQLDataReader["tdl_type"]); }
+                    if (dsSQLDataReader["tdl_Dec1"] != System.DBNull.Value) { vrlDocumentLine.Dec1 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec1"]); }
+                    if (dsSQLDataReader["tdl_UoM1"] != System.DBNull.Value) { vrlDocumentLine.UoM1 = Convert.ToString(dsSQLDataReader["tdl_UoM1"]); }
+                    if (dsSQLDataReader["tdl_Dec2"] != System.DBNull.Value) { vrlDocumentLine.Dec2 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec2"]); }
+                    if (dsSQLDataReader["tdl_UoM2"] != System.DBNull.Value) { vrlDocumentLine.UoM2 = Convert.ToString(dsSQLDataReader["tdl_UoM2"]); }
+                    if (dsSQLDataReader["tdl_string1"] != System.DBNull.Value) { vrlDocumentLine.String1 = Convert.ToString(dsSQLDataReader["tdl_string1"]); }
+                    if (dsSQLDataReader["tdl_date"] != System.DBNull.Value) { vrlDocumentLine.Date = Convert.ToDateTime(dsSQLDataReader["tdl_date"]); }
+                    if (dsSQLDataReader["tdl_description"] != System.DBNull.Value) { vrlDocumentLine.Description = Convert.ToString(dsSQLDataReader["tdl_description"]); }
+                    if (dsSQLDataReader["tdl_privilege"] != System.DBNull.Value) { vrlDocumentLine.Privilege = Convert.ToByte(dsSQLDataReader["tdl_privilege"]); }
+                    if (dsSQLDataReader["tdl_string2"] != System.DBNull.Value) { vrlDocumentLine.String2 = Convert.ToString(dsSQLDataReader["tdl_string2"]); }
+                    // The full list only carries current rows, so every row is an insert/update (1); a change
+                    // list takes delete (0) or insert/update (1) from the operation type, and a NULL leaves 0.
+                    if (!vrpChanges) { vrlDocumentLine.Sync = 1; }
+                    else if (dsSQLDataReader["db_operationtype"] != System.DBNull.Value) { vrlDocumentLine.Sync = Convert.ToByte(dsSQLDataReader["db_operationtype"]); }
+                   
+                    vrlDocumentLineList.Add(vrlDocumentLine);
+                }
+                dsSQLDataReader.Close();
+            }
+
+            return ConvertToJSON(vrlDocumentLineList);
+        }
+
         //convert to json
         private static string ConvertToJSON(List<ClE_DocumentLine> vrpDocumentLineList)
         {
@@ -187,45 +194,11 @@ namespace draroLio.Buisness
                 vrlSelectCommand.CommandType = CommandType.StoredProcedure;
                 vrlSelectCommand.Connection = vrpConnection;
 
-                List<ClE_DocumentLine> vrlDocumentLineList = new List<ClE_DocumentLine>();
-                ClE_DocumentLine        vrlDocumentLine = null;
-
                 vrlSelectCommand.Parameters.Add(new SqlParameter("@timestamp", SqlDbType.BigInt) { Value = vrpTimestamp });
                 vrlSelectCommand.Parameters.Add(new SqlParameter("@numberofrecords", SqlDbType.Int) { Value = vrpNumberOfRecords });
                 vrlSelectCommand.Parameters.Add(new SqlParameter("@device_id", SqlDbType.VarChar) { Value = vrpDeviceId });
 
-                using (SqlDataReader dsSQLDataReader = vrlSelectCommand.ExecuteReader())
-                {
-                    while (dsSQLDataReader.Read())
-                    {
-                        vrlDocumentLine = new ClE_DocumentLine();
-
-                        if (dsSQLDataReader["tdl_id"] != System.DBNull.Value) { vrlDocumentLine.Id = vrlDocumentLine.SysId = Convert.ToInt32(dsSQLDataReader["tdl_id"]); }
-                        if (dsSQLDataReader["tdl_no"] != System.DBNull.Value) { vrlDocumentLine.No = Convert.ToInt32(dsSQLDataReader["tdl_no"]); }
-                        if (dsSQLDataReader["tdl_tdl_id"] != System.DBNull.Value) { vrlDocumentLine.ConnectedLineId = Convert.ToInt32(dsSQLDataReader["tdl_tdl_id"]); }
-                        if (dsSQLDataReader["tdl_tdo_id"] != System.DBNull.Value) { vrlDocumentLine.DocumentId = Convert.ToInt32(dsSQLDataReader["tdl_tdo_id"]); }
-                        if (dsSQLDataReader["tdl_obid"] != System.DBNull.Value) { vrlDocumentLine.ObId = Convert.ToInt32(dsSQLDataReader["tdl_obid"]); }
-                        if (dsSQLDataReader["tdl_obtype"] != System.DBNull.Value) { vrlDocumentLine.ObType = Convert.ToInt32(dsSQLDataReader["tdl_obtype"]); }
-                        if (dsSQLDataReader["tdl_pr_id"] != System.DBNull.Value) { vrlDocumentLine.ProductId = Convert.ToInt32(dsSQLDataReader["tdl_pr_id"]); }
-                        if (dsSQLDataReader["tdl_type"] != System.DBNull.Value) { vrlDocumentLine.Type = Convert.ToInt32(dsSQLDataReader["tdl_type"]); }
-                        if (dsSQLDataReader["tdl_Dec1"] != System.DBNull.Value) { vrlDocumentLine.Dec1 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec1"]); }
-                        if (dsSQLDataReader["tdl_UoM1"] != System.DBNull.Value) { vrlDocumentLine.UoM1 = Convert.ToString(dsSQLDataReader["tdl_UoM1"]); }
-                        if (dsSQLDataReader["tdl_Dec2"] != System.DBNull.Value) { vrlDocumentLine.Dec2 = Convert.ToDecimal(dsSQLDataReader["tdl_Dec2"]); }
-                        if (dsSQLDataReader["tdl_UoM2"] != System.DBNull.Value) { vrlDocumentLine.UoM2 = Convert.ToString(dsSQLDataReader["tdl_UoM2"]); }
-                        if (dsSQLDataReader["tdl_string1"] != System.DBNull.Value) { vrlDocumentLine.String1 = Convert.ToString(dsSQLDataReader["tdl_string1"]); }
-                        if (dsSQLDataReader["tdl_date"] != System.DBNull.Value) { vrlDocumentLine.Date = Convert.ToDateTime(dsSQLDataReader["tdl_date"]); }
-                        if (dsSQLDataReader["tdl_description"] != System.DBNull.Value) { vrlDocumentLine.Description = Convert.ToString(dsSQLDataReader["tdl_description"]); }
-                        if (dsSQLDataReader["tdl_privilege"] != System.DBNull.Value) { vrlDocumentLine.Privilege = Convert.ToByte(dsSQLDataReader["tdl_privilege"]); }
-                        if (dsSQLDataReader["tdl_string2"] != System.DBNull.Value) { vrlDocumentLine.String2 = Convert.ToString(dsSQLDataReader["tdl_string2"]); }
-                        // The operation type decides delete (0) or insert/update (1); a NULL leaves 0.
-                        if (dsSQLDataReader["db_operationtype"] != System.DBNull.Value) { vrlDocumentLine.Sync = Convert.ToByte(dsSQLDataReader["db_operationtype"]); }
-
-                        vrlDocumentLineList.Add(vrlDocumentLine);
-                    }
-                    dsSQLDataReader.Close();
-                }
-
-                return ConvertToJSON(vrlDocumentLineList);
+                return ReadDocumentLines(vrlSelectCommand, true);
             }
         }
 

@@ -23,9 +23,6 @@ namespace eltaVio.Buisness
                 vrlCommand.Connection = vrpConnection;
                 using (vrlCommand)
                 {
-                    List<Entity.ClE_Calendar> vrlCalendarList = new List<Entity.ClE_Calendar>();
-                    // One new entity is created per row, so list items never share an instance.
-                    Entity.ClE_Calendar vrlCalendar = null ;
                     SqlParameter vrlDeviceId = new SqlParameter("@device_id", SqlDbType.VarChar);
                     vrlDeviceId.Direction = ParameterDirection.Input;
                     vrlDeviceId.Value = vrpDeviceId;
@@ -34,98 +31,7 @@ namespace eltaVio.Buisness
                     vrlNumberOfRecords.Value = vrpNumOfRecords;
                     vrlCommand.Parameters.Add(vrlDeviceId);
                     vrlCommand.Parameters.Add(vrlNumberOfRecords);
-                    using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
-                    {
-                        while (vrlReader.Read())
-                        {
-                            vrlCalendar = new Entity.ClE_Calendar();
-                            if (vrlReader["zd_Id"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Id = Convert.ToInt32(vrlReader["zd_Id"]);
-                            }
-                            if (vrlReader["zd_Poczatek"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Begin = Convert.ToDateTime(vrlReader["zd_Poczatek"]);
-                            }
-                            if (vrlReader["zd_Koniec"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.End = Convert.ToDateTime(vrlReader["zd_Koniec"]);
-                            }
-                            if (vrlReader["zd_Uwagi"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Comment = Convert.ToString(vrlReader["zd_Uwagi"]);
-                            }
-                            if (vrlReader["zd_Lokalizacja"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Localisation = Convert.ToString(vrlReader["zd_Lokalizacja"]);
-                            }
-                            if (vrlReader["zd_Status"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Status = Convert.ToInt32(vrlReader["zd_Status"]);
-                            }
-                            else
-                            {
-                                // A NULL status is stored as -1, which sets it apart from a real
-                                // status 0 on the device.
-                                vrlCalendar.Status = -1;
-                            }
-                            if (vrlReader["zd_Temat"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Topic = Convert.ToString(vrlReader["zd_Temat"]);
-                            }
-                            if (vrlReader["zd_Interwal"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Interval = Convert.ToInt32(vrlReader["zd_Interwal"]);
-                            }
-                            if (vrlReader["zd_CoIle"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.HowOften = Convert.ToInt32(vrlReader["zd_CoIle"]);
-                            }
-                            if (vrlReader["zd_Robocze"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Workdays = Convert.ToBoolean(vrlReader["zd_Robocze"]);
-                            }
-                            if (vrlReader["zd_DniTygodnia"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Weekdays = Convert.ToInt32(vrlReader["zd_DniTygodnia"]);
-                            }
-                            if (vrlReader["zd_DzienMiesiaca"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.MontDay = Convert.ToInt32(vrlReader["zd_DzienMiesiaca"]);
-                            }
-                            if (vrlReader["zd_DefinicjaZlozona"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.CombinedDefinition = Convert.ToBoolean(vrlReader["zd_DefinicjaZlozona"]);
-                            }
-                            if (vrlReader["zd_DzienPorzadek"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.DayOrder = Convert.ToInt32(vrlReader["zd_DzienPorzadek"]);
-                            }
-                            if (vrlReader["zd_DzienRodzaj"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.DayType = Convert.ToInt32(vrlReader["zd_DzienRodzaj"]);
-                            }
-                            if (vrlReader["zd_Miesiac"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Month = Convert.ToInt32(vrlReader["zd_Miesiac"]);
-                            }
-                            if (vrlReader["zd_RodzajPowtorzen"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.RepetitionType = Convert.ToInt32(vrlReader["zd_RodzajPowtorzen"]);
-                            }
-                            if (vrlReader["zd_IlePowtorzen"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.HowManyRepetitions = Convert.ToInt32(vrlReader["zd_IlePowtorzen"]);
-                            }
-                            if (vrlReader["zd_KoniecPowtorzen"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.EndRepetition = Convert.ToDateTime(vrlReader["zd_KoniecPowtorzen"]);
-                            }
-                            vrlCalendarList.Add(vrlCalendar);
-                        }
-                        vrlReader.Close();
-                    }
-                    return vrlCalendarList;
+                    return ReadCalendars(vrlCommand, false);
                 }
             }
             catch
@@ -147,9 +53,6 @@ namespace eltaVio.Buisness
                 vrlCommand.Connection = vrpConnection;
                 using (vrlCommand)
                 {
-                    List<Entity.ClE_Calendar> vrlCalendarList = new List<Entity.ClE_Calendar>();
-                    // One new entity is created per row, so list items never share an instance.
-                    Entity.ClE_Calendar vrlCalendar = null ;
                     SqlParameter vrlDeviceId = new SqlParameter("@device_id", SqlDbType.VarChar);
                     vrlDeviceId.Direction = ParameterDirection.Input;
                     vrlDeviceId.Value = vrpDeviceId;
@@ -166,102 +69,7 @@ namespace eltaVio.Buisness
                     vrlCommand.Parameters.Add(vrlNumberOfRecords);
                     vrlCommand.Parameters.Add(vrlPacketNumber);
                     vrlCommand.Parameters.Add(vrlTimestamp);
-                    using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
-                    {
-                        while (vrlReader.Read())
-                        {
-                            vrlCalendar = new Entity.ClE_Calendar();
-                            if (vrlReader["zd_Id"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Id = Convert.ToInt32(vrlReader["zd_Id"]);
-                            }
-                            if (vrlReader["zd_Poczatek"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Begin = Convert.ToDateTime(vrlReader["zd_Poczatek"]);
-                            }
-                            if (vrlReader["zd_Koniec"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.End = Convert.ToDateTime(vrlReader["zd_Koniec"]);
-                            }
-                            if (vrlReader["zd_Uwagi"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Comment = Convert.ToString(vrlReader["zd_Uwagi"]);
-                            }
-                            if (vrlReader["zd_Lokalizacja"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Localisation = Convert.ToString(vrlReader["zd_Lokalizacja"]);
-                            }
-                            if (vrlReader["zd_Status"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Status = Convert.ToInt32(vrlReader["zd_Status"]);
-                            }
-                            else
-                            {
-                                // A NULL status is stored as -1, which sets it apart from a real
-                                // status 0 on the device.
-                                vrlCalendar.Status = -1;
-                            }
-                            if (vrlReader["zd_Temat"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Topic = Convert.ToString(vrlReader["zd_Temat"]);
-                            }
-                            if (vrlReader["zd_Interwal"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Interval = Convert.ToInt32(vrlReader["zd_Interwal"]);
-                            }
-                            if (vrlReader["zd_CoIle"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.HowOften = Convert.ToInt32(vrlReader["zd_CoIle"]);
-                            }
-                            if (vrlReader["zd_Robocze"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Workdays = Convert.ToBoolean(vrlReader["zd_Robocze"]);
-                            }
-                            if (vrlReader["zd_DniTygodnia"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Weekdays = Convert.ToInt32(vrlReader["zd_DniTygodnia"]);
-                            }
-                            if (vrlReader["zd_DzienMiesiaca"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.MontDay = Convert.ToInt32(vrlReader["zd_DzienMiesiaca"]);
-                            }
-                            if (vrlReader["zd_DefinicjaZlozona"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.CombinedDefinition = Convert.ToBoolean(vrlReader["zd_DefinicjaZlozona"]);
-                            }
-                            if (vrlReader["zd_DzienPorzadek"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.DayOrder = Convert.ToInt32(vrlReader["zd_DzienPorzadek"]);
-                            }
-                            if (vrlReader["zd_DzienRodzaj"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.DayType = Convert.ToInt32(vrlReader["zd_DzienRodzaj"]);
-                            }
-                            if (vrlReader["zd_Miesiac"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.Month = Convert.ToInt32(vrlReader["zd_Miesiac"]);
-                            }
-                            if (vrlReader["zd_RodzajPowtorzen"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.RepetitionType = Convert.ToInt32(vrlReader["zd_RodzajPowtorzen"]);
-                            }
-                            if (vrlReader["zd_IlePowtorzen"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.HowManyRepetitions = Convert.ToInt32(vrlReader["zd_IlePowtorzen"]);
-                            }
-                            if (vrlReader["zd_KoniecPowtorzen"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.EndRepetition = Convert.ToDateTime(vrlReader["zd_KoniecPowtorzen"]);
-                            }
-                            if (vrlReader["db_operationtype"] != System.DBNull.Value)
-                            {
-                                vrlCalendar.SyncType = Convert.ToInt16(vrlReader["db_operationtype"]);
-                            }
-                            vrlCalendarList.Add(vrlCalendar);
-                        }
-                        vrlReader.Close();
-                    }
-                    return vrlCalendarList;
+                    return ReadCalendars(vrlCommand, true);
                 }
             }
             catch
@@ -269,6 +77,113 @@ namespace eltaVio.Buisness
 
                 throw;
             }
+        }
+        /// <summary>
+        /// Maps the rows of a calendar list procedure to entities. Columns that are NULL keep the
+        /// entity defaults, except Status; a change list (vrpChanges) also takes SyncType from
+        /// db_operationtype (0 deletion, 1 upsert).
+        /// </summary>
+        private static List<Entity.ClE_Calendar> ReadCalendars(SqlCommand vrlCommand, bool vrpChanges)
+        {
+            List<Entity.ClE_Calendar> vrlCalendarList = new List<Entity.ClE_Calendar>();
+            // One new entity is created per row, so list items never share an instance.
+            Entity.ClE_Calendar vrlCalendar = null ;
+            using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
+            {
+                while (vrlReader.Read())
+                {
+                    vrlCalendar = new Entity.ClE_Calendar();
+                    if (vrlReader["zd_Id"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Id = Convert.ToInt32(vrlReader["zd_Id"]);
+                    }
+                    if (vrlReader["zd_Poczatek"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Begin = Convert.ToDateTime(vrlReader["zd_Poczatek"]);
+                    }
+                    if (vrlReader["zd_Koniec"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.End = Convert.ToDateTime(vrlReader["zd_Koniec"]);
+                    }
+                    if (vrlReader["zd_Uwagi"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Comment = Convert.ToString(vrlReader["zd_Uwagi"]);
+                    }
+                    if (vrlReader["zd_Lokalizacja"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Localisation = Convert.ToString(vrlReader["zd_Lokalizacja"]);
+                    }
+                    if (vrlReader["zd_Status"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Status = Convert.ToInt32(vrlReader["zd_Status"]);
+                    }
+                    else
+                    {
+                        // A NULL status is stored as -1, which sets it apart from a real
+                        // status 0 on the device.
+                        vrlCalendar.Status = -1;
+                    }
+                    if (vrlReader["zd_Temat"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Topic = Convert.ToString(vrlReader["zd_Temat"]);
+                    }
+                    if (vrlReader["zd_Interwal"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Interval = Convert.ToInt32(vrlReader["zd_Interwal"]);
+                    }
+                    if (vrlReader["zd_CoIle"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.HowOften = Convert.ToInt32(vrlReader["zd_CoIle"]);
+                    }
+                    if (vrlReader["zd_Robocze"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Workdays = Convert.ToBoolean(vrlReader["zd_Robocze"]);
+                    }
+                    if (vrlReader["zd_DniTygodnia"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Weekdays = Convert.ToInt32(vrlReader["zd_DniTygodnia"]);
+                    }
+                    if (vrlReader["zd_DzienMiesiaca"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.MontDay = Convert.ToInt32(vrlReader["zd_DzienMiesiaca"]);
+                    }
+                    if (vrlReader["zd_DefinicjaZlozona"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.CombinedDefinition = Convert.ToBoolean(vrlReader["zd_DefinicjaZlozona"]);
+                    }
+                    if (vrlReader["zd_DzienPorzadek"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.DayOrder = Convert.ToInt32(vrlReader["zd_DzienPorzadek"]);
+                    }
+                    if (vrlReader["zd_DzienRodzaj"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.DayType = Convert.ToInt32(vrlReader["zd_DzienRodzaj"]);
+                    }
+                    if (vrlReader["zd_Miesiac"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.Month = Convert.ToInt32(vrlReader["zd_Miesiac"]);
+                    }
+                    if (vrlReader["zd_RodzajPowtorzen"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.RepetitionType = Convert.ToInt32(vrlReader["zd_RodzajPowtorzen"]);
+                    }
+                    if (vrlReader["zd_IlePowtorzen"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.HowManyRepetitions = Convert.ToInt32(vrlReader["zd_IlePowtorzen"]);
+                    }
+                    if (vrlReader["zd_KoniecPowtorzen"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.EndRepetition = Convert.ToDateTime(vrlReader["zd_KoniecPowtorzen"]);
+                    }
+                    if (vrpChanges && vrlReader["db_operationtype"] != System.DBNull.Value)
+                    {
+                        vrlCalendar.SyncType = Convert.ToInt16(vrlReader["db_operationtype"]);
+                    }
+                    vrlCalendarList.Add(vrlCalendar);
+                }
+                vrlReader.Close();
+            }
+            return vrlCalendarList;
         }
         /// <summary>
         /// Each calendar entry becomes one JSON object with a fixed key set. Dates go through
