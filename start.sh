@@ -2,7 +2,7 @@
 # Builds and starts the server on this machine: the SQL Server stand-in (stubs/SqlServer) and the
 # licence-server stand-in (stubs/LicenceServer) on 127.0.0.1, then the hosting service (part 008)
 # under mono-service in the foreground. Ctrl+C or SIGTERM stops the service (OnStop) and the stand-ins.
-#   ./start.sh [dataFolder]     dataFolder: the SQL stand-in's data, one "<procedure>.txt" per procedure
+#   ./start.sh [dataFolder]     dataFolder: the SQL stand-in's data, one "<procedure>.txt" per procedure or SQL text
 # Settings of the run (environment): SQL_PORT (14330), LICENCE_PORT (18080), WCF_PORT (8733),
 # INMOBILUS_RC4KEY (the device protocol's RC4 key for this run; a random one when unset).
 set -euo pipefail

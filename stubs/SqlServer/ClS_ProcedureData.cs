@@ -3,7 +3,8 @@
 // first line the columns as name:type (int, bigint, smallint, tinyint, decimal, float, nvarchar,
 // varchar, datetime, bit, varbinary as hex), then one row per line; the literal NULL is a null;
 // datetime as yyyy-MM-dd HH:mm:ss. A column named "@name" holds no rows: its first row's value is
-// what the procedure sets in its output parameter @name.
+// what the procedure sets in its output parameter @name. A file whose first line is "-- <text>"
+// holds the rows of every SELECT statement that contains that piece of SQL text (see Text).
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
@@ -11,6 +12,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
 {
@@ -22,10 +24,24 @@ namespace SqlServerStandIn
         private bool[] marr_Max;
         internal readonly List<object[]> Rows = new List<object[]>();
 
+        /// <summary>The SQL text the file answers, folded by Fold; null for a procedure's file.</summary>
+        internal string Text { get; private set; }
+
+        /// <summary>Lower case, each run of white space one space, trimmed: how SQL texts are compared.</summary>
+        internal static string Fold(string vrpText)
+        {
+            return Regex.Replace(vrpText, @"\s+", " ").Trim().ToLowerInvariant();
+        }
+
         internal static ClS_ProcedureData Load(string vrpFile)
         {
             string[] lca_Lines = File.ReadAllLines(vrpFile, Encoding.UTF8).Where(l => l.Trim().Length > 0).ToArray();
             ClS_ProcedureData lcd_Data = new ClS_ProcedureData();
+            if (lca_Lines[0].StartsWith("--"))
+            {
+                lcd_Data.Text = Fold(lca_Lines[0].Substring(2));
+                lca_Lines = lca_Lines.Skip(1).ToArray();
+            }
             string[] lca_Columns = lca_Lines[0].Split('\t');
             int lci_Count = lca_Columns.Length;
             lcd_Data.marr_Names = new string[lci_Count];

@@ -307,14 +307,30 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Writes the data file's rows, if any, and returns their count (also the rows affected).</summary>
-        private int WriteData(string vrpProcedureName, BinaryWriter vrpWriter)
+        private static int WriteData(ClS_ProcedureData vrpData, BinaryWriter vrpWriter)
         {
-            ClS_ProcedureData lcd_Data = mcl_Server.FindData(vrpProcedureName);
-            if (lcd_Data == null || !lcd_Data.HasResult)
+            if (vrpData == null || !vrpData.HasResult)
                 return 0;
-            lcd_Data.Write(vrpWriter);
-            Tds.WriteDone(vrpWriter, 0xFF, DONE_MORE | DONE_COUNT, CMD_SELECT, lcd_Data.Rows.Count);
-            return lcd_Data.Rows.Count;
+            vrpData.Write(vrpWriter);
+            Tds.WriteDone(vrpWriter, 0xFF, DONE_MORE | DONE_COUNT, CMD_SELECT, vrpData.Rows.Count);
+            return vrpData.Rows.Count;
+        }
+
+        /// <summary>
+        /// An "exec" text answers as its procedure; otherwise each SELECT statement of the text (split
+        /// at ';' outside quotes) that a data file's SQL text answers gets that file's rows, in order.
+        /// </summary>
+        private int WriteText(string vrpText, BinaryWriter vrpWriter)
+        {
+            if (ExecName(vrpText) != null)
+                return WriteData(mcl_Server.FindData(ExecName(vrpText)), vrpWriter);
+            int lci_Rows = 0;
+            foreach (string lcs_Statement in Regex.Split(vrpText, ";(?=(?:[^']*'[^']*')*[^']*$)"))
+            {
+                if (lcs_Statement.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase))
+                    lci_Rows += WriteData(mcl_Server.FindText(lcs_Statement), vrpWriter);
+            }
+            return lci_Rows;
         }
 
         private void Batch(byte[] vrpMessage, BinaryWriter vrpWriter)
@@ -322,7 +338,7 @@ namespace SqlServerStandIn
             int lci_Pos = SkipAllHeaders(vrpMessage);
             string lcs_Text = Encoding.Unicode.GetString(vrpMessage, lci_Pos, vrpMessage.Length - lci_Pos).Trim();
             mcl_Server.LogCall(lcs_Text);
-            int lci_Rows = WriteData(ExecName(lcs_Text), vrpWriter);
+            int lci_Rows = WriteText(lcs_Text, vrpWriter);
             bool lcb_Select = lcs_Text.StartsWith("select", StringComparison.OrdinalIgnoreCase);
             Tds.WriteDone(vrpWriter, 0xFD, DONE_COUNT, lcb_Select ? CMD_SELECT : CMD_UPDATE, lci_Rows);
         }
@@ -359,7 +375,7 @@ namespace SqlServerStandIn
                 string lcs_Values = string.Join(", ", lcl_Params.Skip(lcb_ExecuteSql ? 2 : 0).Select(p => p.Name + "=" + p.Text));
                 mcl_Server.LogCall(lcs_Values.Length > 0 ? lcs_Line + " " + lcs_Values : lcs_Line);
 
-                int lci_Rows = WriteData(lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name, vrpWriter);
+                int lci_Rows = lcb_ExecuteSql ? WriteText(lcs_Line, vrpWriter) : WriteData(mcl_Server.FindData(lcs_Name), vrpWriter);
                 ClS_ProcedureData lcd_Data = mcl_Server.FindData(lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name);
                 vrpWriter.Write((byte)0x79);    // RETURNSTATUS 0
                 vrpWriter.Write(0);

@@ -3,11 +3,12 @@
 // System.Data.SqlClient connects to without TLS, with MARS through the SMP session layer. It knows
 // no stored procedures and holds no ERP data: a procedure call or batch returns no rows, return
 // status 0 and its output parameters as sent, unless the data folder holds "<procedure name>.txt"
-// with rows or output values for it (see ClS_ProcedureData). Each call is written as one line to Output and kept in
-// Calls.
+// with rows or output values for it, or a file of rows for a piece of SQL text (see
+// ClS_ProcedureData). Each call is written as one line to Output and kept in Calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -100,9 +101,24 @@ namespace SqlServerStandIn
             foreach (string lcs_File in Directory.GetFiles(mstr_DataFolder, "*.txt"))
             {
                 if (string.Equals(NormalizeName(Path.GetFileNameWithoutExtension(lcs_File)), lcs_Name, StringComparison.OrdinalIgnoreCase))
-                    return ClS_ProcedureData.Load(lcs_File);
+                {
+                    ClS_ProcedureData lcd_Data = ClS_ProcedureData.Load(lcs_File);
+                    if (lcd_Data.Text == null)
+                        return lcd_Data;
+                }
             }
             return null;
+        }
+
+        /// <summary>The rows of the data file whose SQL text the statement contains (the longest such text), or null.</summary>
+        internal ClS_ProcedureData FindText(string vrpStatement)
+        {
+            if (string.IsNullOrEmpty(mstr_DataFolder) || !Directory.Exists(mstr_DataFolder))
+                return null;
+            string lcs_Statement = ClS_ProcedureData.Fold(vrpStatement);
+            return Directory.GetFiles(mstr_DataFolder, "*.txt").Where(f => File.ReadLines(f).FirstOrDefault()?.StartsWith("--") == true)
+                .Select(ClS_ProcedureData.Load).Where(d => lcs_Statement.Contains(d.Text))
+                .OrderByDescending(d => d.Text.Length).FirstOrDefault();
         }
 
         /// <summary>"[dbo].[Name]", "dbo.Name" and "Name" all give "Name".</summary>

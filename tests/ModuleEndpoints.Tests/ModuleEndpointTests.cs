@@ -166,6 +166,21 @@ namespace ModuleEndpoints.Tests
         }
 
         [Fact]
+        public void draroLio_005_cake_delivery_confirmations_are_saved_when_the_database_has_the_procedure()
+        {
+            ArrayList lcl_Confirmations = new ArrayList
+            {
+                new Hashtable { { "ccd_date", 1700000000L }, { "ccd_serialnumber", "SN-81" }, { "ccd_desc", "Odebrany" }, { "ccd_cu_id", 11 }, { "ccd_cck_id", 81 } }
+            };
+            int lci_Mark = TestEnvironment.Sql.Calls.Count;
+
+            Hashtable lch_Confirmed = (Hashtable)((ArrayList)Call("sendCakeConfirm", new Hashtable { { "data", lcl_Confirmations } })["data"])[0];
+
+            Assert.Equal(1, Convert.ToInt32(lch_Confirmed["ccd_result"]));
+            Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("zzs_cor_CakeDeliveryStatusBySerialNumberSet") && c.Contains("@serialnumber=SN-81") && c.Contains("@CakeId=81"));
+        }
+
+        [Fact]
         public void draroLio_005_document_line_changes_are_downloaded_and_confirmed_on_tdl_id()
         {
             int lci_Mark = TestEnvironment.Sql.Calls.Count;

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using dalnoTiaServer.Utilities;
+using inMobilus.Common.Common;
+using inMobilus.Common.Parameter;
 using inMobilusHostingService;
 using LicenceServerStandIn;
 using Xunit;
@@ -20,6 +22,13 @@ namespace Server.Tests
     {
         public void Start() { OnStart(new string[0]); }
         public void Stop() { OnStop(); }
+
+        /// <summary>A document-status parameter and LogDiagnostic, as the service's domain holds them.</summary>
+        public object[] Parameters()
+        {
+            inMobilusParameters lcp_Parameters = inMobilusCommon.InMobilusParameters;
+            return new object[] { lcp_Parameters.GetParameterValue<int?>(x => x.DocumentStatusOnSalesDocument), lcp_Parameters.GetParameterValue<bool>(x => x.LogDiagnostic) };
+        }
     }
 
     /// <summary>
@@ -96,9 +105,13 @@ namespace Server.Tests
         }
 
         [Fact]
-        public void Start_runs_the_custom_scripts_against_the_database()
+        public void Start_runs_the_custom_scripts_and_reads_the_parameters_from_the_database()
         {
-            Assert.Contains("UPDATE tb_mob_test SET te_value = 1", TestEnvironment.SqlCallsFrom(mcl_Fixture.SqlCallsBeforeStart));
+            string[] lca_Calls = TestEnvironment.SqlCallsFrom(mcl_Fixture.SqlCallsBeforeStart);
+            Assert.Contains("UPDATE tb_mob_test SET te_value = 1", lca_Calls);
+            Assert.Contains(lca_Calls, c => c.StartsWith("select pa_nazwa, pa_wartosc from tb_prm_Parametr where pa_prid = @prid @prid=28"));
+            // Data/tb_prm_Parametr.txt holds the rows.
+            Assert.Equal(new object[] { 4, true }, mcl_Fixture.Service.Parameters());
         }
 
         [Fact]

@@ -183,6 +183,13 @@ namespace telsaVan.Tests
                 Assert.Equal("ZK,FS,", lht_Params["docTypes"]);
                 Assert.Equal("tajne", lht_Params["settingsPass"]);
             }
+            // The panel reads the saved rows back through its own loader.
+            string[] lca_Columns = lcd_Sent.Keys.Where(x => x.StartsWith("pa_")).ToArray();
+            Data("tb_mob_user", "-- select us_name, us_uz_id, us_prefix, us_color from tb_mob_user where us_id", "us_uz_id:int\tus_prefix:varchar", lcd_Sent["us_uz_id"] + "\tAB");
+            Data("tb_mob_parameters", "-- from tb_mob_parameters where pa_us_id", string.Join("\t", lca_Columns.Select(x => x + ":varchar")), string.Join("\t", lca_Columns.Select(x => lcd_Sent[x])));
+            ClE_DeviceUser lcl_Loaded = ClM_DeviceUserItem.GetDeviceInformation(2);
+            Assert.Equal(new object[] { 3, "AB", true, "ZK,FS,", "tajne" }, new object[] { lcl_Loaded.SubiektUserId, lcl_Loaded.DocumentExtension, lcl_Loaded.CashMethod, lcl_Loaded.Documents, lcl_Loaded.SettingsPass });
+            Assert.Equal(new[] { "1", "4" }, lcl_Loaded.Warehouses);
         }
 
         [Fact]
@@ -205,9 +212,12 @@ namespace telsaVan.Tests
         [Fact]
         public void NewUserIsInsertedWithItsSettingsAndDevice()
         {
+            Data("tb_prm_parametr", "-- select pa_nazwa, pa_wartosc from tb_prm_parametr where pa_prid = 28", "pa_nazwa:varchar\tpa_wartosc:varchar", "pa_Buffer\tTrue");
             Start();
 
-            ClM_DeviceUserItem.SaveNewUser(new ClE_DeviceUser { inMobUserName = "Ola", DeviceId = 5, Buffer = true });
+            // The window takes a new user's settings from the program's defaults.
+            bool lcb_Buffer = Convert.ToBoolean(ClM_DeviceUserItem.DefaultsGet()["pa_Buffer"]);
+            ClM_DeviceUserItem.SaveNewUser(new ClE_DeviceUser { inMobUserName = "Ola", DeviceId = 5, Buffer = lcb_Buffer });
 
             Dictionary<string, string> lcd_Sent = Sent("insert into tb_mob_user");
             Assert.Equal("Ola", lcd_Sent["us_name"]);
