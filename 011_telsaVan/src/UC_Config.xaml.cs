@@ -140,7 +140,7 @@ namespace telsaVan
             vrlConfig.IndividualPriceLock = chkIndividualPriceLock.IsChecked == true;
             vrlConfig.AutoSettlements = chkAutoSettlements.IsChecked == true;
             vrlConfig.AutoCustomerSymbol = chkAutoCustomerSymbol.IsChecked == true;
-            vrlConfig.MoreThanOneDocInBuffer = chkMoreThanOneDocInBuffer.IsChecked;
+            vrlConfig.MoreThanOneDocInBuffer = chkMoreThanOneDocInBuffer.IsChecked == true;
             return vrlConfig;
         }
 

@@ -62,7 +62,6 @@ namespace telsaVan
                     chkLock.IsEnabled = true;
                     chkMaintenance.IsEnabled = true;
                     btnService.IsEnabled = true;
-                    GetServerStatus();
                 }
 
 
@@ -193,6 +192,22 @@ namespace telsaVan
         /// </summary>
         internal void GetServerStatus()
         {
+            using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", "inMobilusMaintenancePipe", PipeDirection.InOut))
+            {
+                try
+                {
+                    pipe.Connect(1000);
+                    StringStreamHelper stringStreamHelper = new StringStreamHelper(pipe);
+                    stringStreamHelper.WriteString(JSON.JSON.JsonEncode(new Hashtable { { "method", "getParams" } }));
+                    Hashtable vrlParams = (Hashtable)JSON.JSON.JsonDecode(stringStreamHelper.ReadString());
+                    chkLock.IsChecked = Convert.ToInt16(vrlParams["sending"]) == 1;
+                    chkMaintenance.IsChecked = Convert.ToInt16(vrlParams["maintenance"]) == 1;
+                }
+                catch (System.Exception ex)
+                {
+                    Cl_Common.DisplayError(ex);
+                }
+            }
         }
         internal void CheckForUpdates()
         {
@@ -423,7 +438,6 @@ namespace telsaVan
             if(!vrcLimited)
             {
                 SwitchButtonOnServiceStatus();
-                GetServerStatus();
             }
             // The figures are reloaded in limited mode too; only the service state is skipped.
             vrcPresenter.GetInformations();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using SqlServerStandIn;
 using telsaVan;
 using telsaVan.Entity;
@@ -41,7 +42,8 @@ namespace telsaVan.Tests
                 ClM_Config.SetConfiguration(new ClE_Config
                 {
                     ConnectionString = lcs_Server.ConnectionString, LicenseKey = "", Address = "127.0.0.1", Port = "8734",
-                    SferaUser = "Szef", SferaPassword = "haslo", PhotoSize = "5", System = "Nexo", Accuracy = "2"
+                    SferaUser = "Szef", SferaPassword = "haslo", PhotoSize = "5", System = "Nexo", Accuracy = "2",
+                    MoreThanOneDocInBuffer = false
                 });
                 if (mstr_Config != mstr_ServerConfig)
                     File.Copy(mstr_Config, mstr_ServerConfig, true);
@@ -56,6 +58,8 @@ namespace telsaVan.Tests
                 Assert.Contains("Data Source=" + new System.Data.SqlClient.SqlConnectionStringBuilder(lcs_Server.ConnectionString).DataSource + ";",
                     inMobilusServer.inMobilus.ConnectionString);
                 Assert.Contains("baseAddress=\"http://127.0.0.1:8734/\"", File.ReadAllText(mstr_Config));
+                // The screen saves the box as True/False, which 006 getUserParameters reads back.
+                Assert.Contains("@buffDocNum=False", lcs_Server.Calls.Single(x => x.StartsWith("sp_mob_ConfSaveProfiling")));
             }
         }
     }

@@ -10,9 +10,9 @@ namespace telsaVan.Utilities
         {
             UserDeviceSettings = 2,
             /// <summary>
-            /// Zmiana trybu aplikacji; W_DeviceUserItem nie ma dla niej osobnej gałęzi.
+            /// Zmiana trybu aplikacji: ustawienia użytkownika po jego id (gałąź 2).
             /// </summary>
-            ChangeAppMode = 4
+            ChangeAppMode = 2
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using telsaVan.Business;
 using telsaVan.Entity;
 using telsaVan.Utilities;
+using telsaVan.View.Reports;
 
 namespace telsaVan.View
 {
@@ -165,6 +166,43 @@ namespace telsaVan.View
             winReport.ShowDialog();
             //odswieze liste
             RefreshReports();
+        }
+
+        /// <summary>
+        /// The report charts open in W_Report; a chart builds its filters (and UC_SimpleReport its
+        /// data) from the database when it is created, so an error there is shown instead.
+        /// </summary>
+        private void ShowReport(Func<UserControl> vrpReport, string vrpTitle)
+        {
+            try
+            {
+                var winReport = new W_Report(vrpReport(), vrpTitle) {Owner = System.Windows.Application.Current.MainWindow};
+                winReport.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                Cl_Common.DisplayError(ex);
+            }
+        }
+
+        private void btnTopBuyers_Click(object sender, RoutedEventArgs e)
+        {
+            ShowReport(() => new UC_TopBuyers(), "Najlepsi klienci");
+        }
+
+        private void btnTopProducts_Click(object sender, RoutedEventArgs e)
+        {
+            ShowReport(() => new UC_TopProducts(), "Najlepsze towary");
+        }
+
+        private void btnSalesByMonth_Click(object sender, RoutedEventArgs e)
+        {
+            ShowReport(() => new UC_SalesByMonth(), "Sprzedaż w miesiącach");
+        }
+
+        private void btnSimpleReport_Click(object sender, RoutedEventArgs e)
+        {
+            ShowReport(() => new UC_SimpleReport(), "Przykładowy raport");
         }
 
         /// <summary>

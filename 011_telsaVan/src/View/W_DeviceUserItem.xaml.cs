@@ -2616,6 +2616,7 @@ namespace telsaVan.View
                         }
                         else
                         {
+                            vrcUserId = Convert.ToInt32(cmbInMobUsDev.SelectedValue);
                             DeviceInformation.inMobUserId = Convert.ToInt32(cmbInMobUsDev.SelectedValue);
                             vrcPresenter.GetUserInformation(DeviceInformation.inMobUserId);
                             FillForm(DeviceInformation);
