@@ -484,7 +484,7 @@ namespace draroLio.Buisness
                             olDec1.Value = Convert.ToDecimal(olHash["tdl_Dec1"]);
                             olLineId.Value = Convert.ToInt32(olHash["tdl_Id"]);
                             olNo.Value = Convert.ToInt32(olHash["tdl_No"]);
-                            olTdlTdlId.Value = Convert.ToInt32(olHash["tdl_tfl_Id"]);
+                            olTdlTdlId.Value = Convert.ToInt32(olHash["tdl_tdl_Id"]);
                             olObId.Value = Convert.ToInt32(olHash["tdl_obId"]);
                             olObType.Value = Convert.ToInt16(olHash["tdl_obType"]);
                             olPrId.Value = Convert.ToInt32(olHash["tdl_pr_Id"]);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using inMobilusServer;
 using Server.Tests;
 using Xunit;
@@ -63,9 +65,12 @@ namespace Endpoints.Tests
             Assert.True(Index(lca_Calls, "sp_mob_ProcedureEND") >= 0);
             Assert.Equal(-1, Index(lca_Calls, "sp_mob_ProductCategoriesList"));
 
-            // Flag changes: an upsert goes out as flg_id, a deletion (operation 0) as id.
+            // Flag changes: counted on flg_Id; an upsert goes out as flg_id, a deletion (0) as id.
             lci_Mark = TestEnvironment.Sql.Calls.Count;
-            ArrayList lcl_Flags = (ArrayList)Call("getFlagsChangePacket", "DEV-PR", new Hashtable { { "number", 0 }, { "changesTimestamp", 77 } })["data"];
+            Hashtable lch_Changes = (Hashtable)Call("getFlagChangePacketCount", "DEV-PR")["data"];
+            Assert.Equal(new[] { 1, 2, 77 }, new[] { lch_Changes["packetCount"], lch_Changes["count"], lch_Changes["timestamp"] }.Select(Convert.ToInt32));
+            Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_ChangesCount") && c.Contains("@objectname0=flg_Id"));
+            ArrayList lcl_Flags = (ArrayList)Call("getFlagChangePacket", "DEV-PR", new Hashtable { { "number", 0 }, { "changesTimestamp", 77 } })["data"];
             Assert.Equal(21, Convert.ToInt32(((Hashtable)lcl_Flags[0])["flg_id"]));
             Assert.Equal("VIP", ((Hashtable)lcl_Flags[0])["flg_name"]);
             Assert.Equal(22, Convert.ToInt32(((Hashtable)lcl_Flags[1])["id"]));
@@ -93,6 +98,10 @@ namespace Endpoints.Tests
         {
             ArrayList lcl_Packet = (ArrayList)Call("getWarehousesPacket", "DEV-WH", new Hashtable { { "number", 0 } })["data"];
             Assert.Equal("MAG", ((Hashtable)lcl_Packet[0])["xwa_symbol"]);
+
+            // A product's prices name the product as pp_pr_id.
+            Hashtable lch_Price = (Hashtable)((ArrayList)Call("getProdPrices", "DEV-WH", new Hashtable { { "pr_id", 7 } })["data"])[0];
+            Assert.Equal(7, Convert.ToInt32(lch_Price["pp_pr_id"]));
 
             // getProdPricesChangePacketCount counts packets of 25 rows; the packets use the same size,
             // and from compatibility level 100 the New functions.
@@ -223,6 +232,30 @@ namespace Endpoints.Tests
             Assert.InRange(Index(lca_Calls, "sp_mob_CheckDocumentHistory"), 0, Index(lca_Calls, "sp_mob_DocumentPositionsList") - 1);
             Assert.Contains(lca_Calls, c => c.StartsWith("sp_mob_DocumentPositionsList") && c.Contains("@iol_io_id=7"));
             Assert.Contains(lca_Calls, c => c.StartsWith("sp_mob_DocumentHistoryAdd") && c.Contains("@io_id=7") && c.Contains("@doc_type=2"));
+        }
+
+        [Fact]
+        public void A_geolocation_served_on_another_thread_is_stored_as_sent_under_the_start_culture()
+        {
+            // WCF serves a request on a thread that does not carry the server creator's culture, but
+            // the process's: start.sh runs the service with LANG=pl_PL.UTF-8, so it is Polish, the
+            // culture in which 006 parses coordinates.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("pl-PL");
+            try
+            {
+                int lci_Mark = TestEnvironment.Sql.Calls.Count;
+                Thread lcl_Request = new Thread(() => Call("geoCheckAdd", "DEV-GEO", new Hashtable { { "lat", "50.0614" }, { "lng", "19.9366" } }));
+                using (ExecutionContext.SuppressFlow())
+                {
+                    lcl_Request.Start();
+                }
+                lcl_Request.Join();
+                Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_GeoCheckAdd") && c.Contains("@latitude=50.0614,"));
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         [Fact]

@@ -145,6 +145,12 @@ namespace ModuleEndpoints.Tests
             Hashtable lch_Chance = (Hashtable)((ArrayList)Call("getSaleChancePacket", new Hashtable { { "number", 0 } })["data"])[0];
             Assert.Equal(51, Convert.ToInt32(lch_Chance["tr_id"]));
             Assert.Equal("Oferta dla Alfa", lch_Chance["tr_nazwa"]);
+
+            // Its offer document keeps the buyer's NIP as text; a line at a 10 % discount costs 90 %.
+            Hashtable lch_Document = (Hashtable)((ArrayList)Call("getSaleChanceDocumentPacket", new Hashtable { { "number", 0 } })["data"])[0];
+            Assert.Equal("525-234-40-78", lch_Document["io_buyeridnumber"]);
+            Hashtable lch_Line = (Hashtable)((ArrayList)Call("getSaleChanceDocumentLinePacket", new Hashtable { { "number", 0 } })["data"])[0];
+            Assert.Equal(new[] { 90.00m, 110.70m }, new[] { lch_Line["iol_pricenetdis"], lch_Line["iol_pricegrosdis"] }.Select(Convert.ToDecimal));
         }
 
         [Fact]
@@ -163,6 +169,11 @@ namespace ModuleEndpoints.Tests
             string[] lca_Calls = TestEnvironment.SqlCallsFrom(lci_Mark).Where(c => c.StartsWith("sp_") || c.StartsWith("zzs_")).ToArray();
             Assert.Equal(new[] { "sp_mob_CakeOrderFormSave", "zzs_cor_dalnoTiaDocumentLinesCreate", "sp_mob_CakeOrderFormGet", "sp_mob_CakeOrderFormLinesList" }, lca_Calls.Select(c => c.Split(' ')[0]));
             Assert.Contains("@documentType=3", lca_Calls[1]);
+
+            // A line sent back keeps the line it belongs to (tdl_tdl_Id) in the save.
+            lci_Mark = TestEnvironment.Sql.Calls.Count;
+            Call("sendCakeOrderFormLinePacket", new Hashtable { { "data", new ArrayList { new Hashtable { { "tdl_Id", -1 }, { "tdl_tdo_Id", 91 }, { "tdl_tdl_Id", 101 } } } } });
+            Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_CakeOrderFormLinesSave") && c.Contains("@tdl_tdl_id=101,"));
         }
 
         [Fact]

@@ -858,10 +858,7 @@ namespace eltaVio.Buisness
                         {
                             if (lcpDataReader["tc_IdTowar"] != DBNull.Value)
                             {
-                                // The product id is written into tc_Id, and ProductId is left at
-                                // its default. The JSON from ConvertToJSONProductPrices therefore
-                                // carries the product id as pp_id.
-                                lcpObjectItem.tc_Id = Convert.ToInt32(lcpDataReader["tc_IdTowar"]);
+                                lcpObjectItem.ProductId = Convert.ToInt32(lcpDataReader["tc_IdTowar"]);
                             }
 
                             if (lcpDataReader["tc_CenaNetto0"] != DBNull.Value)

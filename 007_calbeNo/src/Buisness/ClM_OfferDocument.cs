@@ -207,10 +207,8 @@ namespace calbeNo.Buisness
                         if (vloResult["dok_TypNrIdentNabywcy"] != DBNull.Value)
                             vloDocument.BuyerIdType = Convert.ToInt32(vloResult["dok_TypNrIdentNabywcy"]);
 
-                        // Convert.ToInt32 throws if the buyer identifier does not fit an Int32 or
-                        // is not numeric, and that aborts the whole list.
                         if (vloResult["dok_NrIdentNabywcy"] != DBNull.Value)
-                            vloDocument.BuyerIdNumber = Convert.ToInt32(vloResult["dok_NrIdentNabywcy"]);
+                            vloDocument.BuyerIdNumber = Convert.ToString(vloResult["dok_NrIdentNabywcy"]);
 
                         // These fields have no source column and are set to fixed values for every
                         // document.
@@ -313,12 +311,12 @@ namespace calbeNo.Buisness
                         
                         // Only a positive discount changes the derived prices. With zero, negative
                         // or missing discount, both derived prices equal the list prices. For
-                        // example, PriceNetto 200 and Discount 10 gives 200 * (10 / 100) = 20. The
-                        // division is decimal, so it does not truncate to 0.
+                        // example, PriceNetto 200 and Discount 10 gives 200 * (1 - 10 / 100) = 180.
+                        // The division is decimal, so it does not truncate to 0.
                         if (vloDocumentLine.Discount > 0)
                         {
-                            vloDocumentLine.PriceNettoDiscount = vloDocumentLine.PriceNetto * (vloDocumentLine.Discount / 100);
-                            vloDocumentLine.PriceGrosDiscount = vloDocumentLine.PriceGros * (vloDocumentLine.Discount / 100);
+                            vloDocumentLine.PriceNettoDiscount = vloDocumentLine.PriceNetto * (1 - vloDocumentLine.Discount / 100);
+                            vloDocumentLine.PriceGrosDiscount = vloDocumentLine.PriceGros * (1 - vloDocumentLine.Discount / 100);
                         }
                         else
                         {

@@ -56,6 +56,6 @@ namespace calbeNo.Entity
         public Int16 SystemPrice { get; set; }
         public Int16 SyncType { get; set; }
         public int BuyerIdType { get; set; }
-        public int BuyerIdNumber { get; set; }
+        public String BuyerIdNumber { get; set; }
     }
 }

@@ -532,64 +532,6 @@ namespace inMobilusServer
             }
         }
 
-        public string getFlagsChangePacketCount(Hashtable vrlTable)
-        {
-            using (SqlConnection sqlConn = new SqlConnection(ConnectionString))
-            {
-                try
-                {
-                    sqlConn.Open();
-                    return response(Cl_eltaVio.FlagsChangesCount(sqlConn, Convert.ToString(vrlTable["deviceID"]), PacketSize));
-                }
-                catch (Exception ex)
-                {
-                    return response("\"not ok\"", ex);
-                }
-                finally
-                {
-                    sqlConn.Close();
-                }
-            }
-        }
-
-        public string getFlagsChangePacket(Hashtable vrlTable)
-        {
-            using (SqlConnection sqlConn = new SqlConnection(ConnectionString))
-            {
-                try
-                {
-                    int number = Convert.ToInt32(vrlTable["number"]);
-                    string packet = string.Empty;
-
-                    sqlConn.Open();
-                    if (number == 0)
-                    {
-                        packet = Cl_eltaVio.FlagsChangesList(sqlConn, PacketSize, number, Convert.ToInt64(vrlTable["changesTimestamp"]), Convert.ToString(vrlTable["deviceID"]));
-                    }
-                    if (number > 0)
-                    {
-                        Cl_eltaVio.FlagsChangesOK(sqlConn, PacketSize, Convert.ToString(vrlTable["deviceID"]), number, Convert.ToInt64(vrlTable["changesTimestamp"]));
-                        packet = Cl_eltaVio.FlagsChangesList(sqlConn, PacketSize, number, Convert.ToInt64(vrlTable["changesTimestamp"]), Convert.ToString(vrlTable["deviceID"]));
-                    }
-                    if (number == -1)
-                    {
-                        Cl_eltaVio.FlagsChangesOK(sqlConn, PacketSize, Convert.ToString(vrlTable["deviceID"]), number, Convert.ToInt64(vrlTable["changesTimestamp"]));
-                        Cl_eltaVio.FlagsChangesEND(sqlConn, Convert.ToString(vrlTable["deviceID"]), Convert.ToInt64(vrlTable["changesTimestamp"]));
-                    }
-
-                    return response(packet);
-                }
-                catch (Exception ex)
-                {
-                    return response("\"not ok\"", ex);
-                }
-                finally
-                {
-                    sqlConn.Close();
-                }
-            }
-        }
-
         /// <summary>
         /// The order history of getProdOrderHistory, with the packet confirmation and end of the transfer.
         /// </summary>
