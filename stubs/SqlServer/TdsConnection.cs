@@ -317,13 +317,11 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// An "exec" text answers as its procedure; otherwise each SELECT statement of the text (split
-        /// at ';' outside quotes) that a data file's SQL text answers gets that file's rows, in order.
+        /// Each SELECT statement of a text that is no "exec" (split at ';' outside quotes) that a data
+        /// file's SQL text answers gets that file's rows, in order.
         /// </summary>
-        private int WriteText(string vrpText, BinaryWriter vrpWriter)
+        private int WriteSelects(string vrpText, BinaryWriter vrpWriter)
         {
-            if (ExecName(vrpText) != null)
-                return WriteData(mcl_Server.FindData(ExecName(vrpText)), vrpWriter);
             int lci_Rows = 0;
             foreach (string lcs_Statement in Regex.Split(vrpText, ";(?=(?:[^']*'[^']*')*[^']*$)"))
             {
@@ -338,7 +336,8 @@ namespace SqlServerStandIn
             int lci_Pos = SkipAllHeaders(vrpMessage);
             string lcs_Text = Encoding.Unicode.GetString(vrpMessage, lci_Pos, vrpMessage.Length - lci_Pos).Trim();
             mcl_Server.LogCall(lcs_Text);
-            int lci_Rows = WriteText(lcs_Text, vrpWriter);
+            string lcs_Procedure = ExecName(lcs_Text);
+            int lci_Rows = lcs_Procedure == null ? WriteSelects(lcs_Text, vrpWriter) : WriteData(mcl_Server.FindData(lcs_Procedure), vrpWriter);
             bool lcb_Select = lcs_Text.StartsWith("select", StringComparison.OrdinalIgnoreCase);
             Tds.WriteDone(vrpWriter, 0xFD, DONE_COUNT, lcb_Select ? CMD_SELECT : CMD_UPDATE, lci_Rows);
         }
@@ -375,8 +374,10 @@ namespace SqlServerStandIn
                 string lcs_Values = string.Join(", ", lcl_Params.Skip(lcb_ExecuteSql ? 2 : 0).Select(p => p.Name + "=" + p.Text));
                 mcl_Server.LogCall(lcs_Values.Length > 0 ? lcs_Line + " " + lcs_Values : lcs_Line);
 
-                int lci_Rows = lcb_ExecuteSql ? WriteText(lcs_Line, vrpWriter) : WriteData(mcl_Server.FindData(lcs_Name), vrpWriter);
-                ClS_ProcedureData lcd_Data = mcl_Server.FindData(lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name);
+                // An sp_executesql text that is no "exec" answers by its SELECT statements.
+                string lcs_Procedure = lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name;
+                ClS_ProcedureData lcd_Data = mcl_Server.FindData(lcs_Procedure);
+                int lci_Rows = lcs_Procedure == null ? WriteSelects(lcs_Line, vrpWriter) : WriteData(lcd_Data, vrpWriter);
                 vrpWriter.Write((byte)0x79);    // RETURNSTATUS 0
                 vrpWriter.Write(0);
                 for (int i = 0; i < lcl_Params.Count; i++)
