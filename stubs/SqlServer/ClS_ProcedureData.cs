@@ -4,7 +4,7 @@
 // varchar, datetime, bit, varbinary as hex), then one row per line; the literal NULL is a null;
 // datetime as yyyy-MM-dd HH:mm:ss. A column named "@name" holds no rows: its first row's value is
 // what the procedure sets in its output parameter @name. A file whose first line is "-- <text>"
-// holds the rows of every SELECT statement that contains that piece of SQL text (see Text).
+// holds the rows of every statement that contains that piece of SQL text (see Text).
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;

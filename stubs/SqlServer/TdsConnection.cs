@@ -317,17 +317,14 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// Each SELECT statement of a text that is no "exec" (split at ';' outside quotes) that a data
-        /// file's SQL text answers gets that file's rows, in order.
+        /// Each statement of a text that is no "exec" (split at ';' outside quotes) that a data
+        /// file's SQL text answers gets that file's rows, in order, whatever its first word.
         /// </summary>
         private int WriteSelects(string vrpText, BinaryWriter vrpWriter)
         {
             int lci_Rows = 0;
             foreach (string lcs_Statement in Regex.Split(vrpText, ";(?=(?:[^']*'[^']*')*[^']*$)"))
-            {
-                if (lcs_Statement.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase))
-                    lci_Rows += WriteData(mcl_Server.FindText(lcs_Statement), vrpWriter);
-            }
+                lci_Rows += WriteData(mcl_Server.FindText(lcs_Statement), vrpWriter);
             return lci_Rows;
         }
 
@@ -374,7 +371,7 @@ namespace SqlServerStandIn
                 string lcs_Values = string.Join(", ", lcl_Params.Skip(lcb_ExecuteSql ? 2 : 0).Select(p => p.Name + "=" + p.Text));
                 mcl_Server.LogCall(lcs_Values.Length > 0 ? lcs_Line + " " + lcs_Values : lcs_Line);
 
-                // An sp_executesql text that is no "exec" answers by its SELECT statements.
+                // An sp_executesql text that is no "exec" answers by its statements.
                 string lcs_Procedure = lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name;
                 ClS_ProcedureData lcd_Data = mcl_Server.FindData(lcs_Procedure);
                 int lci_Rows = lcs_Procedure == null ? WriteSelects(lcs_Line, vrpWriter) : WriteData(lcd_Data, vrpWriter);

@@ -21,6 +21,12 @@ namespace Utilities.Tests
                 Assert.Throws<ArgumentException>(() => lcm_Manager.CreateObjectType(new Cl_ObjectTypeModel { Name = "Faktura" }));
                 Assert.Throws<ArgumentException>(() => lcm_Manager.LoadObjectTypes());
             }
+
+            // Once the table exists, a new type gets the id the database gives the inserted row.
+            using (new Database("table", "-- from INFORMATION_SCHEMA.TABLES\ncount:int\n1", "insert", "-- INSERT INTO tb_DocumentType\nId:decimal\n5"))
+            {
+                Assert.Equal(5, new Cl_ObjectTypeManager("tb_DocumentType", "dt").CreateObjectType(new Cl_ObjectTypeModel { Name = "Faktura" }));
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using elmeTia.Utilities;
 using elmeTia.Utilities.Parameter.Business;
@@ -24,7 +25,7 @@ namespace Utilities.Tests
             Cl_ProgramProperties.User = new TestUser();
             try
             {
-                using (var lcd_Database = new Database())
+                using (var lcd_Database = new Database("insert", "-- INSERT INTO tb_par_ParameterValue\nID:decimal\tDate:datetime\n41\t2026-12-14 10:30:00"))
                 {
                     Assert.False(new ClM_UserFeature().IsFeatureInUse(4));
                     string lcs_Select = lcd_Database.AllCalls.Single(c => c.Contains("FROM tb_usr_UserFeature"));
@@ -43,6 +44,8 @@ namespace Utilities.Tests
                     Assert.Contains("@pv_usnameins=Jan Nowak", lcs_Insert);
                     Assert.DoesNotContain("pv_us_idupd", lcs_Insert);
                     Assert.Equal(7, lce_Value.UserIdInsert);
+                    Assert.Equal(41, lce_Value.Id);
+                    Assert.Equal(new DateTime(2026, 12, 14, 10, 30, 0), lce_Value.DateInsert);
 
                     lce_Value.Id = 12;
                     lcm_Manager.UpdateParameter(lce_Value);
