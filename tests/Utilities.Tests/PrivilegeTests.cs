@@ -47,6 +47,13 @@ namespace Utilities.Tests
                 lcp_Privileges.Duplicate = true;
                 Assert.Throws<ArgumentException>(() => lcp_Privileges.ReloadPrivileges());
             }
+
+            // With the ids the database gives the inserted privileges, the user's grant is found.
+            using (new Database("insert", "-- INSERT INTO tb_usr_Privilege\nID:decimal\n3",
+                "grant", "-- FROM tb_usr_UserPrivilege\nup_id:int\tup_prid:int\tup_us_id:int\tup_prv_id:int\tup_active:bit\n1\t28\t7\t3\t1"))
+            {
+                Assert.True(new TestPrivileges().HasPrivilege("DOC_EDIT", 7));
+            }
         }
     }
 }
