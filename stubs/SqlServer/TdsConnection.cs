@@ -320,7 +320,7 @@ namespace SqlServerStandIn
         /// Each statement of a text that is no "exec" (split at ';' outside quotes) that a data
         /// file's SQL text answers gets that file's rows, in order, whatever its first word.
         /// </summary>
-        private int WriteSelects(string vrpText, BinaryWriter vrpWriter)
+        private int WriteStatements(string vrpText, BinaryWriter vrpWriter)
         {
             int lci_Rows = 0;
             foreach (string lcs_Statement in Regex.Split(vrpText, ";(?=(?:[^']*'[^']*')*[^']*$)"))
@@ -334,7 +334,7 @@ namespace SqlServerStandIn
             string lcs_Text = Encoding.Unicode.GetString(vrpMessage, lci_Pos, vrpMessage.Length - lci_Pos).Trim();
             mcl_Server.LogCall(lcs_Text);
             string lcs_Procedure = ExecName(lcs_Text);
-            int lci_Rows = lcs_Procedure == null ? WriteSelects(lcs_Text, vrpWriter) : WriteData(mcl_Server.FindData(lcs_Procedure), vrpWriter);
+            int lci_Rows = lcs_Procedure == null ? WriteStatements(lcs_Text, vrpWriter) : WriteData(mcl_Server.FindData(lcs_Procedure), vrpWriter);
             bool lcb_Select = lcs_Text.StartsWith("select", StringComparison.OrdinalIgnoreCase);
             Tds.WriteDone(vrpWriter, 0xFD, DONE_COUNT, lcb_Select ? CMD_SELECT : CMD_UPDATE, lci_Rows);
         }
@@ -374,7 +374,7 @@ namespace SqlServerStandIn
                 // An sp_executesql text that is no "exec" answers by its statements.
                 string lcs_Procedure = lcb_ExecuteSql ? ExecName(lcs_Line) : lcs_Name;
                 ClS_ProcedureData lcd_Data = mcl_Server.FindData(lcs_Procedure);
-                int lci_Rows = lcs_Procedure == null ? WriteSelects(lcs_Line, vrpWriter) : WriteData(lcd_Data, vrpWriter);
+                int lci_Rows = lcs_Procedure == null ? WriteStatements(lcs_Line, vrpWriter) : WriteData(lcd_Data, vrpWriter);
                 vrpWriter.Write((byte)0x79);    // RETURNSTATUS 0
                 vrpWriter.Write(0);
                 for (int i = 0; i < lcl_Params.Count; i++)
