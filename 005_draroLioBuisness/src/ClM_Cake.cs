@@ -159,7 +159,7 @@ namespace draroLio.Buisness
                 _outputData.Add("Description", ls_MobileObject.Description);
                 _outputData.Add("DescriptionOnCake", ls_MobileObject.OnCakeDescription);
                 _outputData.Add("IsConfirmed", ls_MobileObject.Confirmed);
-                _outputData.Add("UserNameConfirm", 0);
+                _outputData.Add("UserNameConfirm", ls_MobileObject.UserNameConfirm);
                 _outputData.Add("ConfirmationDate", Cl_Converter.ConvertDateTimeToLong(ls_MobileObject.DateConfirm));
                 _outputData.Add("IsEditedAfterConfirm", ls_MobileObject.EditAfterConfirm);
                 _outputData.Add("ImageId", ls_MobileObject.PhotoId);
