@@ -420,7 +420,7 @@ namespace draroLio.Buisness
 
                     SqlParameter olDeviceId = new SqlParameter("@deviceID", SqlDbType.VarChar) { Value = vrpDeviceId };
                     SqlParameter olDocumentId = new SqlParameter("@documentId", SqlDbType.Int);
-                    SqlParameter olLineId = new SqlParameter("@line_id", SqlDbType.Int);
+                    SqlParameter olLineId = new SqlParameter("@line_id", SqlDbType.Int) { Direction = ParameterDirection.InputOutput };
                     SqlParameter olDec1 = new SqlParameter("@dec1", SqlDbType.Decimal);
                     SqlParameter olEdit = new SqlParameter("@edit", SqlDbType.Bit);
                     SqlParameter olNo = new SqlParameter("@no", SqlDbType.Int);
