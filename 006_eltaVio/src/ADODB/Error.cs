@@ -11,6 +11,8 @@ namespace ADODB
     public interface Error
     {
         
+        void _VtblGap1_2();
+        
         /// <summary>
         /// DispId 0 makes Description the default member, which matches the DefaultMember
         /// attribute.

@@ -12,6 +12,8 @@ namespace ADODB
    [ComImport, Guid("00000500-0000-0010-8000-00AA006D2EA4"), DefaultMember("Description")]
    public interface Error
    {
+      void _VtblGap1_2();
+
       [DispId(0)]
       string Description
       {
