@@ -315,7 +315,7 @@ namespace eltaVio.Buisness
                     SqlParameter vrlAttributeId = new SqlParameter("@attr_id", System.Data.SqlDbType.Int);
                     SqlParameter vrlSYNC = new SqlParameter("@sync", System.Data.SqlDbType.Bit);
                     SqlParameter vrlReturnValues = new SqlParameter("@cca_id", System.Data.SqlDbType.Int);
-                    vrlReturnValues.Direction = ParameterDirection.Output;
+                    vrlReturnValues.Direction = ParameterDirection.InputOutput;
                     vrlCommand.Parameters.Add(vrlCuId);
                     vrlCommand.Parameters.Add(vrlAttributeId);
                     vrlCommand.Parameters.Add(vrlSYNC);
@@ -338,8 +338,8 @@ namespace eltaVio.Buisness
                         {
                             vrlSYNC.Value = 1;
                         }
-                        // @cca_id is an Output parameter, but its Value is still sent to the
-                        // procedure on input, so the device's own row id reaches the server
+                        // @cca_id is an InputOutput parameter, so its Value is sent to the
+                        // procedure on input, and the device's own row id reaches the server
                         // alongside the call.
                         vrlReturnValues.Value = Convert.ToInt32(vrlRow["cca_id"]);
                         vrlCommand.ExecuteNonQuery();
