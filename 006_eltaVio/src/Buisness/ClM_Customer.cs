@@ -976,10 +976,9 @@ internal static String CustomerSave(SqlConnection vrpConnection, ArrayList vrpCu
 							vrlTIN = vrlTIN.Replace(" ", "");
 							// When the first two characters are letters, every letter in the
 							// string is removed, so a prefixed number such as "PL1234567890"
-							// becomes 1234567890. This indexes [0] and [1], so an empty or
-							// one-character tax number throws here, and the throw rolls back the
-							// whole batch.
-							if (Char.IsLetter(vrlTIN[0]) && Char.IsLetter(vrlTIN[1]))
+							// becomes 1234567890. A tax number shorter than two characters skips
+							// this step.
+							if (vrlTIN.Length > 1 && Char.IsLetter(vrlTIN[0]) && Char.IsLetter(vrlTIN[1]))
 							{
 								for (int pos = vrlTIN.Length - 1; pos >= 0; pos--)
 								{
@@ -987,10 +986,12 @@ internal static String CustomerSave(SqlConnection vrpConnection, ArrayList vrpCu
 										vrlTIN = vrlTIN.Remove(pos, 1);
 								}
 							}
-							// Convert.ToInt64 throws on anything that is still not digits, and
-							// that rolls back every customer in the batch. An empty tax number is
-							// not mapped to 0 here, unlike an empty PESEL below.
-							vrlMobileId = Convert.ToInt64(vrlTIN);
+							// A tax number that is empty or still not a number gives mobile id 0,
+							// like an empty PESEL below.
+							if (!long.TryParse(vrlTIN, out vrlMobileId))
+							{
+								vrlMobileId = 0;
+							}
 						}
 						else    // osoba fizyczna
 						{
