@@ -307,7 +307,7 @@ namespace eltaVio.Buisness
                         l_sqlName.Value = Convert.ToString(l_htAddress["ca_name"]);
                         l_sqlStreet.Value = Convert.ToString(l_htAddress["ca_street"]);
                         l_sqlHouse.Value = Convert.ToString(l_htAddress["ca_house"]);
-                        l_sqlApart.Value = Convert.ToString(l_htAddress["ca_apart"]);
+                        l_sqlApart.Value = Convert.ToString(l_htAddress["ca_appart"] ?? l_htAddress["ca_apart"]);
                         l_sqlCity.Value = Convert.ToString(l_htAddress["ca_city"]);
                         l_sqlPostalCode.Value = Convert.ToString(l_htAddress["ca_postcode"]);
                         l_sqlCuId.Value = Convert.ToInt32(l_htAddress["ca_cu_id"]);
