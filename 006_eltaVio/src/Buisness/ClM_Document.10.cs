@@ -139,10 +139,10 @@ namespace eltaVio.Buisness
                                 // last index to find the row whose TowarId matches this product,
                                 // releasing every non-matching row on the way.
                                 if (_sfDocumentPosList.Liczba > _lviListPos) {
-                                    // The loop stops at index 1 without reading it, so if no row
-                                    // from the last down to index 2 matches, the row left in
-                                    // _sfDocumentPos is the one released last in the loop.
-                                    for (int i = _sfDocumentPosList.Liczba - 1; i > 0; i--)
+                                    // The loop reads every index from the last down to 1; if no
+                                    // row matches, the row left in _sfDocumentPos is the one
+                                    // released last in the loop.
+                                    for (int i = _sfDocumentPosList.Liczba; i >= 1; i--)
                                     {
                                         _sfDocumentPos = _sfDocumentPosList.Wczytaj(i);
                                         if ((_sfDocumentPos.TowarId == _lviProduct_ID))
