@@ -129,12 +129,12 @@ namespace eltaVio.Buisness
                                 item = positions.Dodaj(productId);
                                 // When Dodaj added extra positions, the returned item may not be
                                 // the line for this product. The search walks back from index
-                                // Liczba - 1 to 1 until TowarId matches and releases each
+                                // Liczba to 1 until TowarId matches and releases each
                                 // non-matching position. If nothing matches, item ends as the
                                 // position read at index 1.
                                 if (positions.Liczba > num)
                                 {
-                                    int num3 = positions.Liczba - 1;
+                                    int num3 = positions.Liczba;
                                     while (num3 > 0)
                                     {
                                         item = positions.Wczytaj(num3);
