@@ -237,7 +237,9 @@ namespace eltaVio.Buisness
 
                                 if (loPositions.Liczba > lnLastPosition)
                                 {
-                                    for (int i = loPositions.Liczba - 1; i > 0; i--)
+                                    elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(loPosition);
+                                    loPosition = null;
+                                    for (int i = loPositions.Liczba; i > 0; i--)
                                     {
                                         loPosition = loPositions.Wczytaj(i);
 
