@@ -254,15 +254,14 @@ namespace eltaVio.Buisness
                             else
                             {
                                 vrcError = ex;
-                                // On any other failure an "error" reply is written and the pipe
-                                // disconnected, yet execution falls through to the request block
-                                // below, which writes to a pipe that is no longer connected; that
-                                // throws and lands in the catch at the end of the loop.
+                                // On any other failure an "error" reply is written, the pipe
+                                // disconnected and the loop goes back to wait for the next client.
                                 helper.WriteString("error");
                                 if (vrlPipeServerDoc.IsConnected)
                                 {
                                     vrlPipeServerDoc.Disconnect();
                                 }
+                                continue;
                             }
                         }
 
@@ -279,7 +278,7 @@ namespace eltaVio.Buisness
 
                             // Requests carrying io_dotyp choose the document kind from its number;
                             // otherwise a request with ms_id is a settlement. A request with
-                            // neither key gets no reply at all and the connection stays open.
+                            // neither key gets "unknownCommand".
                             if (vrlReceive.ContainsKey("io_dotyp"))
                             {
                                 switch(Convert.ToInt32(vrlReceive["io_dotyp"]))
@@ -351,6 +350,11 @@ namespace eltaVio.Buisness
                                 Hashtable vrlSettlementAddResult = SferaSettlementAdd(vrlSfera, vrlReceive, docCategories);
 
                                 helper.WriteString(JSON.JSON.JsonEncode(vrlSettlementAddResult));
+                                vrlPipeServerDoc.Disconnect();
+                            }
+                            else
+                            {
+                                helper.WriteString("unknownCommand");
                                 vrlPipeServerDoc.Disconnect();
                             }
                         }
@@ -469,6 +473,7 @@ namespace eltaVio.Buisness
                                 {
                                     vrlPipeServerDoc.Disconnect();
                                 }
+                                continue;
                             }
                         }
 
@@ -555,6 +560,11 @@ namespace eltaVio.Buisness
                                     docCategories);
 
                                 helper.WriteString(JSON.JSON.JsonEncode(vrlSettlementAddResult));
+                                vrlPipeServerDoc.Disconnect();
+                            }
+                            else
+                            {
+                                helper.WriteString("unknownCommand");
                                 vrlPipeServerDoc.Disconnect();
                             }
 
