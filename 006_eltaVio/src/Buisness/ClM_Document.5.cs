@@ -347,7 +347,7 @@ namespace eltaVio.Buisness
                                 //Usunięcie ewentualnych pozycji w dokumencie bez ustawionego towaru (pojawiają się w przypadku usług jednorazowych)
                                 if (vrcSfPozycje.Liczba > vrcPozycja)
                                 {
-                                    for (Int32 y = vrcSfPozycje.Liczba - 1; y > 0; y--)
+                                    for (Int32 y = vrcSfPozycje.Liczba; y > 0; y--)
                                     {
                                         vrcSfPozycja = (SuPozycja)vrcSfPozycje.Wczytaj(y);
 
