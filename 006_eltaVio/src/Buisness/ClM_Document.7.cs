@@ -139,7 +139,7 @@ namespace eltaVio.Buisness
                                 {
                                     // Every row passed over in the search is released at once;
                                     // only the matching row stays in vlSuPozycja.
-                                    for (int i = vlSuPozycje.Liczba - 1; i > 0; i--)
+                                    for (int i = vlSuPozycje.Liczba; i > 0; i--)
                                     {
                                         vlSuPozycja = vlSuPozycje.Wczytaj(i);
                                         if (vlSuPozycja.TowarId == vlSubjId)
