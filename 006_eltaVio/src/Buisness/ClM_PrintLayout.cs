@@ -10,6 +10,7 @@ namespace eltaVio.Buisness
         public static string PrintLayoutList(SqlConnection vrpConnection, string vrpDeviceId)
         {
             ClE_PrintLayout vrlPrintLayout = new ClE_PrintLayout();
+            System.Collections.ArrayList vrlMainData = new System.Collections.ArrayList();
             SqlCommand vrlCommand = new SqlCommand("sp_mob_PrintLayoutList");
             vrlCommand.CommandType = CommandType.StoredProcedure;
             vrlCommand.Connection = vrpConnection;
@@ -28,14 +29,12 @@ namespace eltaVio.Buisness
                     // opens nor closes it.
                     using (SqlDataReader vrlReader = vrlCommand.ExecuteReader())
                     {
-                        // Every row writes into the same single object, so if the procedure
-                        // returns several rows, the last non-null value of each column wins and
-                        // fields can come from different rows.
+                        // Each row is read into its own object and added to the list.
                         while (vrlReader.Read())
                         {
+                            vrlPrintLayout = new ClE_PrintLayout();
                             #region pl_Id
-                            // A DBNull column leaves the earlier value, or the default when no row
-                            // set it.
+                            // A DBNull column leaves the default value.
                             if (vrlReader["pl_Id"] != System.DBNull.Value)
                             {
                                 vrlPrintLayout.Id = Convert.ToInt32(vrlReader["pl_Id"]);
@@ -62,6 +61,7 @@ namespace eltaVio.Buisness
                                 vrlPrintLayout.Worker = (byte[])vrlReader["pl_printLayout"];
                             }
                             #endregion
+                            vrlMainData.Add(ToTable(vrlPrintLayout));
                         }
                     }
                 }
@@ -72,7 +72,11 @@ namespace eltaVio.Buisness
             }
 
             // With no rows, the untouched default object is still encoded.
-            return ConvertToJSON(vrlPrintLayout);
+            if (vrlMainData.Count == 0)
+            {
+                return ConvertToJSON(vrlPrintLayout);
+            }
+            return JSON.JSON.JsonEncode(vrlMainData);
         }
 
         internal static string ConvertToJSON(ClE_PrintLayout vrpLayout)
@@ -82,15 +86,7 @@ namespace eltaVio.Buisness
                 // The result is always a list with exactly one object, so a client reads element
                 // zero.
                 System.Collections.ArrayList vrlMainData = new System.Collections.ArrayList();
-                System.Collections.Hashtable vrlTable = new System.Collections.Hashtable();
-                // The client reads these mpw_ keys; renaming one changes the JSON contract.
-                vrlTable.Add("mpw_id", vrpLayout.Id);
-                vrlTable.Add("mpw_name", vrpLayout.Name);
-                vrlTable.Add("mpw_type", vrpLayout.Type);
-                // Convert.ToBase64String throws ArgumentNullException when Worker is null, for
-                // example when no row supplied a layout file.
-                vrlTable.Add("mpw_worker", Convert.ToBase64String(vrpLayout.Worker));
-                vrlMainData.Add(vrlTable);
+                vrlMainData.Add(ToTable(vrpLayout));
 
                 return JSON.JSON.JsonEncode(vrlMainData);
             }
@@ -98,6 +94,19 @@ namespace eltaVio.Buisness
             {
                 throw;
             }
+        }
+
+        private static System.Collections.Hashtable ToTable(ClE_PrintLayout vrpLayout)
+        {
+            System.Collections.Hashtable vrlTable = new System.Collections.Hashtable();
+            // The client reads these mpw_ keys; renaming one changes the JSON contract.
+            vrlTable.Add("mpw_id", vrpLayout.Id);
+            vrlTable.Add("mpw_name", vrpLayout.Name);
+            vrlTable.Add("mpw_type", vrpLayout.Type);
+            // Convert.ToBase64String throws ArgumentNullException when Worker is null, for
+            // example when no row supplied a layout file.
+            vrlTable.Add("mpw_worker", Convert.ToBase64String(vrpLayout.Worker));
+            return vrlTable;
         }
     }
 }
