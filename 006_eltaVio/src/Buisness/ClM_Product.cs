@@ -98,10 +98,11 @@ namespace eltaVio.Buisness
                 // becomes an empty string literal, so the caller always gets valid JSON.
                 if (lrResult != System.DBNull.Value)
                 {
-                    // Only double quotes are escaped. The text is inserted as it stands otherwise,
-                    // so a maintainer relying on this for other characters should check how the
-                    // caller uses it.
-                    return "\"" + Convert.ToString(lrResult).Replace("\"", "\\\"") + "\"";
+                    // Backslashes, double quotes, line breaks and tabs are escaped. The text is
+                    // inserted as it stands otherwise, so a maintainer relying on this for other
+                    // characters should check how the caller uses it.
+                    return "\"" + Convert.ToString(lrResult).Replace("\\", "\\\\").Replace("\"", "\\\"")
+                        .Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t") + "\"";
                 }
                 else
                 {
