@@ -261,7 +261,7 @@ namespace eltaVio.Buisness
                     loUser.Add("name", item.Name);
                     loUser.Add("city", item.City);
                     loUser.Add("street", item.Street);
-                    loUser.Add("housenr", item.Housenumber);
+                    loUser.Add("housenr", item.StreetNumber);
                     loUser.Add("postcode", item.PostalCode);
                     loUser.Add("email", item.Email);
                     ArrayList arrayList2 = new ArrayList();
