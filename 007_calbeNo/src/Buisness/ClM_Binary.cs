@@ -123,9 +123,14 @@ namespace calbeNo.Buisness
                 if (lcMobNode == null)
                 {
                     HtmlNode lcMainNode = lcDoc.DocumentNode.SelectSingleNode("//body");
+                    if (lcMainNode == null)
+                    {
+                        lcMainNode = lcDoc.CreateElement("body");
+                        lcDoc.DocumentNode.AppendChild(lcMainNode);
+                    }
 
-                    // With no dalnotia and no body nothing is built; the photo lookup then returns
-                    // null and AppendChild throws, which is wrapped below.
+                    // With no dalnotia and no body, a body is added at the end of the document and
+                    // the section structure is built in it.
                     if (lcMainNode != null)
                     {
                         HtmlNode lcMainNode2 = HtmlNode.CreateNode("<dalnotia></dalnotia>");
