@@ -173,7 +173,7 @@ namespace calbeNo.Buisness
                     SqlParameter settlementIdPar = new SqlParameter("@nzf_id", SqlDbType.Int);
                     // @zdr_id is input-output in effect: it is sent with the device's mvd_sysid
                     // and read back after the call.
-                    SqlParameter debtCollectionSysIdPar = new SqlParameter("@zdr_id", SqlDbType.Int) { Direction = ParameterDirection.Output };
+                    SqlParameter debtCollectionSysIdPar = new SqlParameter("@zdr_id", SqlDbType.Int) { Direction = ParameterDirection.InputOutput };
                     sc.Parameters.Add(visitIdPar);
                     sc.Parameters.Add(settlementIdPar);
                     sc.Parameters.Add(debtCollectionSysIdPar);
