@@ -151,12 +151,12 @@ namespace calbeNo.Buisness
                     vrlHashtable.Add("mvq_cu_id", item.CustomerId);
                     vrlHashtable.Add("mvq_mv_id", item.VisitId);
                     vrlHashtable.Add("mvq_questions", item.XML);
-                    // Anonymity is found by plain text search of the XML, not by parsing it. This
-                    // needs XML to be non-null. If neither exact attribute text occurs, mvq_anonym
-                    // is left out of the JSON entirely.
-                    if(item.XML.Contains("anonymous=\"1\""))
+                    // Anonymity is found by plain text search of the XML, not by parsing it. If
+                    // XML is null or neither exact attribute text occurs, mvq_anonym is left out
+                    // of the JSON entirely.
+                    if(item.XML != null && item.XML.Contains("anonymous=\"1\""))
                         vrlHashtable.Add("mvq_anonym", 1);
-                    else if(item.XML.Contains("anonymous=\"0\""))
+                    else if(item.XML != null && item.XML.Contains("anonymous=\"0\""))
                         vrlHashtable.Add("mvq_anonym", 0);
                     
                     vrlArrayList.Add(vrlHashtable);
@@ -355,12 +355,16 @@ namespace calbeNo.Buisness
             vrlHtmlDocument.LoadHtml(vrpCurrentHtml);
 
             HtmlNode vrlHtmlNode2 = vrlHtmlDocument.DocumentNode.SelectSingleNode("//dalnotia");
-            // A new block is only inserted when the description has a body element. With no
-            // dalnotia and no body, nothing is added, and the survey lookup at the end finds no
-            // node.
+            // A new block is inserted in the description's body. With no dalnotia and no body, a
+            // body is added at the end of the document to hold it.
             if(vrlHtmlNode2 == null)
             {
                 HtmlNode vrlHtmlNode = vrlHtmlDocument.DocumentNode.SelectSingleNode("//body");
+                if(vrlHtmlNode == null)
+                {
+                    vrlHtmlNode = vrlHtmlDocument.CreateElement("body");
+                    vrlHtmlDocument.DocumentNode.AppendChild(vrlHtmlNode);
+                }
                 if(vrlHtmlNode != null)
                 {
                     // The number argument is the node's index within the document.
@@ -528,7 +532,9 @@ namespace calbeNo.Buisness
             }
             // The survey section is overwritten, not appended to, so only the most recently saved
             // answers for a visit appear in the description.
-            vrlHtmlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/survey").InnerHtml = PrepareAnswersString(vrpAnswer, vrpExecDate);
+            HtmlNode vrlSurveyNode = vrlHtmlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/survey");
+            if(vrlSurveyNode != null)
+                vrlSurveyNode.InnerHtml = PrepareAnswersString(vrpAnswer, vrpExecDate);
             return vrlHtmlDocument.DocumentNode.OuterHtml;
         }
         #endregion
