@@ -4,6 +4,7 @@ using mimeRo.Entity;
 using System.Data.SqlClient;
 using System.Data;
 using System.Collections;
+using System.Globalization;
 
 namespace mimeRo.Buisness
 {
@@ -128,7 +129,7 @@ namespace mimeRo.Buisness
                                     {
                                         _value = _value.TrimEnd(',');
                                     }
-                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + _value + ")");
+                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + SqlListValue(_value) + ")");
                                     break;
                                 case "DAT":
                                     string _date = ConvertLongToDateTime(Convert.ToInt64(_htm[vrf.Key])).ToString("yyyy-MM-dd");
@@ -142,7 +143,7 @@ namespace mimeRo.Buisness
                                     {
                                         _grupKodu = _grupKodu.TrimEnd(',');
                                     }
-                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + _grupKodu + ")");
+                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + SqlListValue(_grupKodu) + ")");
                                     break;
                                 case "GRT":
                                     string _grupTuru = Convert.ToString(_htm[vrf.Key]);
@@ -151,7 +152,7 @@ namespace mimeRo.Buisness
                                     {
                                         _grupTuru = _grupTuru.TrimEnd(',');
                                     }
-                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + _grupTuru + ")");
+                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + SqlListValue(_grupTuru) + ")");
                                     break;
                                 case "TW":
                                     string _value1 = Convert.ToString(_htm[vrf.Key]);
@@ -160,10 +161,17 @@ namespace mimeRo.Buisness
                                     {
                                         _value1 = _value1.TrimEnd(',');
                                     }
-                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + _value1 + ")");
+                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + SqlListValue(_value1) + ")");
                                     break;
                                 case "TXT":
-                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", Convert.ToString(_htm[vrf.Key]));
+                                    // The value comes as a quoted literal, as the panel's test run
+                                    // writes it; only the quotes inside it are doubled.
+                                    string _text = Convert.ToString(_htm[vrf.Key]);
+                                    if (_text.Length >= 2 && _text.StartsWith("'") && _text.EndsWith("'"))
+                                        _text = "'" + _text.Substring(1, _text.Length - 2).Replace("'", "''") + "'";
+                                    else
+                                        _text = _text.Replace("'", "''");
+                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", _text);
                                     break;
                                 case "MAG":
                                     string _value2 = Convert.ToString(_htm[vrf.Key]);
@@ -172,7 +180,7 @@ namespace mimeRo.Buisness
                                     {
                                         _value2 = _value2.TrimEnd(',');
                                     }
-                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + _value2 + ")");
+                                    vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + SqlListValue(_value2) + ")");
                                     break;
                                 default:
                                     break;
@@ -182,7 +190,7 @@ namespace mimeRo.Buisness
                             {
                                 string _sonuc = Convert.ToString(_htm[vrf.Key]);
 
-                                _sonuc = _sonuc.Replace(',', '.');
+                                _sonuc = decimal.Parse(_sonuc.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 
                                 vrpSql = vrpSql.Replace("{{" + vrf.Key + "}}", "(" + _sonuc + ")");
                             }
@@ -195,6 +203,29 @@ namespace mimeRo.Buisness
                 return vrpSql;
             }
             catch { throw; }
+        }
+
+        private static string SqlListValue(string vrpValue)
+        {
+            List<string> _items = new List<string>();
+            foreach (string _item in vrpValue.Split(','))
+            {
+                string _trimmed = _item.Trim();
+                decimal _number;
+                if (decimal.TryParse(_trimmed, NumberStyles.Number, CultureInfo.InvariantCulture, out _number))
+                {
+                    _items.Add(_number.ToString(CultureInfo.InvariantCulture));
+                }
+                else
+                {
+                    if (_trimmed.Length >= 2 && _trimmed.StartsWith("'") && _trimmed.EndsWith("'"))
+                    {
+                        _trimmed = _trimmed.Substring(1, _trimmed.Length - 2);
+                    }
+                    _items.Add("'" + _trimmed.Replace("'", "''") + "'");
+                }
+            }
+            return string.Join(",", _items);
         }
 
         internal static string PrepereDataForSending(SqlDataReader vrpReader)
