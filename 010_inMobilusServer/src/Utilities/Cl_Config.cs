@@ -66,7 +66,16 @@ namespace inMobilusServer.Utilities
                if (vrlDBConnString.ConnectTimeout != 60)
                {
                   vrlConnectionString = GenerateNewConnectionString(vrlDBConnString);
-                  SaveConnectionString(vrlConnectionString);
+                  vrpConnStrSect.ConnectionStrings.Remove("inMobilus.ConnectionString");
+                  ConnectionStringSettings vrpConnSettings = new ConnectionStringSettings("inMobilus.ConnectionString", vrlConnectionString);
+                  vrpConnSettings.ProviderName = "System.Data.SqlClient";
+                  vrpConnStrSect.ConnectionStrings.Add(vrpConnSettings);
+                  // Without protection nothing below saves this configuration, so the file is
+                  // updated through a separate one.
+                  if (!CanProtect)
+                  {
+                     SaveConnectionString(vrlConnectionString);
+                  }
                }
 
                // The plaintext section is encrypted with DPAPI on its first read. The file can
