@@ -39,8 +39,8 @@ namespace telsaVan.Business
 
         public static void PhotosGenerate(int vrpUserId, string vrpPath)
         {
-            // Any failure, from the connection to a bad image, ends the whole export silently, and
-            // photos written before the failure stay on disk.
+            // Any failure, from the connection to a bad image, ends the whole export and is passed
+            // on to the caller, and photos written before the failure stay on disk.
             try
             {
                 i = 0;
@@ -87,6 +87,7 @@ namespace telsaVan.Business
             }
             catch
             {
+                throw;
             }
         }
 
