@@ -96,7 +96,7 @@ namespace telsaVan
                     }
                 }
                 // This runs for every branch, including the unconfigured non-administrator case
-                // after the error dialog. Any open failure propagates out of the constructor.
+                // after the error dialog. An open failure is reported in a dialog.
                 InitializeConnection();
             }            
         }
@@ -155,7 +155,15 @@ namespace telsaVan
             if (!String.IsNullOrEmpty(Cl_Connection.ConnectionString))
             {
                 Cl_Connection.Connection = new System.Data.SqlClient.SqlConnection(Cl_Connection.ConnectionString);
-                Cl_Connection.Connection.Open();
+                try
+                {
+                    Cl_Connection.Connection.Open();
+                }
+                catch (Exception vrlE)
+                {
+                    W_Dialog vrlDialog = new W_Dialog(E_DialogType.Error, vrlE.Message, "Błąd");
+                    vrlDialog.ShowDialog();
+                }
             }
         }
 
@@ -262,8 +270,16 @@ namespace telsaVan
             using (ServiceController vrlServiceController = new ServiceController("inMobilusService"))
             {
                 // Reading Status throws InvalidOperationException if the service is not installed,
-                // and nothing here catches it.
-                if (vrlServiceController.Status == ServiceControllerStatus.Running || vrlServiceController.Status == ServiceControllerStatus.StartPending)
+                // in which case no sync is live.
+                bool vrlServiceActive = false;
+                try
+                {
+                    vrlServiceActive = vrlServiceController.Status == ServiceControllerStatus.Running || vrlServiceController.Status == ServiceControllerStatus.StartPending;
+                }
+                catch (InvalidOperationException)
+                {
+                }
+                if (vrlServiceActive)
                 {
                     W_Dialog vrlDialog = new W_Dialog(E_DialogType.Error, "Usługa synchronizacji jest obecnie włączona.\n\rKonfiguracja usługi możliwa jest jedynie po jej zatrzymaniu.", "Usługa jest uruchomiona");
                     vrlDialog.ShowDialog();
