@@ -60,6 +60,8 @@ namespace NetFwTypeLib {
             set;
         }
         
+        void _VtblGap1_2();
+        
         /// <summary>
         /// Use TCP (6) or UDP (17). ANY (256) is not a real IP protocol number.
         /// </summary>
@@ -109,6 +111,8 @@ namespace NetFwTypeLib {
             set;
         }
         
+        void _VtblGap2_2();
+        
         /// <summary>
         /// The rule is added in this state, so set it to true for the port to be opened.
         /// </summary>
@@ -136,6 +140,8 @@ namespace NetFwTypeLib {
     [CompilerGenerated()]
     public interface INetFwOpenPorts : IEnumerable {
         
+        void _VtblGap1_1();
+        
         /// <summary>
         ///  Creates an opened port and will add any optional port object that is passed in
         ///   to this instance of the collection.
@@ -150,6 +156,8 @@ namespace NetFwTypeLib {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(3)]
         void Remove([In()] int portNumber, [In()] NET_FW_IP_PROTOCOL_ ipProtocol);
+        
+        void _VtblGap2_1();
         
         /// <summary>
         /// Dispatch id -4 is DISPID_NEWENUM. The custom marshaler wraps IEnumVARIANT so that
@@ -193,6 +201,8 @@ namespace NetFwTypeLib {
     [TypeIdentifier()]
     [CompilerGenerated()]
     public interface INetFwProfile {
+        
+        void _VtblGap1_11();
         
         /// <summary>
         ///  Gets a collection of ports that are globally opened in the firewall.
