@@ -375,9 +375,9 @@ namespace telsaVan
             catch (Exception vrpEx)
             {
 
-                // If loading fails, the error is shown and the map is still filled from whatever
-                // vrcLocations held before.
+                // If loading fails, the error is shown and the map is left empty.
                 Utilities.Cl_Common.DisplayError(vrpEx);
+                return;
             }
 
             FillForm(vrcLocations);
