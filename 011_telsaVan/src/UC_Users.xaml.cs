@@ -81,7 +81,8 @@ namespace telsaVan
             {
                 Cl_Common.DisplayError(ex);
             }
-            this.FillForm(this.vrcUsers);
+            if (this.vrcUsers != null)
+                this.FillForm(this.vrcUsers);
         }
         private void imgAdd_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
