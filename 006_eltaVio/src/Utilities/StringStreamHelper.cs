@@ -27,7 +27,16 @@ namespace dalnoTiaServer.Utilities
             vrlLen += this.vrcIOStream.ReadByte();
 
             byte[] vrlInBuffer = new byte[vrlLen];
-            this.vrcIOStream.Read(vrlInBuffer, 0, vrlLen);
+            int vrlRead = 0;
+            while (vrlRead < vrlLen)
+            {
+                int vrlChunk = this.vrcIOStream.Read(vrlInBuffer, vrlRead, vrlLen - vrlRead);
+                if (vrlChunk <= 0)
+                {
+                    break;
+                }
+                vrlRead += vrlChunk;
+            }
 
             return this.vrcEncoding.GetString(vrlInBuffer);
         }
