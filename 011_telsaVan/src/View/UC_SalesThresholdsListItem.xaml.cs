@@ -42,10 +42,13 @@ namespace telsaVan.View
         /// </summary>
         private decimal CountPercentTime()
         {
+            decimal vrlSpan = (decimal) (vrcTarget.DateTo - vrcTarget.DateFrom).TotalDays;
+            if (vrlSpan == 0)
+                return DateTime.Today >= vrcTarget.DateFrom ? 100 : 0;
             return
                 Math.Round(
                     ((decimal) (DateTime.Today - vrcTarget.DateFrom).TotalDays*100)/
-                    (decimal) (vrcTarget.DateTo - vrcTarget.DateFrom).TotalDays);
+                    vrlSpan);
         }
 
         /// <summary>
