@@ -21,6 +21,7 @@ namespace telsaVan.View
         /// picks its mode from it.
         /// </summary>
         private int vrcReportId;
+        private bool vrcSaved;
 
         #region Properties
         public string ReportName
@@ -115,9 +116,12 @@ namespace telsaVan.View
             {
                 Save();
                 //display info and close window 
-                W_Dialog newDialog = new W_Dialog(E_DialogType.Info, "Poprawnie zapisano zestawienie do bazy danych.", "Komunikat");
-                newDialog.ShowDialog();
-                this.Close();
+                if (vrcSaved)
+                {
+                    W_Dialog newDialog = new W_Dialog(E_DialogType.Info, "Poprawnie zapisano zestawienie do bazy danych.", "Komunikat");
+                    newDialog.ShowDialog();
+                    this.Close();
+                }
 
             }
         }
@@ -181,6 +185,7 @@ namespace telsaVan.View
                 mode = 1;
 
             int newReportID = vrcManager.SaveReportToDatabase(vrcReportId, mode);
+            vrcSaved = newReportID != 0;
             // A returned id of 0 is treated as a failed save; filters and values are then not
             // written, so they are never stored without a report row.
             if (newReportID != 0)
