@@ -77,13 +77,15 @@ namespace telsaVan.View
             W_Dialog insertDialog = new W_Dialog(E_DialogType.Info, "Proszę czekać, trwa wczytywanie danych.", "Komunikat");
             insertDialog.btnCancel.Visibility = System.Windows.Visibility.Visible; 
             insertDialog.btnOK.Visibility = System.Windows.Visibility.Hidden;
+            List<ClE_DictionaryObject> vrlUsers = UsersList;
+            Exception vrlError = null;
             
             List<ClE_TargetSalesThreshold> vrlTargetsForUserList = new List<ClE_TargetSalesThreshold>();
             Thread vrlNewThread = new Thread(delegate() 
             {
                 try
                 {
-                    vrlTargetsForUserList = RefreshSalesThresholds(UsersList);
+                    vrlTargetsForUserList = RefreshSalesThresholds(vrlUsers);
                     // ShowDialog below blocks until the dialog closes. Closing it has to happen on
                     // the UI thread. If the user already closed it, the exception is ignored.
                     this.Dispatcher.Invoke(new Action( delegate() 
@@ -96,7 +98,20 @@ namespace telsaVan.View
                         catch {/*dialog jest juz zamkniety*/}
                     }));
                 }
-                catch { }
+                catch (ThreadAbortException) { }
+                catch (Exception ex)
+                {
+                    vrlError = ex;
+                    this.Dispatcher.Invoke(new Action(delegate()
+                    {
+                        try
+                        {
+                            insertDialog.DialogResult = true;
+                            insertDialog.Close();
+                        }
+                        catch {/*dialog jest juz zamkniety*/}
+                    }));
+                }
             });
             // Background, so an unfinished load does not keep the process alive.
             vrlNewThread.IsBackground = true;
@@ -118,6 +133,13 @@ namespace telsaVan.View
             {
                 // Waits for the worker to end before its result list is read.
                 vrlNewThread.Join();//czekaj az watek zakonczy prace
+
+                if (vrlError != null)
+                {
+                    W_Dialog errorDialog = new W_Dialog(E_DialogType.Error, "Wystąpił błąd podczas wczytywania danych.", "Błąd");
+                    errorDialog.ShowDialog();
+                    return;
+                }
 
                 //jesli bylo cos do uzupelnienia
                 if (vrlTargetsForUserList.Count > 0)
