@@ -86,19 +86,19 @@ namespace telsaVan
             }
 
             //Ustawienie wartości w combo
-            cmbOrder.SelectedValue = vrcConfig.Order;
-            cmbInvoice.SelectedValue = vrcConfig.Invoice;
-            cmbReicept.SelectedValue = vrcConfig.Reicept;
-            cmbNamedReicept.SelectedValue = vrcConfig.NamedReicept;
-            cmbOffer.SelectedValue = vrcConfig.Offer;
-            cmbDelivNote.SelectedValue = vrcConfig.DeliveryNote;
-            cmbKP.SelectedValue = vrcConfig.KP;
-            cmbKW.SelectedValue = vrcConfig.KW;
-            cmbMM.SelectedValue = vrcConfig.MM;
-            cmbPW.SelectedValue = vrcConfig.PW;
-            cmbRW.SelectedValue = vrcConfig.RW;
-            cmbPZ.SelectedValue = vrcConfig.PZ;
-            cmbIWc.SelectedValue = vrcConfig.IWc;
+            cmbOrder.SelectedValue = vrcConfig.Order.ToString();
+            cmbInvoice.SelectedValue = vrcConfig.Invoice.ToString();
+            cmbReicept.SelectedValue = vrcConfig.Reicept.ToString();
+            cmbNamedReicept.SelectedValue = vrcConfig.NamedReicept.ToString();
+            cmbOffer.SelectedValue = vrcConfig.Offer.ToString();
+            cmbDelivNote.SelectedValue = vrcConfig.DeliveryNote.ToString();
+            cmbKP.SelectedValue = vrcConfig.KP.ToString();
+            cmbKW.SelectedValue = vrcConfig.KW.ToString();
+            cmbMM.SelectedValue = vrcConfig.MM.ToString();
+            cmbPW.SelectedValue = vrcConfig.PW.ToString();
+            cmbRW.SelectedValue = vrcConfig.RW.ToString();
+            cmbPZ.SelectedValue = vrcConfig.PZ.ToString();
+            cmbIWc.SelectedValue = vrcConfig.IWc.ToString();
 
         }
 
