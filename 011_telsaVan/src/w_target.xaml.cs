@@ -89,7 +89,15 @@ namespace telsaVan
             // fields.
             if (Validate())
             {
-                Save();
+                try
+                {
+                    Save();
+                }
+                catch (Exception)
+                {
+                    // Save has already shown the error; the form stays open with the entered data.
+                    return;
+                }
                 W_Dialog winfo = new W_Dialog(E_DialogType.Info, "Zapisano poprawnie.", "Sukces");
                 winfo.ShowDialog();
                 Close();
@@ -706,7 +714,7 @@ namespace telsaVan
                     string productValues = string.Empty;
                     foreach (var item in Products)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             productValues = productValues + item.ObjectId.ToString() + ",";
                         }
@@ -721,7 +729,7 @@ namespace telsaVan
                     string productValues = string.Empty;
                     foreach (var item in Products)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             productValues = productValues + item.ObjectId.ToString() + ",";
                         }
@@ -734,7 +742,7 @@ namespace telsaVan
                     string productValues = string.Empty;
                     foreach (var item in Products)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             productValues = productValues + item.ObjectId.ToString() + ",";
                         }
@@ -755,7 +763,7 @@ namespace telsaVan
                     string warehousesValues = string.Empty;
                     foreach (var item in Warehouses)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             warehousesValues = warehousesValues + item.ObjectId.ToString() + ",";
                         }
@@ -776,7 +784,7 @@ namespace telsaVan
                     string customerValues = string.Empty;
                     foreach (var item in Customers)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             customerValues = customerValues + item.ObjectId.ToString() + ",";
                         }
@@ -789,7 +797,7 @@ namespace telsaVan
                     string customerValues = string.Empty;
                     foreach (var item in Customers)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             customerValues = customerValues + item.ObjectId.ToString() + ",";
                         }
@@ -802,7 +810,7 @@ namespace telsaVan
                     string customerValues = string.Empty;
                     foreach (var item in Customers)
                     {
-                        if (item.IsUsed)
+                        if (item.IsUsed && item.ObjectId > 0)
                         {
                             customerValues = customerValues + item.ObjectId.ToString() + ",";
                         }
@@ -847,9 +855,10 @@ namespace telsaVan
             }
             catch (Exception e)
             {
-                // Errors are shown here and not thrown again, so btnOK_Click still reports success
-                // and closes the window after a failed save.
+                // Errors are shown here and thrown again, so btnOK_Click keeps the window open
+                // after a failed save.
                 Cl_Common.DisplayError(e);
+                throw;
             }
         }
          
