@@ -192,6 +192,7 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
         private object CloneCollection(IEnumerable<object> vrpCollection)
         {
             object vrlObject = Activator.CreateInstance(vrpCollection.GetType());
+            vrcObjectDictionary.Remove(vrpCollection);
 
             foreach (var vrlCollectionObject in vrpCollection)
             {
@@ -204,8 +205,7 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
                 {
                     vrcObjectDictionary.Add(vrpCollection, new Dictionary<object, object>());
                 }
-                // Dictionary.Add throws if the same item appears twice in one collection, or if
-                // the collection was already cloned and not yet restored.
+                // Dictionary.Add throws if the same item appears twice in one collection.
                 vrcObjectDictionary[vrpCollection].Add(vrlCollectionObject, vrlClonedObject);
             }
 
@@ -254,6 +254,7 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
                     {
                         vrcCollectionManager.AddObjectToCollection(vrpDestinationCollection, vrlClassObjectPair.Value);
                     }
+                    vrcObjectDictionary.Remove(vrpDestinationCollection);
                 }
 
                 // Removal runs after the loop because changing the collection while enumerating it
