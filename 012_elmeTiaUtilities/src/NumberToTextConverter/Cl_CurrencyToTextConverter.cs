@@ -53,7 +53,7 @@ namespace elmeTia.Utilities.NumberToTextConverter
             var deconvertCoeff = (int)Math.Pow(10, digitLength);
             // Fractional part as a whole number at that scale: 12.5m gives 125 % 10 = 5, and
             // 12.50m gives 1250 % 100 = 50.
-            var decimalNumber = (int)(vrpNumber * deconvertCoeff) % deconvertCoeff;
+            var decimalNumber = (int)((vrpNumber * deconvertCoeff) % deconvertCoeff);
 
             // Both results use the same currency code, so the caller chooses the code whose names
             // fit each part.
