@@ -11,13 +11,13 @@ namespace elmeTia.Utilities.NumberToTextConverter.DigitConverter
             var bits = decimal.GetBits(vrpNumber);
             var countDigit = BitConverter.GetBytes(bits[3])[2];
 
-            var powerOfTen = (int)Math.Pow(10, countDigit);
+            var powerOfTen = decimal.Truncate((decimal)Math.Pow(10, countDigit));
             // A whole number gives an empty string and no "0/1".
             if (countDigit > 0)
             {
                     // Example: 3.045m has scale 3, so the result is 45 % 1000, written as
                     // "45/1000".
-                    var decimalValue = (int)(powerOfTen * vrpNumber) % powerOfTen;
+                    var decimalValue = decimal.Truncate(vrpNumber % 1 * powerOfTen);
                     return String.Format("{0}/{1}", decimalValue, powerOfTen);
             }
 
