@@ -11,10 +11,10 @@ namespace elmeTia.Utilities.NumberToTextConverter.DigitConverter
             var bits = decimal.GetBits(vrpNumber);
             var countDigit = BitConverter.GetBytes(bits[3])[2];
 
-            var powerOfTen = (int)Math.Pow(10, countDigit);
+            var powerOfTen = (decimal)Math.Pow(10, countDigit);
             // Example: 7.05m has scale 2, which gives 5 and so the word for five. A scale of 0
             // gives 0 and the Zero word.
-            var decimalValue = (int)(powerOfTen * vrpNumber) % powerOfTen;
+            var decimalValue = (int)((vrpNumber - decimal.Truncate(vrpNumber)) * powerOfTen);
             var converter = new Cl_NumberToTextConverter();
 
             return converter.Convert(decimalValue, vrpRepresentationOfNumbers);
