@@ -109,7 +109,15 @@ namespace elmeTia.Utilities.Sphere
                 {
                     if (vrcSubiekt != null)
                     {
-                        vrcSubiekt.Zakoncz();
+                        try
+                        {
+                            vrcSubiekt.Zakoncz();
+                        }
+                        catch (Exception vrpException)
+                        {
+                            var vrlEventLog = new Cl_EventLogHandler(new Cl_ProgramName());
+                            vrlEventLog.HandleException(vrpException);
+                        }
                         Cl_ComObjectManager.ReleaseObject(vrcSubiekt);
                     }
 
