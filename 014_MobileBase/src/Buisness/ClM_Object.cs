@@ -214,7 +214,8 @@ namespace MobileBase.Buisness
 
                 try
                 {
-                    return Convert.ToInt32(lcm_Command.ExecuteScalar());
+                    object lco_Result = lcm_Command.ExecuteScalar();
+                    return lco_Result == DBNull.Value ? 0 : Convert.ToInt32(lco_Result);
                 }
                 catch
                 {
