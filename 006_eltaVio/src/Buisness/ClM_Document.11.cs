@@ -197,7 +197,7 @@ namespace eltaVio.Buisness
                                 {
                                     //SuPozycje Wczytaj dla wskaznikow rezerwacji jakoscowe z roznymi czasami waznosci
 
-                                    for (int i = slcPositions.Liczba - 1; i > 0; i--)
+                                    for (int i = slcPositions.Liczba; i > 0; i--)
                                     {
                                         slcPosition = slcPositions.Wczytaj(i);
                                         if (slcPosition.TowarId == rlvProductId)

@@ -160,13 +160,13 @@ namespace eltaVio.Buisness
 
                                 // Dodaj can return a position that is not the one holding this
                                 // product, for example when the product is merged. This walks
-                                // backwards from the second-to-last position to find a position
+                                // backwards from the last position to find a position
                                 // with the same TowarId. Each non-matching position is released as
                                 // it is passed over. If nothing matches, vlSuPozycja is left
                                 // pointing at the released position 1.
                                 if (vlSuPozycje.Liczba > vlFirstIndex)//kolekcja zaczyna sie od 1
                                 {
-                                    for (int i = vlSuPozycje.Liczba - 1; i > 0; i--)
+                                    for (int i = vlSuPozycje.Liczba; i > 0; i--)
                                     {
                                         vlSuPozycja = (InsERT.SuPozycja)vlSuPozycje.Wczytaj(i);
                                         if (vlSuPozycja.TowarId == vlInt)

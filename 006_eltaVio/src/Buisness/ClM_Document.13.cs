@@ -148,7 +148,7 @@ namespace eltaVio.Buisness
                                     // The scan then walks down from the last index and stops on
                                     // the position whose TowarId matches. Each non-matching
                                     // position it reads is released.
-                                    for (Int32 vrpIndex = vrdPositions.Liczba - 1; vrpIndex > 0; vrpIndex--)
+                                    for (Int32 vrpIndex = vrdPositions.Liczba; vrpIndex > 0; vrpIndex--)
                                     {
                                         vrdPosition = (SuPozycja)vrdPositions.Wczytaj(vrpIndex);
                                         if (vrdPosition.TowarId == vrpProductId)

@@ -181,7 +181,7 @@ namespace eltaVio.Buisness
                                 // na wszelki wypadek powtarzamy ostatnia pozycje
                                 if (document_positions.Liczba > documentNumberingPosition)
                                 {
-                                    for (int i = document_positions.Liczba - 1; i > 0; i--)
+                                    for (int i = document_positions.Liczba; i > 0; i--)
                                     {
                                         // Each row read and rejected is released at once, so only
                                         // the matching row stays referenced.

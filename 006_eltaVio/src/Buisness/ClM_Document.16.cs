@@ -187,7 +187,7 @@ namespace eltaVio.Buisness
                                     // match is found, the loop ends with lcPosition holding the
                                     // last one read, index 1, which was never released in the
                                     // loop.
-                                    for (Int32 lcPosition_hinbr_count = lcPositions.Liczba - 1; lcPosition_hinbr_count > 0; lcPosition_hinbr_count--)
+                                    for (Int32 lcPosition_hinbr_count = lcPositions.Liczba; lcPosition_hinbr_count > 0; lcPosition_hinbr_count--)
                                     {
                                         lcPosition = (SuPozycja)lcPositions.Wczytaj(lcPosition_hinbr_count);
                                         if (lcPosition.TowarId == lcProductNumerosys)

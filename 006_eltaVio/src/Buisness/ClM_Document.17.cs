@@ -212,7 +212,7 @@ namespace eltaVio.Buisness
 
                                 if (vlcItems.Liczba > vlIndex)
                                 {
-                                    for (Int32 vliIndex = vlcItems.Liczba - 1; vliIndex > 0; vliIndex--)
+                                    for (Int32 vliIndex = vlcItems.Liczba; vliIndex > 0; vliIndex--)
                                     {
                                         vlcItem = vlcItems.Wczytaj(vliIndex);
                                         if (vlcItem.TowarId == vliProdId)

@@ -218,7 +218,7 @@ namespace eltaVio.Buisness
                                     // lrcSuPozycja pointing at the last position it loaded, which
                                     // is then released. The remaining reads after the loop depend
                                     // on a match having been found.
-                                    for(int i = lrcSuPositions.Liczba - 1; i > 0; i--)
+                                    for(int i = lrcSuPositions.Liczba; i > 0; i--)
                                     {
                                         lrcSuPozycja = lrcSuPositions.Wczytaj(i);
 

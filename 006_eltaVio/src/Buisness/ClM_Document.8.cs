@@ -287,7 +287,7 @@ namespace eltaVio.Buisness
                                 // next read, so only the matching row stays live in suPozycja.
                                 if (suPozycje.Liczba > intPosition)
                                 {
-                                    for (int i = suPozycje.Liczba - 1; i > 0; i--)
+                                    for (int i = suPozycje.Liczba; i > 0; i--)
                                     {
                                         suPozycja = (SuPozycja)suPozycje.Wczytaj(i);
                                         if (suPozycja.TowarId == intProductId)

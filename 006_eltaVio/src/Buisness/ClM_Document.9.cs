@@ -257,15 +257,15 @@ namespace eltaVio.Buisness
                                 edtDeliveryNotePosition = (SuPozycja)edtDeliveryNotePositions.Dodaj(lligProductID);
 
                                 // Handles the case where Dodaj leaves more positions than
-                                // expected. The loop then walks back from index Liczba-1 to 1
+                                // expected. The loop then walks back from index Liczba to 1
                                 // until it finds a position with this product, releasing each
                                 // wrapper that does not match. Example: after 3 lines, Liczba is 3
                                 // and the expected count is 4. A normal add gives Liczba 4, which
                                 // is not greater than 4, so the position Dodaj returned is kept.
-                                // If Liczba reaches 5, the scan starts at index 4.
+                                // If Liczba reaches 5, the scan starts at index 5.
                                 if (edtDeliveryNotePositions.Liczba > lligPositionLast)
                                 {
-                                    for (int llgi = edtDeliveryNotePositions.Liczba - 1; llgi > 0; llgi--)
+                                    for (int llgi = edtDeliveryNotePositions.Liczba; llgi > 0; llgi--)
                                     {
                                         edtDeliveryNotePosition = (SuPozycja)edtDeliveryNotePositions.Wczytaj(llgi);
 
