@@ -1205,7 +1205,7 @@ namespace telsaVan.View
             // Ids are joined with commas and the trailing comma is removed. With nothing ticked,
             // Split gives a one-element array holding an empty string, not an empty array.
             foreach (ClE_DictionaryObject vrlItem in WarehousesDictionary)
-                if (vrlItem.IsUsed)
+                if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                     vrlWarehouses += vrlItem.ObjectId + ",";
 
             if (!string.IsNullOrEmpty(vrlWarehouses))
@@ -1218,7 +1218,7 @@ namespace telsaVan.View
             if (cmbCustomers.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in CustomerProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlCustomerProfiling += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlCustomerProfiling))
@@ -1230,7 +1230,7 @@ namespace telsaVan.View
             if (cmbProducts.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in ProductProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlProductProfiling += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlProductProfiling))
@@ -1242,7 +1242,7 @@ namespace telsaVan.View
             if (cmbPrices.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in PriceLevelsDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlPriceLevels += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlPriceLevels))
@@ -1317,7 +1317,7 @@ namespace telsaVan.View
             {
                 string vrlDevRegister = string.Empty;
                 foreach (ClE_DictionaryObject vrlItem in CashRegisters)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlDevRegister += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlDevRegister))
@@ -1392,7 +1392,7 @@ namespace telsaVan.View
                 vrlDevice.Documents += "IWc";
 
             foreach (ClE_DictionaryObject vrlLevel in OnLinePriceLevelsDictionary)
-                if (vrlLevel.IsUsed)
+                if (vrlLevel.IsUsed && vrlLevel.ObjectId > 0)
                     vrlOnlinePrices += vrlLevel.ObjectId + ",";
 
             if (!string.IsNullOrEmpty(vrlOnlinePrices))
@@ -1438,7 +1438,7 @@ namespace telsaVan.View
                                                 rgbColor.SelectedColor.G, rgbColor.SelectedColor.B);
 
             foreach (ClE_DictionaryObject vrlItem in WarehousesDictionary)
-                if (vrlItem.IsUsed)
+                if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                     vrlWarehouses += vrlItem.ObjectId + ",";
 
             if (!string.IsNullOrEmpty(vrlWarehouses))
@@ -1449,7 +1449,7 @@ namespace telsaVan.View
             if (cmbCustomers.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in CustomerProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlCustomerProfiling += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlCustomerProfiling))
@@ -1461,7 +1461,7 @@ namespace telsaVan.View
             if (cmbProducts.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in ProductProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlProductProfiling += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlProductProfiling))
@@ -1473,7 +1473,7 @@ namespace telsaVan.View
             if (cmbPrices.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in PriceLevelsDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlPriceLevels += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlPriceLevels))
@@ -1540,7 +1540,7 @@ namespace telsaVan.View
             {
                 string vrlDevRegister = string.Empty;
                 foreach (ClE_DictionaryObject vrlItem in CashRegisters)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlDevRegister += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlDevRegister))
@@ -1610,7 +1610,7 @@ namespace telsaVan.View
                 vrlDevice.Documents += "IWc";
 
             foreach (ClE_DictionaryObject vrlLevel in OnLinePriceLevelsDictionary)
-                if (vrlLevel.IsUsed)
+                if (vrlLevel.IsUsed && vrlLevel.ObjectId > 0)
                     vrlOnlinePrices += vrlLevel.ObjectId + ",";
 
             if (!string.IsNullOrEmpty(vrlOnlinePrices))
@@ -1651,7 +1651,7 @@ namespace telsaVan.View
                                                 rgbColor.SelectedColor.G, rgbColor.SelectedColor.B);
 
             foreach (ClE_DictionaryObject vrlItem in WarehousesDictionary)
-                if (vrlItem.IsUsed)
+                if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                     vrlWarehouses += vrlItem.ObjectId + ",";
 
             if (!string.IsNullOrEmpty(vrlWarehouses))
@@ -1662,7 +1662,7 @@ namespace telsaVan.View
             if (cmbCustomers.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in CustomerProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlCustomerProfiling += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlCustomerProfiling))
@@ -1674,7 +1674,7 @@ namespace telsaVan.View
             if (cmbProducts.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in ProductProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlProductProfiling += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlProductProfiling))
@@ -1686,7 +1686,7 @@ namespace telsaVan.View
             if (cmbPrices.IsEnabled)
             {
                 foreach (ClE_DictionaryObject vrlItem in PriceLevelsDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlPriceLevels += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlPriceLevels))
@@ -1752,7 +1752,7 @@ namespace telsaVan.View
             {
                 string vrlDevRegister = string.Empty;
                 foreach (ClE_DictionaryObject vrlItem in CashRegisters)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlDevRegister += vrlItem.ObjectId + ",";
 
                 if (!string.IsNullOrEmpty(vrlDevRegister))
@@ -1822,7 +1822,7 @@ namespace telsaVan.View
                 vrlDevice.Documents += "IWc";
 
             foreach (ClE_DictionaryObject vrlLevel in OnLinePriceLevelsDictionary)
-                if (vrlLevel.IsUsed)
+                if (vrlLevel.IsUsed && vrlLevel.ObjectId > 0)
                     vrlOnlinePrices += vrlLevel.ObjectId + ",";
 
             if (!string.IsNullOrEmpty(vrlOnlinePrices))
@@ -2082,7 +2082,7 @@ namespace telsaVan.View
                 bool vrlCustomerLookUp = false;
 
                 foreach (ClE_DictionaryObject vrlItem in CustomerProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlCustomerLookUp = true;
 
                 if (vrlCustomerLookUp)
@@ -2104,7 +2104,7 @@ namespace telsaVan.View
                 bool vrlWarehousesLookUp = false;
 
                 foreach (ClE_DictionaryObject vrlItem in WarehousesDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlWarehousesLookUp = true;
 
                 if (vrlWarehousesLookUp)
@@ -2124,7 +2124,7 @@ namespace telsaVan.View
                 bool vrlProductsLookUp = false;
 
                 foreach (ClE_DictionaryObject vrlItem in ProductProfilingDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlProductsLookUp = true;
 
                 if (vrlProductsLookUp)
@@ -2144,7 +2144,7 @@ namespace telsaVan.View
                 bool vrlPricesLookUp = false;
 
                 foreach (ClE_DictionaryObject vrlItem in PriceLevelsDictionary)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         vrlPricesLookUp = true;
 
                 if (vrlPricesLookUp)
@@ -2210,7 +2210,7 @@ namespace telsaVan.View
             {
                 AvailableCashRegistersDictionary.Clear();
                 foreach (ClE_DictionaryObject vrlItem in CashRegisters)
-                    if (vrlItem.IsUsed)
+                    if (vrlItem.IsUsed && vrlItem.ObjectId > 0)
                         AvailableCashRegistersDictionary.Add(new ClE_DictionaryObject()
                         {
                             ObjectId = vrlItem.ObjectId,
