@@ -926,6 +926,11 @@ namespace calbeNo.Buisness
                 if (vrlDalnotiaNode == null)
                 {
                     HtmlNode vrlBodyNode = vrlDocument.DocumentNode.SelectSingleNode("//body");
+                    if (vrlBodyNode == null)
+                    {
+                        vrlBodyNode = vrlDocument.CreateElement("body");
+                        vrlDocument.DocumentNode.AppendChild(vrlBodyNode);
+                    }
                     if (vrlBodyNode != null)
                     {
 
@@ -1009,8 +1014,7 @@ namespace calbeNo.Buisness
                 }
 
                 // Both lookups expect the desc and result nodes inside a fieldset under dalnotia.
-                // When the document has no body, no dalnotia node is created at all, and they
-                // throw NullReferenceException.
+                // When the document has no body, one is added at its end to hold dalnotia.
                 vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/desc").InnerHtml = HtmlDocument.HtmlEncode(vrpDesc ?? "");
                 vrlDocument.DocumentNode.SelectSingleNode("//dalnotia/fieldset/result").InnerHtml = HtmlDocument.HtmlEncode(vrpResult ?? "");
 
