@@ -57,8 +57,9 @@ namespace eltaVio.Buisness
             {
                 // ExecuteScalar returns null when the procedure yields no rows, and
                 // Convert.ToInt32(null) gives 0, so an empty result reads as a count of 0. A
-                // DBNull scalar makes Convert.ToInt32 throw instead.
-                return Convert.ToInt32(lmSqlCommand.ExecuteScalar());
+                // DBNull scalar reads as 0 too.
+                object lrResult = lmSqlCommand.ExecuteScalar();
+                return lrResult == DBNull.Value ? 0 : Convert.ToInt32(lrResult);
             }
             catch
             {

@@ -43,7 +43,8 @@ namespace eltaVio.Buisness
 
                 try
                 {
-                    return Convert.ToInt32(command.ExecuteScalar());
+                    object result = command.ExecuteScalar();
+                    return result == DBNull.Value ? 0 : Convert.ToInt32(result);
                 }
                 catch
                 {

@@ -37,7 +37,8 @@ namespace eltaVio.Buisness
 
                 try
                 {
-                    return Convert.ToInt32(loCommand.ExecuteScalar());
+                    object loResult = loCommand.ExecuteScalar();
+                    return loResult == DBNull.Value ? 0 : Convert.ToInt32(loResult);
                 }
                 catch
                 {

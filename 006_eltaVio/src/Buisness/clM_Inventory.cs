@@ -50,7 +50,8 @@ namespace eltaVio.Buisness
 
                 try
                 {
-                    return (System.Convert.ToInt32(s_command.ExecuteScalar()));
+                    object s_Result = s_command.ExecuteScalar();
+                    return s_Result == System.DBNull.Value ? 0 : System.Convert.ToInt32(s_Result);
                 }
                 catch
                 {

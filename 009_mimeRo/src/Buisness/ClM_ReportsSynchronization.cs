@@ -27,7 +27,8 @@ namespace mimeRo.Buisness
 
                 try
                 {
-                    return ConvertCountToJSON(Convert.ToInt32(_cmd.ExecuteScalar()), vrpPacketSize);
+                    object _result = _cmd.ExecuteScalar();
+                    return ConvertCountToJSON(_result == DBNull.Value ? 0 : Convert.ToInt32(_result), vrpPacketSize);
                 }
                 catch { throw; }
             }
