@@ -91,6 +91,11 @@ namespace Endpoints.Tests
             Assert.Equal(501, Convert.ToInt32(lch_Saved["cph_idsys"]));
             Assert.Equal(5, Convert.ToInt32(lch_Saved["cph_id"]));
             Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_CustomerPhoneSave") && c.Contains("@number=123456789"));
+
+            // A new company with no tax number is saved, not refused with the whole batch.
+            ArrayList lcl_Customers = new ArrayList { new Hashtable { { "cu_id", -1 }, { "cu_idsys", 0 }, { "cu_isperson", 0 }, { "cu_codevat", "" }, { "cu_timestamp", 1 } } };
+            Hashtable lch_Company = (Hashtable)((ArrayList)Call("sendCustomerPacket", "DEV-CU", new Hashtable { { "data", lcl_Customers } })["data"])[0];
+            Assert.Equal(700, Convert.ToInt32(lch_Company["cu_idsys"]));
         }
 
         [Fact]

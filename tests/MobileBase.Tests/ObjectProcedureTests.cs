@@ -24,7 +24,8 @@ namespace MobileBase.Tests
         public void CountChangesAndRecordingProceduresRun()
         {
             string lcs_Folder = DataFolder("zzs_mob_CustomPricesCount", "count:int\n250\n",
-                                           "sp_mob_ChangesCount", "count:int\ttimestamp:bigint\n12\t1700000000\n");
+                                           "sp_mob_ChangesCount", "count:int\ttimestamp:bigint\n12\t1700000000\n",
+                                           "zzs_mob_PromotionsCount", "count:int\nNULL\n");
             using (TdsServer lcs_Server = new TdsServer(lcs_Folder))
             {
                 lcs_Server.Start();
@@ -34,6 +35,8 @@ namespace MobileBase.Tests
                     Assert.Equal(250, ClM_Object.GetCount(lcc_Connection, "dev1", "zzs_mob_CustomPricesCount", 0));
                     // No rows: ExecuteScalar gives null, which counts as 0; a negative count sends @resume without a value.
                     Assert.Equal(0, ClM_Object.GetCount(lcc_Connection, "dev1", "zzs_mob_CustomPricesCustomerCount", -1));
+                    // A NULL count counts as 0 as well.
+                    Assert.Equal(0, ClM_Object.GetCount(lcc_Connection, "dev1", "zzs_mob_PromotionsCount", 1));
                     ClE_ChangesCount lce_Changes = ClM_Object.GetChangesCount(lcc_Connection, "pr_id", "pk_id", null, "dev1");
                     Assert.Equal(12, lce_Changes.Count);
                     Assert.Equal(1700000000L, lce_Changes.Timestamp);
@@ -44,6 +47,7 @@ namespace MobileBase.Tests
                 {
                     "zzs_mob_CustomPricesCount @device_id=dev1, @resume=0",
                     "zzs_mob_CustomPricesCustomerCount @device_id=dev1, @resume=NULL",
+                    "zzs_mob_PromotionsCount @device_id=dev1, @resume=1",
                     "sp_mob_ChangesCount @objectname0=pr_id, @objectname1=pk_id, @objectname2=NULL, @dev_id=dev1",
                     "sp_mob_ProcedureOK @numberofrecords=100, @device_id=dev1, @objectname0=pr_id, @objectname1=NULL, @objectname2=NULL",
                     "sp_mob_ProcedureEND @device_id=dev1, @objectname0=pr_id, @objectname1=NULL, @objectname2=NULL",

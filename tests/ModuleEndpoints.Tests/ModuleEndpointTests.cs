@@ -140,6 +140,12 @@ namespace ModuleEndpoints.Tests
             Assert.Equal(15, Convert.ToInt32(lch_Saved["mv_sysid"]));
             Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_VisitPacketSave") && c.Contains("@customer=11") && c.Contains("@sysId=15"));
 
+            // A photo of that visit, whose description the database holds as NULL, goes into a new body.
+            lci_Mark = TestEnvironment.Sql.Calls.Count;
+            Hashtable lch_Photo = (Hashtable)((ArrayList)Call("sendVisitImagePacket", new Hashtable { { "mv_sysid", 15 }, { "mp_id", 1 }, { "mp_binary", "QUJD" }, { "mp_desc", "Front" } })["data"])[0];
+            Assert.Equal(9, Convert.ToInt32(lch_Photo["mp_sysid"]));
+            Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_VisitDescriptionSave") && c.Contains("<body><dalnotia>") && c.Contains("QUJD"));
+
             Hashtable lch_Count = (Hashtable)Call("getSyncSaleChancePacketCount", new Hashtable { { "exCount", 0 } })["data"];
             Assert.Equal(1, Convert.ToInt32(lch_Count["count"]));
             Hashtable lch_Chance = (Hashtable)((ArrayList)Call("getSaleChancePacket", new Hashtable { { "number", 0 } })["data"])[0];
@@ -160,6 +166,7 @@ namespace ModuleEndpoints.Tests
             Assert.Equal(2, Convert.ToInt32(lch_Count["count"]));
             ArrayList lcl_Cakes = (ArrayList)Call("getCakePacket", new Hashtable { { "number", 0 } })["data"];
             Assert.Equal(new[] { "T-81", "T-82" }, lcl_Cakes.Cast<Hashtable>().Select(h => (string)h["Symbol"]));
+            Assert.Equal("jan", ((Hashtable)lcl_Cakes[0])["UserNameConfirm"]);
 
             int lci_Mark = TestEnvironment.Sql.Calls.Count;
             Hashtable lch_Form = (Hashtable)Call("cakeOrderFormAdd", new Hashtable { { "documentType", 3 }, { "date", 1700000000L } })["data"];
@@ -170,9 +177,10 @@ namespace ModuleEndpoints.Tests
             Assert.Equal(new[] { "sp_mob_CakeOrderFormSave", "zzs_cor_dalnoTiaDocumentLinesCreate", "sp_mob_CakeOrderFormGet", "sp_mob_CakeOrderFormLinesList" }, lca_Calls.Select(c => c.Split(' ')[0]));
             Assert.Contains("@documentType=3", lca_Calls[1]);
 
-            // A line sent back keeps the line it belongs to (tdl_tdl_Id) in the save.
+            // A new line sent back keeps the line it belongs to (tdl_tdl_Id) in the save and gets the id the save gives it.
             lci_Mark = TestEnvironment.Sql.Calls.Count;
-            Call("sendCakeOrderFormLinePacket", new Hashtable { { "data", new ArrayList { new Hashtable { { "tdl_Id", -1 }, { "tdl_tdo_Id", 91 }, { "tdl_tdl_Id", 101 } } } } });
+            Hashtable lch_Line = (Hashtable)((ArrayList)Call("sendCakeOrderFormLinePacket", new Hashtable { { "data", new ArrayList { new Hashtable { { "tdl_Id", -1 }, { "tdl_tdo_Id", 91 }, { "tdl_tdl_Id", 101 } } } } })["data"])[0];
+            Assert.Equal(555, Convert.ToInt32(lch_Line["tdl_idSys"]));
             Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_CakeOrderFormLinesSave") && c.Contains("@tdl_tdl_id=101,"));
         }
 

@@ -48,5 +48,16 @@ namespace Modules.Tests
                 Assert.Contains("<result>Zamowienie</result>", save);
             }
         }
+
+        [Fact]
+        public void DebtCollectionRowSendsTheDeviceIdToTheProcedure()
+        {
+            using (Database db = new Database())
+            {
+                calbeNo.Buisness.ClM_DebtCollection.DebtCollectionPacketSend(db.Connection, new ArrayList { new Hashtable { { "mvd_id", 1 }, { "mvd_mv_sysid", 40 }, { "mvd_do_sysid", 70 }, { "mvd_sysid", 9 } } }, "dev1");
+
+                Assert.Contains("@zdr_id=9", Assert.Single(db.Calls("sp_mob_DebtCollectionAdd")));
+            }
+        }
     }
 }

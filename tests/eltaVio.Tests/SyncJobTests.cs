@@ -45,6 +45,30 @@ namespace eltaVio.Tests
             return lcl_Connection;
         }
 
+        /// <summary>A stream that hands out at most one byte a read, as a pipe may split a message.</summary>
+        private sealed class OneByteAReadStream : MemoryStream
+        {
+            public OneByteAReadStream(byte[] vrpBuffer) : base(vrpBuffer) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 1));
+            }
+        }
+
+        [Fact]
+        public void PipeMessagesSplitAcrossReadsAreReadWhole()
+        {
+            MemoryStream lcl_Written = new MemoryStream();
+            dalnoTiaServer.Utilities.StringStreamHelper lcl_Writer = new dalnoTiaServer.Utilities.StringStreamHelper(lcl_Written);
+            lcl_Writer.WriteString("{\"io_dotyp\":2}");
+            lcl_Writer.WriteString("ok");
+
+            dalnoTiaServer.Utilities.StringStreamHelper lcl_Reader = new dalnoTiaServer.Utilities.StringStreamHelper(new OneByteAReadStream(lcl_Written.ToArray()));
+            Assert.Equal("{\"io_dotyp\":2}", lcl_Reader.ReadString());
+            Assert.Equal("ok", lcl_Reader.ReadString());
+        }
+
         [Fact]
         public void DeviceParametersTellStatusAndDiscountSettings()
         {
