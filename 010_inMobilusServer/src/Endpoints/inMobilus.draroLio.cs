@@ -9,7 +9,7 @@ namespace inMobilusServer
     /// <summary>
     /// Module 005 (draroLio): cakes, cake sizes and tastes (full and change downloads), the full
     /// weighting-unit list, the document and document-line lists, the document extension upload
-    /// and the order-form exchange, beside the 005 endpoints in inMobilus.2.cs.
+    /// and the order-form exchange, beside the 005 endpoints in inMobilus.SettingsAndBakery.cs.
     /// </summary>
     public partial class inMobilus
     {

@@ -1,6 +1,0 @@
-namespace eltaVio.Buisness
-{
-    internal partial class ClM_Document
-    {
-    }
-}
