@@ -12,7 +12,7 @@ namespace Endpoints.Tests
     using inMobilus = inMobilusServer.inMobilus;
 
     /// <summary>
-    /// The 006 endpoints added for issue 8, one test a family group. Like processRequest once its
+    /// The 006 endpoints, one test a family group. Like processRequest once its
     /// licence, device and time checks pass, each test calls the endpoint by name with the parsed
     /// request table; the rows come from the SQL Server stand-in's data folder (Data\*.txt).
     /// </summary>
