@@ -13,13 +13,13 @@ WCF_PORT=${WCF_PORT:-8733}
 RC4_KEY=${INMOBILUS_RC4KEY:-$(od -An -N12 -tx1 /dev/urandom | tr -d ' \n')}
 DATA=${1:+$(cd "$1" && pwd)}
 
-for p in stubs/SqlServer/SqlServer.csproj stubs/LicenceServer/LicenceServer.csproj 008_inMobilusHostingService/inMobilusHostingService.csproj; do
+for p in stubs/SqlServer/SqlServer.csproj stubs/LicenceServer/LicenceServer.csproj inMobilusHostingService/inMobilusHostingService.csproj; do
     dotnet build "$p" -nologo -v q
 done
 
-BIN=008_inMobilusHostingService/bin/Debug/net48
+BIN=inMobilusHostingService/bin/Debug/net48
 CONFIG=$BIN/inMobilusHostingService.exe.config
-cp 008_inMobilusHostingService/App.config "$CONFIG"
+cp inMobilusHostingService/App.config "$CONFIG"
 sed -i -e "s/127\.0\.0\.1,14330/127.0.0.1,$SQL_PORT/" \
        -e "s#http://127\.0\.0\.1:18080/#http://127.0.0.1:$LICENCE_PORT/#" \
        -e "s#http://127\.0\.0\.1:8733/#http://127.0.0.1:$WCF_PORT/#" \

@@ -1,5 +1,5 @@
 // Stand-in for the outside WPF map control (assembly Microsoft.Maps.MapControl.WPF), which the
-// panel's XAML names by assembly. Only the members that 011_telsaVan calls. It draws no map tiles
+// panel's XAML names by assembly. Only the members that telsaVan calls. It draws no map tiles
 // (no map service is reached): the map is a layer that places pins, dialogs and lines by position.
 using System;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 // Stand-in for the outside WPF charting toolkit (assembly System.Windows.Controls.DataVisualization.Toolkit),
-// which the panel's report views name by assembly. Only the members that 011_telsaVan calls; it
+// which the panel's report views name by assembly. Only the members that telsaVan calls; it
 // holds the series and their data but draws no chart.
 using System.Collections;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 // Stand-in for the outside extended WPF toolkit (assembly WPFToolkit.Extended), which the panel's
-// device window names by assembly. Only the ColorPicker members that 011_telsaVan uses.
+// device window names by assembly. Only the ColorPicker members that telsaVan uses.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
