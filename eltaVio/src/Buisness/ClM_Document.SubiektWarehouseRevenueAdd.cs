@@ -29,10 +29,11 @@ namespace eltaVio.Buisness
             SuDokumentyManager manager = null;
             SuPozycja item = null;
             SuPozycje positions = null;
-            Hashtable hashtable = new Hashtable();
+            Hashtable result = new Hashtable();
             // Expected position count plus one. After each row it is reset to Liczba + 1, so
-            // Liczba > num only when one Dodaj call produced more than one position.
-            int num = 1;
+            // Liczba > expectedPositionCount only when one Dodaj call produced more than one
+            // position.
+            int expectedPositionCount = 1;
             try
             {
                 Cl_Diagnostics.LogEvent("Start dodawania PW", vrcDiagnostics);
@@ -74,57 +75,57 @@ namespace eltaVio.Buisness
                 {
                     document.NumerRozszerzenie = Convert.ToString(vrpData["io_extension"]);
                 }
-                using (SqlCommand command = new SqlCommand("sp_mob_DocumentPositionsList"))
+                using (SqlCommand positionsCommand = new SqlCommand("sp_mob_DocumentPositionsList"))
                 {
-                    command.CommandType = CommandType.StoredProcedure;
-                    command.Connection = vrcConnection;
-                    SqlParameter parameter = new SqlParameter("@de_deviceID", SqlDbType.VarChar) {
+                    positionsCommand.CommandType = CommandType.StoredProcedure;
+                    positionsCommand.Connection = vrcConnection;
+                    SqlParameter deviceIdParameter = new SqlParameter("@de_deviceID", SqlDbType.VarChar) {
                         Direction = ParameterDirection.Input,
                         Value = Convert.ToString(vrpData["deviceID"])
                     };
-                    SqlParameter parameter2 = new SqlParameter("@iol_io_id", SqlDbType.Int) {
+                    SqlParameter documentIdParameter = new SqlParameter("@iol_io_id", SqlDbType.Int) {
                         Direction = ParameterDirection.Input,
                         Value = Convert.ToInt32(vrpData["io_id"])
                     };
-                    command.Parameters.Add(parameter);
-                    command.Parameters.Add(parameter2);
-                    using (SqlDataReader reader = command.ExecuteReader())
+                    positionsCommand.Parameters.Add(deviceIdParameter);
+                    positionsCommand.Parameters.Add(documentIdParameter);
+                    using (SqlDataReader reader = positionsCommand.ExecuteReader())
                     {
                         positions = document.Pozycje;
                         while (reader.Read())
                         {
                             int productId;
-                            bool flag = true;
+                            bool productExists = true;
                             // A product deleted in the ERP since the device synced is skipped, not
                             // added. The line's other columns are read only for products that
                             // exist.
                             productId = Convert.ToInt32(reader["db_pr_id"]);
-                            using (SqlCommand command2 = new SqlCommand("sp_mob_ProductExistenceCheck"))
+                            using (SqlCommand existenceCommand = new SqlCommand("sp_mob_ProductExistenceCheck"))
                             {
-                                command2.CommandType = CommandType.StoredProcedure;
-                                command2.Connection = vrcConnection;
-                                SqlParameter parameter3 = new SqlParameter("@pr_id", SqlDbType.Int) {
+                                existenceCommand.CommandType = CommandType.StoredProcedure;
+                                existenceCommand.Connection = vrcConnection;
+                                SqlParameter productIdParameter = new SqlParameter("@pr_id", SqlDbType.Int) {
                                     Value = productId
                                 };
-                                SqlParameter parameter4 = new SqlParameter("@exists", SqlDbType.Int) {
+                                SqlParameter existsParameter = new SqlParameter("@exists", SqlDbType.Int) {
                                     Value = -1,
                                     Direction = ParameterDirection.Output
                                 };
-                                command2.Parameters.Add(parameter3);
-                                command2.Parameters.Add(parameter4);
-                                command2.ExecuteNonQuery();
+                                existenceCommand.Parameters.Add(productIdParameter);
+                                existenceCommand.Parameters.Add(existsParameter);
+                                existenceCommand.ExecuteNonQuery();
                                 // Only an output value of exactly 1 counts as existing. The -1
                                 // preset and any other result skip the line.
-                                if (Convert.ToInt32(parameter4.Value) == 1)
+                                if (Convert.ToInt32(existsParameter.Value) == 1)
                                 {
-                                    flag = true;
+                                    productExists = true;
                                 }
                                 else
                                 {
-                                    flag = false;
+                                    productExists = false;
                                 }
                             }
-                            if (flag)
+                            if (productExists)
                             {
                                 item = positions.Dodaj(productId);
                                 // When Dodaj added extra positions, the returned item may not be
@@ -132,18 +133,18 @@ namespace eltaVio.Buisness
                                 // Liczba to 1 until TowarId matches and releases each
                                 // non-matching position. If nothing matches, item ends as the
                                 // position read at index 1.
-                                if (positions.Liczba > num)
+                                if (positions.Liczba > expectedPositionCount)
                                 {
-                                    int num3 = positions.Liczba;
-                                    while (num3 > 0)
+                                    int positionIndex = positions.Liczba;
+                                    while (positionIndex > 0)
                                     {
-                                        item = positions.Wczytaj(num3);
+                                        item = positions.Wczytaj(positionIndex);
                                         if (item.TowarId == productId)
                                         {
                                             break;
                                         }
                                         elmeTia.Utilities.Cl_ComObjectManager.ReleaseObject(item);
-                                        num3--;
+                                        positionIndex--;
                                     }
                                 }
                                 // The VAT id is copied only when TowarRodzaj is not 4. For kind 4,
@@ -160,7 +161,7 @@ namespace eltaVio.Buisness
                             }
                             // This runs for skipped rows as well, so the expected count always
                             // tracks the real count before the next Dodaj.
-                            num = positions.Liczba + 1;
+                            expectedPositionCount = positions.Liczba + 1;
                             // For a skipped row, item can still hold the position released in the
                             // previous pass. Null checks alone do not stop a second release.
                             if (item != null)
@@ -177,18 +178,18 @@ namespace eltaVio.Buisness
                     // Totals are recalculated after all lines are added and before the user and
                     // save steps.
                     document.Przelicz();
-                    using (SqlCommand command3 = new SqlCommand("sp_mob_DeviceUserGet"))
+                    using (SqlCommand userCommand = new SqlCommand("sp_mob_DeviceUserGet"))
                     {
-                        command3.CommandType = CommandType.StoredProcedure;
-                        command3.Connection = vrcConnection;
-                        SqlParameter parameter5 = new SqlParameter("@device_id", SqlDbType.VarChar) {
+                        userCommand.CommandType = CommandType.StoredProcedure;
+                        userCommand.Connection = vrcConnection;
+                        SqlParameter userDeviceIdParameter = new SqlParameter("@device_id", SqlDbType.VarChar) {
                             Direction = ParameterDirection.Input,
                             Value = Convert.ToString(vrpData["deviceID"])
                         };
-                        command3.Parameters.Add(parameter5);
+                        userCommand.Parameters.Add(userDeviceIdParameter);
                         // The issuer is the user mapped to the device. A missing row gives an
                         // empty string.
-                        document.Wystawil = Convert.ToString(command3.ExecuteScalar());
+                        document.Wystawil = Convert.ToString(userCommand.ExecuteScalar());
                     }
                     // The simulated save runs first, so validation errors surface before the real
                     // Zapisz.
@@ -207,67 +208,67 @@ namespace eltaVio.Buisness
                         {
                             try
                             {
-                                SqlParameter parameter6;
-                                SqlParameter parameter7;
-                                SqlParameter parameter8;
-                                SqlParameter parameter9;
-                                SqlParameter parameter10;
-                                SqlParameter parameter11;
-                                using (SqlCommand command4 = new SqlCommand("sp_mob_DocumentPositionsDelete"))
+                                SqlParameter deleteDeviceIdParameter;
+                                SqlParameter deleteDocumentIdParameter;
+                                SqlParameter historyDeviceIdParameter;
+                                SqlParameter erpDocumentIdParameter;
+                                SqlParameter historyDocumentIdParameter;
+                                SqlParameter docTypeParameter;
+                                using (SqlCommand positionsDeleteCommand = new SqlCommand("sp_mob_DocumentPositionsDelete"))
                                 {
-                                    command4.CommandType = CommandType.StoredProcedure;
-                                    command4.Connection = vrcConnection;
-                                    command4.Transaction = transaction;
-                                    parameter6 = new SqlParameter("@device_id", SqlDbType.VarChar) {
+                                    positionsDeleteCommand.CommandType = CommandType.StoredProcedure;
+                                    positionsDeleteCommand.Connection = vrcConnection;
+                                    positionsDeleteCommand.Transaction = transaction;
+                                    deleteDeviceIdParameter = new SqlParameter("@device_id", SqlDbType.VarChar) {
                                         Direction = ParameterDirection.Input,
                                         Value = Convert.ToString(vrpData["deviceID"])
                                     };
-                                    parameter7 = new SqlParameter("@io_id", SqlDbType.Int) {
+                                    deleteDocumentIdParameter = new SqlParameter("@io_id", SqlDbType.Int) {
                                         Direction = ParameterDirection.Input,
                                         Value = Convert.ToInt32(vrpData["io_id"])
                                     };
-                                    command4.Parameters.Add(parameter6);
-                                    command4.Parameters.Add(parameter7);
-                                    command4.ExecuteNonQuery();
+                                    positionsDeleteCommand.Parameters.Add(deleteDeviceIdParameter);
+                                    positionsDeleteCommand.Parameters.Add(deleteDocumentIdParameter);
+                                    positionsDeleteCommand.ExecuteNonQuery();
                                 }
-                                using (SqlCommand command5 = new SqlCommand("sp_mob_DocumentHistoryAdd"))
+                                using (SqlCommand historyCommand = new SqlCommand("sp_mob_DocumentHistoryAdd"))
                                 {
-                                    command5.CommandType = CommandType.StoredProcedure;
-                                    command5.Connection = vrcConnection;
-                                    command5.Transaction = transaction;
-                                    parameter8 = new SqlParameter("@device_id", SqlDbType.VarChar) {
+                                    historyCommand.CommandType = CommandType.StoredProcedure;
+                                    historyCommand.Connection = vrcConnection;
+                                    historyCommand.Transaction = transaction;
+                                    historyDeviceIdParameter = new SqlParameter("@device_id", SqlDbType.VarChar) {
                                         Direction = ParameterDirection.Input,
                                         Value = Convert.ToString(vrpData["deviceID"])
                                     };
-                                    parameter9 = new SqlParameter("@dok_id", SqlDbType.Int) {
+                                    erpDocumentIdParameter = new SqlParameter("@dok_id", SqlDbType.Int) {
                                         Direction = ParameterDirection.Input,
                                         Value = Convert.ToInt32(document.Identyfikator)
                                     };
-                                    parameter10 = new SqlParameter("@io_id", SqlDbType.Int) {
+                                    historyDocumentIdParameter = new SqlParameter("@io_id", SqlDbType.Int) {
                                         Direction = ParameterDirection.Input,
                                         Value = Convert.ToInt32(vrpData["io_id"])
                                     };
                                     // 10 is the document type code this history entry is recorded
                                     // under.
-                                    parameter11 = new SqlParameter("@doc_type", SqlDbType.Int) {
+                                    docTypeParameter = new SqlParameter("@doc_type", SqlDbType.Int) {
                                         Value = 10
                                     };
                                     // The timestamp is passed untouched. A missing key sends null
                                     // rather than DBNull.
-                                    SqlParameter parameter12 = new SqlParameter("@mobtimestamp", SqlDbType.BigInt) {
+                                    SqlParameter timestampParameter = new SqlParameter("@mobtimestamp", SqlDbType.BigInt) {
                                         Value = vrpData["io_timestamp"]
                                     };
-                                    command5.Parameters.Add(parameter8);
-                                    command5.Parameters.Add(parameter9);
-                                    command5.Parameters.Add(parameter10);
-                                    command5.Parameters.Add(parameter11);
-                                    command5.Parameters.Add(parameter12);
-                                    command5.ExecuteNonQuery();
+                                    historyCommand.Parameters.Add(historyDeviceIdParameter);
+                                    historyCommand.Parameters.Add(erpDocumentIdParameter);
+                                    historyCommand.Parameters.Add(historyDocumentIdParameter);
+                                    historyCommand.Parameters.Add(docTypeParameter);
+                                    historyCommand.Parameters.Add(timestampParameter);
+                                    historyCommand.ExecuteNonQuery();
                                 }
-                                hashtable.Add("io_idsys", Convert.ToInt32(document.Identyfikator));
-                                hashtable.Add("io_nrful", document.NumerPelny);
-                                hashtable.Add("io_id", Convert.ToInt32(vrpData["io_id"]));
-                                hashtable.Add("io_status", document.StatusDokumentu);
+                                result.Add("io_idsys", Convert.ToInt32(document.Identyfikator));
+                                result.Add("io_nrful", document.NumerPelny);
+                                result.Add("io_id", Convert.ToInt32(vrpData["io_id"]));
+                                result.Add("io_status", document.StatusDokumentu);
                                 // The document is closed before commit. If anything before this
                                 // throws, the catch deletes the ERP document so no PW remains
                                 // without history.
@@ -317,15 +318,15 @@ namespace eltaVio.Buisness
                     throw;
                 }
                 Cl_Diagnostics.LogEvent("Wychodzimy z dodawania PW", vrcDiagnostics);
-                return hashtable;
+                return result;
             }
-            catch (Exception exception2)
+            catch (Exception importException)
             {
                 Cl_Diagnostics.LogEvent("Wychodzimy z dodawania PW catch", vrcDiagnostics);
-                Cl_ErrorLog.LogError(exception2, false);
-                // throw exception2 resets the stack trace. The error log call above records the
-                // original exception.
-                throw exception2;
+                Cl_ErrorLog.LogError(importException, false);
+                // throw importException resets the stack trace. The error log call above records
+                // the original exception.
+                throw importException;
             }
             finally
             {
