@@ -65,22 +65,14 @@ namespace inMobilusServer.Utilities
 
                if (vrlDBConnString.ConnectTimeout != 60)
                {
+                  // SaveConnectionString writes the rebuilt string and encrypts the section
+                  // itself, so this configuration object is not saved over it.
                   vrlConnectionString = GenerateNewConnectionString(vrlDBConnString);
-                  vrpConnStrSect.ConnectionStrings.Remove("inMobilus.ConnectionString");
-                  ConnectionStringSettings vrpConnSettings = new ConnectionStringSettings("inMobilus.ConnectionString", vrlConnectionString);
-                  vrpConnSettings.ProviderName = "System.Data.SqlClient";
-                  vrpConnStrSect.ConnectionStrings.Add(vrpConnSettings);
-                  // Without protection nothing below saves this configuration, so the file is
-                  // updated through a separate one.
-                  if (!CanProtect)
-                  {
-                     SaveConnectionString(vrlConnectionString);
-                  }
+                  SaveConnectionString(vrlConnectionString);
                }
-
                // The plaintext section is encrypted with DPAPI on its first read. The file can
                // then only be decrypted on this machine.
-               if (CanProtect)
+               else if (CanProtect)
                {
                   vrpConnStrSect.SectionInformation.ProtectSection("DataProtectionConfigurationProvider");
                   vrlWcfServicesConfig.Save();
