@@ -122,12 +122,7 @@ namespace calbeNo.Buisness
                 HtmlNode lcNew, lcImg;
                 if (lcMobNode == null)
                 {
-                    HtmlNode lcMainNode = lcDoc.DocumentNode.SelectSingleNode("//body");
-                    if (lcMainNode == null)
-                    {
-                        lcMainNode = lcDoc.CreateElement("body");
-                        lcDoc.DocumentNode.AppendChild(lcMainNode);
-                    }
+                    HtmlNode lcMainNode = ClM_Visit.BodyNode(lcDoc);
 
                     // With no dalnotia and no body, a body is added at the end of the document and
                     // the section structure is built in it.

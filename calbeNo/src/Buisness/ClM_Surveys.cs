@@ -359,12 +359,7 @@ namespace calbeNo.Buisness
             // body is added at the end of the document to hold it.
             if(vrlHtmlNode2 == null)
             {
-                HtmlNode vrlHtmlNode = vrlHtmlDocument.DocumentNode.SelectSingleNode("//body");
-                if(vrlHtmlNode == null)
-                {
-                    vrlHtmlNode = vrlHtmlDocument.CreateElement("body");
-                    vrlHtmlDocument.DocumentNode.AppendChild(vrlHtmlNode);
-                }
+                HtmlNode vrlHtmlNode = ClM_Visit.BodyNode(vrlHtmlDocument);
                 if(vrlHtmlNode != null)
                 {
                     // The number argument is the node's index within the document.

@@ -925,12 +925,7 @@ namespace calbeNo.Buisness
 
                 if (vrlDalnotiaNode == null)
                 {
-                    HtmlNode vrlBodyNode = vrlDocument.DocumentNode.SelectSingleNode("//body");
-                    if (vrlBodyNode == null)
-                    {
-                        vrlBodyNode = vrlDocument.CreateElement("body");
-                        vrlDocument.DocumentNode.AppendChild(vrlBodyNode);
-                    }
+                    HtmlNode vrlBodyNode = BodyNode(vrlDocument);
                     if (vrlBodyNode != null)
                     {
 
@@ -1024,6 +1019,21 @@ namespace calbeNo.Buisness
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The note's body, which holds dalnotia as a direct child. A note with no body, such as
+        /// an empty one, gets one added at its end.
+        /// </summary>
+        internal static HtmlNode BodyNode(HtmlDocument vrpDocument)
+        {
+            HtmlNode vrlBodyNode = vrpDocument.DocumentNode.SelectSingleNode("//body");
+            if (vrlBodyNode == null)
+            {
+                vrlBodyNode = vrpDocument.CreateElement("body");
+                vrpDocument.DocumentNode.AppendChild(vrlBodyNode);
+            }
+            return vrlBodyNode;
         }
 
         /// <summary>
