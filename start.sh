@@ -38,8 +38,8 @@ done
 echo "inMobilus service on http://127.0.0.1:$WCF_PORT/ (RC4Key of this run: $RC4_KEY)"
 LOCK=/tmp/inMobilusHostingService.$$.lock
 cd "$BIN"
-# The Polish culture of the host the program is made for (006 parses coordinates in it): Mono takes
-# it from LANG, on every thread; LC_ALL would override LANG.
+# The Polish culture of the host the program is made for: Mono takes it from LANG, on every
+# thread; LC_ALL would override LANG.
 env -u LC_ALL LANG=pl_PL.UTF-8 MONO_IOMAP=all mono-service --no-daemon -l:"$LOCK" inMobilusHostingService.exe & SERVICE_PID=$!
 wait "$SERVICE_PID" || wait "$SERVICE_PID" || true
 rm -f "$LOCK"

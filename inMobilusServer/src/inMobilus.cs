@@ -351,7 +351,7 @@ namespace inMobilusServer
 					Cl_ErrorLog.LogError(ex, false);
 
 				eltaVio.Utilities.Cl_Diagnostics.LogEvent("Błąd", vrcDiagnostics);
-				return string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":\"{2}\"}}", data, 1, ex.Message);
+				return string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":{2}}}", data, 1, JSON.JsonEncode(ex.Message));
 			}
 			return "{\"data\":\"exception\",\"error\":1,\"errorMsg\":\"\"}";
 		}
@@ -364,7 +364,7 @@ namespace inMobilusServer
 				if (ex != null)
 					Cl_ErrorLog.LogError(ex, false);
 
-				var returnJson = string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":\"{2}\"}}", data, 1, ex.Message);
+				var returnJson = string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":{2}}}", data, 1, JSON.JsonEncode(ex.Message));
 
 				eltaVio.Utilities.Cl_Diagnostics.LogEvent("Błąd", vrcDiagnostics);
 
@@ -379,7 +379,7 @@ namespace inMobilusServer
 			{
 				Cl_ErrorLog.LogError(new Exception(errorMsg), false);
 				eltaVio.Utilities.Cl_Diagnostics.LogEvent("Błąd", vrcDiagnostics);
-				return string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":\"{2}\"}}", data, 1, errorMsg);
+				return string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":{2}}}", data, 1, JSON.JsonEncode(errorMsg));
 			}
 
 			return "{\"data\":\"errormsg\",\"error\":1,\"errorMsg\":\"\"}";
@@ -392,7 +392,7 @@ namespace inMobilusServer
 				Cl_ErrorLog.LogError(new Exception(errorMsg), false);
 				eltaVio.Utilities.Cl_Diagnostics.LogEvent("Błąd", vrcDiagnostics);
 
-				var returnJson = string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":\"{2}\"}}", data, 1, errorMsg);
+				var returnJson = string.Format("{{\"data\":{0},\"error\":{1},\"errorMsg\":{2}}}", data, 1, JSON.JsonEncode(errorMsg));
 				return CompressionLib.LZMA.Compress(returnJson);
 			}
 			return CompressionLib.LZMA.Compress("{\"data\":\"errormsg\",\"error\":1,\"errorMsg\":\"\"}");
@@ -800,10 +800,11 @@ namespace inMobilusServer
 							{"positions", Cl_eltaVio.ListDocumentPosition(vrConnection, PacketSize, Convert.ToString(vrlTable["deviceID"]), Convert.ToInt32(vrlTable["do_type"])) }
 
 						});
-						Cl_eltaVio.DocumentPositionOK(vrConnection, 1000, Convert.ToString(vrlTable["deviceID"]));
+						Cl_eltaVio.DocumentPositionOK(vrConnection, PacketSize, Convert.ToString(vrlTable["deviceID"]));
 					}
 					if (nextPackage > 0)
 					{ // jak paczka to kończy przetwarzanie
+						responseString = JSON.JsonEncode(new Hashtable { { "positions", Cl_eltaVio.ListDocumentPosition(vrConnection, PacketSize, Convert.ToString(vrlTable["deviceID"]), Convert.ToInt32(vrlTable["do_type"])) } });
 						Cl_eltaVio.DocumentPositionOK(vrConnection, PacketSize, Convert.ToString(vrlTable["deviceID"]));
 
 					}

@@ -240,26 +240,39 @@ namespace Endpoints.Tests
         }
 
         [Fact]
-        public void A_geolocation_served_on_another_thread_is_stored_as_sent_under_the_start_culture()
+        public void Geolocations_are_stored_as_sent_under_a_comma_or_a_dot_culture()
         {
-            // WCF serves a request on a thread that does not carry the server creator's culture, but
-            // the process's: start.sh runs the service with LANG=pl_PL.UTF-8, so it is Polish, the
-            // culture in which 006 parses coordinates.
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("pl-PL");
+            CultureInfo lcc_Culture = Thread.CurrentThread.CurrentCulture;
             try
             {
-                int lci_Mark = TestEnvironment.Sql.Calls.Count;
-                Thread lcl_Request = new Thread(() => Call("geoCheckAdd", "DEV-GEO", new Hashtable { { "lat", "50.0614" }, { "lng", "19.9366" } }));
-                using (ExecutionContext.SuppressFlow())
+                foreach (string lcs_Culture in new[] { "pl-PL", "en-US" })
                 {
-                    lcl_Request.Start();
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(lcs_Culture);
+                    int lci_Mark = TestEnvironment.Sql.Calls.Count;
+                    Call("geoCheckAdd", "DEV-GEO", new Hashtable { { "lat", "50.0614" }, { "lng", "19.9366" } });
+                    ArrayList lcl_Points = new ArrayList { new Hashtable { { "geo_id", 1 }, { "geo_lat", 50.0614m }, { "geo_lng", 19.9366m }, { "geo_timestamp", 5 } } };
+                    Call("sendGeolocalizationPacket", "DEV-GEO", new Hashtable { { "data", lcl_Points } });
+                    Assert.Equal(2, TestEnvironment.SqlCallsFrom(lci_Mark).Count(c => c.StartsWith("sp_mob_GeoCheckAdd") && c.Contains("@latitude=50.0614,")));
                 }
-                lcl_Request.Join();
-                Assert.Contains(TestEnvironment.SqlCallsFrom(lci_Mark), c => c.StartsWith("sp_mob_GeoCheckAdd") && c.Contains("@latitude=50.0614,"));
             }
             finally
             {
-                CultureInfo.DefaultThreadCurrentCulture = null;
+                Thread.CurrentThread.CurrentCulture = lcc_Culture;
+            }
+        }
+
+        [Fact]
+        public void Document_positions_are_listed_in_packets_and_each_packet_sent_is_confirmed()
+        {
+            foreach (int lci_Number in new[] { 0, 1 })
+            {
+                int lci_Mark = TestEnvironment.Sql.Calls.Count;
+                Hashtable lch_Packet = (Hashtable)Call("getDocPositions", "DEV-DP", new Hashtable { { "number", lci_Number }, { "do_id", 9 }, { "do_type", 2 } })["data"];
+                Assert.Equal(31, Convert.ToInt32(((Hashtable)((ArrayList)lch_Packet["positions"])[0])["dl_id"]));
+                // A packet is confirmed after it is listed, as many rows as a packet holds.
+                string[] lca_Calls = TestEnvironment.SqlCallsFrom(lci_Mark);
+                Assert.InRange(Index(lca_Calls, "sp_mob_DocumentPositionList"), 0, Index(lca_Calls, "sp_mob_ProcedureOK") - 1);
+                Assert.Contains("@numberofrecords=" + inMobilus.PacketSize + ",", lca_Calls[Index(lca_Calls, "sp_mob_ProcedureOK")]);
             }
         }
 

@@ -134,7 +134,10 @@ namespace Server.Tests
                 Hashtable lch_Params = Maintenance("{\"method\":\"getParams\"}");
                 Assert.Equal(1, Convert.ToInt32(lch_Params["maintenance"]));
                 Assert.Equal(0, Convert.ToInt32(lch_Params["sending"]));
-                Assert.StartsWith("Serwer inMobilus jest w trakcie konserwacji.", (string)TestEnvironment.Send(TestEnvironment.Request("getSyncCustomersPacketCount", "DEV-1"))["errorMsg"]);
+                // The message's line break goes out escaped, as JSON text allows.
+                string lcs_Answer = TestEnvironment.Answer(TestEnvironment.Request("getSyncCustomersPacketCount", "DEV-1"));
+                Assert.DoesNotContain("\n", lcs_Answer);
+                Assert.StartsWith("Serwer inMobilus jest w trakcie konserwacji.\n", (string)((Hashtable)JSON.JSON.JsonDecode(lcs_Answer))["errorMsg"]);
             }
             finally
             {

@@ -103,10 +103,16 @@ namespace Server.Tests
         /// <summary>Sends one encoded request over SOAP to the server's WCF endpoint.</summary>
         public static Hashtable Send(Hashtable vrpRequest)
         {
+            return (Hashtable)JSON.JSON.JsonDecode(Answer(vrpRequest));
+        }
+
+        /// <summary>Sends as Send does and gives the answer's JSON text.</summary>
+        public static string Answer(Hashtable vrpRequest)
+        {
             ChannelFactory<I_inMobilus> lcl_Factory = new ChannelFactory<I_inMobilus>(new BasicHttpBinding(), new EndpointAddress(ServiceUrl));
             try
             {
-                return Decode(lcl_Factory.CreateChannel().processRequest(Encode(vrpRequest)));
+                return CompressionLib.LZMA.Decompress(lcl_Factory.CreateChannel().processRequest(Encode(vrpRequest)));
             }
             finally
             {

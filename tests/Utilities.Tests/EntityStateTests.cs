@@ -47,6 +47,12 @@ namespace Utilities.Tests
 
             // The saved state is used up by the restore.
             Assert.Throws<Cl_ItemStateNotSavedException>(() => lcm_Manager.RestoreState(lcd_Document));
+
+            // A collection the property got after the save gives way to the saved one.
+            lcm_Manager.SaveState(lcd_Document);
+            lcd_Document.Lines = new List<Line> { new Line { Name = "new" } };
+            lcm_Manager.RestoreState(lcd_Document);
+            Assert.Equal(new[] { "a", "b" }, lcd_Document.Lines.Select(l => l.Name).ToArray());
         }
     }
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using eltaVio;
 using eltaVio.Entity;
 using SqlServerStandIn;
@@ -72,14 +74,29 @@ namespace eltaVio.Tests
         [Fact]
         public void DeviceParametersTellStatusAndDiscountSettings()
         {
+            // The markup is stored as text with a dot; the server runs under the Polish culture.
             Data("sp_mob_UserParametersList", "table:varchar\tname:varchar\tvalue:varchar",
                 "tb_mob_user\tstatus\t2",
-                "LEO_SystemRabatowy_Ustawienia\tus_Ustawienie1\t7");
-            using (SqlConnection lcl_Connection = Open())
+                "tb_mob_parameters\tpa_markup\t12.5",
+                "LEO_SystemRabatowy_Ustawienia\tus_Ustawienie1\t7",
+                "LEO_SystemRabatowy_Ustawienia\tus_Ustawienie2\tNULL");
+            CultureInfo lcc_Culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+            try
             {
-                Hashtable lht_Result = (Hashtable)JSON.JSON.JsonDecode(Cl_eltaVio.UserParametersGet(lcl_Connection, "DEV1", 2, "1.0"));
-                Assert.Equal("wait", lht_Result["status"]);
-                Assert.Equal(7, Convert.ToInt32(((Hashtable)lht_Result["params"])["leoPricesConf1"]));
+                using (SqlConnection lcl_Connection = Open())
+                {
+                    Hashtable lht_Result = (Hashtable)JSON.JSON.JsonDecode(Cl_eltaVio.UserParametersGet(lcl_Connection, "DEV1", 2, "1.0"));
+                    Assert.Equal("wait", lht_Result["status"]);
+                    Hashtable lht_Params = (Hashtable)lht_Result["params"];
+                    Assert.Equal(7, Convert.ToInt32(lht_Params["leoPricesConf1"]));
+                    Assert.Equal(0, Convert.ToInt32(lht_Params["leoPricesConf2"]));
+                    Assert.Equal(12.5m, Convert.ToDecimal(lht_Params["markupValue"]));
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = lcc_Culture;
             }
         }
 

@@ -2,9 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using SqlServerStandIn;
 using telsaVan;
 using telsaVan.Business;
@@ -207,6 +209,10 @@ namespace telsaVan.Tests
             string lcs_Saved = mcl_Server.Calls.Single(x => x.Contains("update tb_mob_device"));
             Assert.DoesNotContain("tb_mob_parameters", lcs_Saved);
             Assert.EndsWith("@us_id=NULL, @de_id=5", lcs_Saved);
+
+            // A user whose device is NULL has none.
+            Data("sp_mob_DeviceUserIdGet", "id:int", "NULL");
+            Assert.Equal(0, ClM_DeviceUserItem.GetUserInformations(9).DeviceId);
         }
 
         [Fact]
@@ -266,6 +272,49 @@ namespace telsaVan.Tests
             Assert.Equal(3, lcl_View.PatternType);
             // A chart report (type 3 or 4) also reads its X axis.
             Assert.Equal("Miesiąc", lcl_View.XLabel);
+
+            // The query checked before saving gets a date the server reads under any culture.
+            CultureInfo lcc_Culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+            try
+            {
+                lcl_View.Sql = "select {{od}}";
+                string lcs_Sql = lcl_Report.PrepareSqlStatement(new[] { new ClE_ReportFilter { Type = "DAT", Key = "od" } });
+                Assert.Matches(@"^select '\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d'$", lcs_Sql);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = lcc_Culture;
+            }
+        }
+
+        [Fact]
+        public void PhotosAreArchivedToFilesAndTheirVisitNoted()
+        {
+            Data("sp_mob_ArchiveVisitsGet", "zd_Id:int\tzd_Poczatek:datetime\tzd_Temat:nvarchar", "4\t2026-03-15 10:30:00\tWizyta");
+            Data("sp_mob_VisitDescriptionGet", "desc:nvarchar", "<dalnotia><fieldset><p>Bez zdjec</p></fieldset></dalnotia>");
+            Start();
+            string lcs_Archive = Path.Combine(mstr_Folder, "archiwum");
+            Directory.CreateDirectory(lcs_Archive);
+            CultureInfo lcc_Culture = Thread.CurrentThread.CurrentCulture;
+            // A culture whose dates hold slashes.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                // A visit without photos keeps its description.
+                ClM_PhotoArchive.ArchivePhotos(lcs_Archive, new DateTime(2026, 4, 1), false);
+                Assert.EndsWith("@desc=<dalnotia><fieldset><p>Bez zdjec</p></fieldset></dalnotia>", Call("sp_mob_VisitDescriptionSave"));
+
+                // A photo without a caption is saved in the folder, and the visit gets the note.
+                Data("sp_mob_VisitDescriptionGet", "desc:nvarchar", "<dalnotia><fieldset><photo><img src=\"data:image/jpg;base64,iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==\"></photo></fieldset></dalnotia>");
+                ClM_PhotoArchive.ArchivePhotos(lcs_Archive, new DateTime(2026, 4, 1), false);
+                Assert.Single(Directory.GetFiles(lcs_Archive, "*_1_Wizyta_.jpg"));
+                Assert.Contains("Zarchiwizowano", mcl_Server.Calls.Last(x => x.StartsWith("sp_mob_VisitDescriptionSave")));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = lcc_Culture;
+            }
         }
 
         [Fact]

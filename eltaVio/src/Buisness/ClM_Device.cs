@@ -318,7 +318,7 @@ namespace eltaVio.Buisness
                                                         String vlMarkup = Convert.ToString(dr["value"]);
                                                         if (vlMarkup.Contains(","))
                                                             res.Markup = decimal.Parse(vlMarkup, new NumberFormatInfo() { NumberDecimalSeparator = "," });
-                                                        else if (vlMarkup.Contains("."))
+                                                        else
                                                             res.Markup = decimal.Parse(vlMarkup, new NumberFormatInfo() { NumberDecimalSeparator = "." });
 
                                                     }
@@ -471,13 +471,16 @@ namespace eltaVio.Buisness
                                             switch (Convert.ToString(dr["name"]))
                                             {
                                                 case "us_Ustawienie1":
-                                                    res.LeoRabatyUst1 = Convert.ToInt32(dr["value"]);
+                                                    if (dr["value"] != DBNull.Value)
+                                                        res.LeoRabatyUst1 = Convert.ToInt32(dr["value"]);
                                                     break;
                                                 case "us_Ustawienie2":
-                                                    res.LeoRabatyUst2 = Convert.ToInt32(dr["value"]);
+                                                    if (dr["value"] != DBNull.Value)
+                                                        res.LeoRabatyUst2 = Convert.ToInt32(dr["value"]);
                                                     break;
                                                 case "us_Ustawienie3":
-                                                    res.LeoRabatyUst3 = Convert.ToInt32(dr["value"]);
+                                                    if (dr["value"] != DBNull.Value)
+                                                        res.LeoRabatyUst3 = Convert.ToInt32(dr["value"]);
                                                     break;
                                             }
                                         }
@@ -876,7 +879,7 @@ namespace eltaVio.Buisness
                                                     break;
                                                 case "pa_markup":
                                                     if (dr["value"] != DBNull.Value)
-                                                        res.Markup = Convert.ToDecimal(dr["value"]);
+                                                        res.Markup = decimal.Parse(Convert.ToString(dr["value"]).Replace(',', '.'), CultureInfo.InvariantCulture);
                                                     break;
                                                 case "pa_notsyncdocsexitaction":
                                                     if (dr["value"] != DBNull.Value)
@@ -1032,13 +1035,16 @@ namespace eltaVio.Buisness
                                             switch (Convert.ToString(dr["name"]))
                                             {
                                                 case "us_Ustawienie1":
-                                                    res.LeoRabatyUst1 = Convert.ToInt32(dr["value"]);
+                                                    if (dr["value"] != DBNull.Value)
+                                                        res.LeoRabatyUst1 = Convert.ToInt32(dr["value"]);
                                                     break;
                                                 case "us_Ustawienie2":
-                                                    res.LeoRabatyUst2 = Convert.ToInt32(dr["value"]);
+                                                    if (dr["value"] != DBNull.Value)
+                                                        res.LeoRabatyUst2 = Convert.ToInt32(dr["value"]);
                                                     break;
                                                 case "us_Ustawienie3":
-                                                    res.LeoRabatyUst3 = Convert.ToInt32(dr["value"]);
+                                                    if (dr["value"] != DBNull.Value)
+                                                        res.LeoRabatyUst3 = Convert.ToInt32(dr["value"]);
                                                     break;
                                             }
                                         }
@@ -1304,8 +1310,8 @@ namespace eltaVio.Buisness
             vlCommand.Connection = vrpConnection;
             using (vlCommand)
             {
-                SqlParameter vlLongtitude = new SqlParameter("@longtitude", SqlDbType.Float) { Direction = ParameterDirection.Input, Value = Convert.ToDecimal(Convert.ToString(vrpData["lng"]).Replace('.', ',')) };
-                SqlParameter vlLatitude = new SqlParameter("@latitude", SqlDbType.Float) { Direction = ParameterDirection.Input, Value = Convert.ToDecimal(Convert.ToString(vrpData["lat"]).Replace('.', ',')) };
+                SqlParameter vlLongtitude = new SqlParameter("@longtitude", SqlDbType.Float) { Direction = ParameterDirection.Input, Value = Convert.ToDecimal(Convert.ToString(vrpData["lng"]).Replace(',', '.'), CultureInfo.InvariantCulture) };
+                SqlParameter vlLatitude = new SqlParameter("@latitude", SqlDbType.Float) { Direction = ParameterDirection.Input, Value = Convert.ToDecimal(Convert.ToString(vrpData["lat"]).Replace(',', '.'), CultureInfo.InvariantCulture) };
                 SqlParameter vlDeviceId = new SqlParameter("@deviceid", SqlDbType.VarChar) { Direction = ParameterDirection.Input, Value = Convert.ToString(vrpData["deviceID"]) };
                 SqlParameter vlTimestamp = new SqlParameter("@timestamp", SqlDbType.BigInt) { Direction = ParameterDirection.Input, Value = Convert.ToInt64(vrpData["timestamp"]) };
                 SqlParameter vlDocId = new SqlParameter("@doc_id", SqlDbType.Int) { Direction = ParameterDirection.Input };
@@ -1383,8 +1389,8 @@ namespace eltaVio.Buisness
                         if (vrpDocument)
                         {
                             vlDocId.Value = Convert.ToInt32(vlObject["dog_io_id"]);
-                            vlLongtitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["dog_lng"]).Replace('.', ','));
-                            vlLatitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["dog_lat"]).Replace('.', ','));
+                            vlLongtitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["dog_lng"]).Replace(',', '.'), CultureInfo.InvariantCulture);
+                            vlLatitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["dog_lat"]).Replace(',', '.'), CultureInfo.InvariantCulture);
                             vlTimestamp.Value = Convert.ToInt64(vlObject["io_date"]);
                             vlDocType.Value = Convert.ToInt16(vlObject["io_dotyp"]);
                             if (vlCommand.ExecuteNonQuery() != 0)
@@ -1399,8 +1405,8 @@ namespace eltaVio.Buisness
                             vlDocId.Value = DBNull.Value;
                             vlDocType.Value = DBNull.Value;
 
-                            vlLongtitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["geo_lng"]).Replace('.', ','));
-                            vlLatitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["geo_lat"]).Replace('.', ','));
+                            vlLongtitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["geo_lng"]).Replace(',', '.'), CultureInfo.InvariantCulture);
+                            vlLatitude.Value = Convert.ToDecimal(Convert.ToString(vlObject["geo_lat"]).Replace(',', '.'), CultureInfo.InvariantCulture);
                             vlTimestamp.Value = Convert.ToInt64(vlObject["geo_timestamp"]);
                             if (vlCommand.ExecuteNonQuery() != 0)
                             {

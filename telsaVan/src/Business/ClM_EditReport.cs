@@ -429,10 +429,9 @@ namespace telsaVan.Business
                             break;
 
                         case "DAT":
-                            // The date uses DateTime.Now in the current culture's format inside
-                            // quotes, so whether SQL Server accepts it depends on the machine and
-                            // server language settings.
-                            vlSql = vlSql.Replace("{{" + vrpReportFilters[i].Key + "}}", "'" + DateTime.Now.ToString() + "'");
+                            // The date uses DateTime.Now in the ISO 8601 form inside quotes, which
+                            // SQL Server reads whatever the machine and server language settings.
+                            vlSql = vlSql.Replace("{{" + vrpReportFilters[i].Key + "}}", "'" + DateTime.Now.ToString("s") + "'");
                             break;
 
                         case "GRK":

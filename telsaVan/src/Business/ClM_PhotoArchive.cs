@@ -153,10 +153,11 @@ namespace telsaVan.Business
 
                                 if (vlpImg != null)
                                 {
-                                    // The caption div is matched by the same index as the image.
-                                    // Spaces and invalid file-name characters are removed, giving
+                                    // The caption div is matched by the same index as the image;
+                                    // a photo without one gets an empty caption. Spaces and
+                                    // invalid file-name characters are removed, giving
                                     // "Front door" becomes "Frontdoor".
-                                    string vlpPhotoName = ToFileNamePart(vlpDiv.InnerText.Replace(" ", ""));
+                                    string vlpPhotoName = ToFileNamePart(vlpDiv == null ? null : vlpDiv.InnerText.Replace(" ", ""));
                                     string vlpTopic = ToFileNamePart(vlpVisit.Topic);
                                     string vlpBasePhoto = vlpImg.Attributes["src"].Value;
                                     // Only this exact prefix is stripped. Any other data-URI
@@ -171,11 +172,10 @@ namespace telsaVan.Business
                                         string vlpPicName = string.Format("{0}_{1}.jpg", vlpI, vlpPhotoName);
                                         vlpPicName = vlpPicName.Replace(":", "");
 
-                                        // The date text follows the current culture. Colons are
-                                        // removed because they are not allowed in Windows paths,
-                                        // but other separators such as '/' in some cultures stay
-                                        // in place.
-                                        string vlpVisitStartDate = vlpVisit.StartDate.ToString();
+                                        // The date text follows the current culture. Colons and
+                                        // other characters not allowed in file names, such as '/'
+                                        // in some cultures, are removed.
+                                        string vlpVisitStartDate = ToFileNamePart(vlpVisit.StartDate.ToString());
                                         vlpVisitStartDate = vlpVisitStartDate.Replace(":", "");
 
                                         vlpPath = string.Format("{0}\\{1}_{2}", vrpPath, vlpVisitStartDate, vlpTopic);
@@ -192,7 +192,7 @@ namespace telsaVan.Business
                                         // Flat mode puts everything in vrpPath, with the date,
                                         // index, topic and caption in the file name to keep names
                                         // distinct across visits.
-                                        string vlpPicName = string.Format("{0}_{1}_{2}_{3}.jpg", vlpVisit.StartDate, vlpI, vlpTopic, vlpPhotoName);
+                                        string vlpPicName = string.Format("{0}_{1}_{2}_{3}.jpg", ToFileNamePart(vlpVisit.StartDate.ToString()), vlpI, vlpTopic, vlpPhotoName);
                                         vlpPicName = vlpPicName.Replace(":", "");
                                         vlpPath = vrpPath;
 
@@ -248,8 +248,9 @@ namespace telsaVan.Business
                             vlpCommand.Parameters.Add(vlpVisitId);
                             vlpCommand.Parameters.Add(vlpDescPr);
 
-                            // Runs for every visit, including those without photos, so each
-                            // archived visit gets the archive note added.
+                            // Runs for every visit, so each visit whose photos were archived
+                            // gets the archive note added; one without a photo node keeps its
+                            // description.
                             vlpDescPr.Value = RemovePhotosFromDescription(vlpDesc, vlpPath);
 
                             vlpCommand.ExecuteNonQuery();
@@ -299,7 +300,8 @@ namespace telsaVan.Business
         }
 
         /// <summary>
-        /// Removes only the first photo fieldset node and appends a note element to its parent.
+        /// Removes only the first photo fieldset node and appends a note element to its parent. A
+        /// description without one is returned as it is.
         /// </summary>
         internal static string RemovePhotosFromDescription(string vrpCurrentDesc, string vrpPath)
         {
@@ -307,8 +309,8 @@ namespace telsaVan.Business
             vlpHD.LoadHtml(vrpCurrentDesc);
 
             HtmlNode vlpRemove = vlpHD.DocumentNode.SelectSingleNode("//dalnotia/fieldset/photo");
-            // Throws when the description has no photo node, which stops the archive run for all
-            // remaining visits.
+            if (vlpRemove == null)
+                return vrpCurrentDesc;
             HtmlNode vlpParent = vlpRemove.ParentNode;
 
             vlpParent.RemoveChild(vlpRemove, false);

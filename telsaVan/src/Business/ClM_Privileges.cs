@@ -66,7 +66,9 @@ namespace telsaVan.Business
                         lvpSqlCommand.Parameters.Add(PARAM_DEVICE_ID);
                         lvpSqlCommand.Parameters.Add(PARAM_TYPE);
 
-                        return Convert.ToInt32(lvpSqlCommand.ExecuteScalar());
+                        // A user without a device reads as 0, with no row or a NULL.
+                        object res = lvpSqlCommand.ExecuteScalar();
+                        return res != DBNull.Value ? Convert.ToInt32(res) : 0;
                     }
                 }
             }

@@ -43,10 +43,9 @@ namespace telsaVan.View.Reports
         public UC_SalesByMonth()
         {
             this.InitializeComponent();
-            // Users must be loaded before DataContext is set, since the persons ComboBox binds to
-            // it when the context is assigned.
+            // Users and Docs must be filled before DataContext is set, since the ComboBoxes bind
+            // to them when the context is assigned.
             Users = ClM_SalesByMonth.GetInMobUsers();
-            this.DataContext = this;
             Docs = new List<ClE_DictionaryObject>();
             ClE_DictionaryObject _doc = new ClE_DictionaryObject();
             // The two negative ids are sentinel entries ahead of the real document types; GetData
@@ -67,6 +66,7 @@ namespace telsaVan.View.Reports
             Docs.Add(new ClE_DictionaryObject() { IsUsed = false, ObjectId = 2, PrimaryName = "FS" });
             Docs.Add(new ClE_DictionaryObject() { IsUsed = false, ObjectId = 21, PrimaryName = "PA" });
             Docs.Add(new ClE_DictionaryObject() { IsUsed = false, ObjectId = 16, PrimaryName = "ZK" });
+            this.DataContext = this;
         }
 
         #endregion

@@ -68,11 +68,15 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
                         var vrlDestinationPropertyValue = vrlProperty.GetValue(vrpDestinationObject, null);
                         var vrlSourcePropertyValue = vrlProperty.GetValue(vrpSourceObject, null);
 
-                        // Collections are restored in place on the live collection, not replaced,
-                        // using the item map recorded during cloning.
+                        // Collections are restored in place on the live collection, using the
+                        // item map recorded during cloning. A live collection that was not cloned
+                        // (the property got another one since) is replaced by the saved copy.
                         if (vrcPropertyChecker.IsCollection(vrlSourcePropertyValue))
                         {
-                            RestoreCollection(vrlDestinationPropertyValue as IEnumerable<object>);
+                            if (vrlDestinationPropertyValue != null && vrcObjectDictionary.ContainsKey(vrlDestinationPropertyValue))
+                                RestoreCollection(vrlDestinationPropertyValue as IEnumerable<object>);
+                            else
+                                vrlProperty.SetValue(vrpDestinationObject, vrlSourcePropertyValue, null);
                         }
                         else if (vrcPropertyChecker.IsVirtualProperty(vrlProperty))
                         {
@@ -192,7 +196,8 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
         private object CloneCollection(IEnumerable<object> vrpCollection)
         {
             object vrlObject = Activator.CreateInstance(vrpCollection.GetType());
-            vrcObjectDictionary.Remove(vrpCollection);
+            // Registered even when empty, so RestoreObject knows this collection was cloned.
+            vrcObjectDictionary[vrpCollection] = new Dictionary<object, object>();
 
             foreach (var vrlCollectionObject in vrpCollection)
             {
