@@ -196,7 +196,8 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
         private object CloneCollection(IEnumerable<object> vrpCollection)
         {
             object vrlObject = Activator.CreateInstance(vrpCollection.GetType());
-            // Registered even when empty, so RestoreObject knows this collection was cloned.
+            // The item map is keyed by the original collection instance and made even when the
+            // collection is empty, so RestoreObject can tell whether the live object still holds it.
             vrcObjectDictionary[vrpCollection] = new Dictionary<object, object>();
 
             foreach (var vrlCollectionObject in vrpCollection)
@@ -204,12 +205,6 @@ namespace elmeTia.Utilities.EntityStateManager.CloneProvider.ReflectionCloneProv
                 object vrlClonedObject = Clone(vrlCollectionObject);
                 vrcCollectionManager.AddObjectToCollection(vrlObject, vrlClonedObject);
 
-                // The item map is keyed by the original collection instance, which is the same
-                // instance RestoreCollection later receives from the live object.
-                if (!vrcObjectDictionary.ContainsKey(vrpCollection))
-                {
-                    vrcObjectDictionary.Add(vrpCollection, new Dictionary<object, object>());
-                }
                 // Dictionary.Add throws if the same item appears twice in one collection.
                 vrcObjectDictionary[vrpCollection].Add(vrlCollectionObject, vrlClonedObject);
             }
